@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DestroyOnLoad : MonoBehaviour
+{
+    private void Awake()
+    {
+        Destroy(gameObject);
+    }
+}

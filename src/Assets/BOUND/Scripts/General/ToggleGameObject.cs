@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DisableOnLoad : MonoBehaviour
+{
+    void Start()
+    {
+        this.gameObject.SetActive(false);
+    }
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class JellyfishAnimatonEvents : MonoBehaviour {
+	[SerializeField] private Jellyfish owner;
+}

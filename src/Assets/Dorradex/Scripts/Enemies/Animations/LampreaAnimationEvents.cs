@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class LampreaAnimationEvents : MonoBehaviour {
+	[SerializeField] private Lamprea owner;
+	private void ShootEvent() { owner.Shoot(); }
+}

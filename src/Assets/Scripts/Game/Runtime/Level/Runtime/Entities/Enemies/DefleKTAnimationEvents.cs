@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class DefleKTAnimationEvents : MonoBehaviour
+{
+    [SerializeField] private DefleKT owner;
+    
+    private void ShootEvent()
+    {
+        owner.Shoot();
+    }
+}

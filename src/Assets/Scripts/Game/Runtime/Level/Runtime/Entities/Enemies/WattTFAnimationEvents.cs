@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class WattTFAnimationEvents : MonoBehaviour
+{
+    [SerializeField] private WattTF owner;
+    
+    private void ShootEvent()
+    {
+        owner.Shoot();
+    }
+}

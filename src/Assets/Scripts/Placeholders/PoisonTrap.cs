@@ -1,0 +1,9 @@
+public class PoisonTrap : AreaBehaviour
+{
+    protected override void Awake()
+    {
+        base.Awake();
+        this.tickTime = 0;
+    }
+
+}

@@ -1,0 +1,39 @@
+using Dorradex.Managers;
+using UnityEngine;
+
+public class CombatRoomController : RoomController
+{
+    protected override void Awake()
+    {
+        base.Awake();
+    }
+
+    public override void Create(int difficulty)
+    {
+        base.Create(difficulty);
+
+        if (instantiableAssets[randomVar].traps.Length == 0)
+        {
+            return;
+        }
+
+        GameObject trap1 = Instantiate(instantiableAssets[randomVar].traps[0], WorldManager.Instance.GetWorldRoot());
+        trap1.transform.SetPositionAndRotation(transform.position, instantiableAssets[randomVar].assets.transform.rotation);
+
+        if (difficulty >= 2 && instantiableAssets[randomVar].traps.Length > 1)
+        {
+            Instantiate(instantiableAssets[randomVar].traps[1], WorldManager.Instance.GetWorldRoot());
+            trap1.transform.SetPositionAndRotation(transform.position, instantiableAssets[randomVar].assets.transform.rotation);
+        }
+
+        if (difficulty >= 3 && instantiableAssets[randomVar].traps.Length > 2)
+        {
+            Instantiate(instantiableAssets[randomVar].traps[2], WorldManager.Instance.GetWorldRoot());
+            trap1.transform.SetPositionAndRotation(transform.position, instantiableAssets[randomVar].assets.transform.rotation);
+        }
+
+        trap1.SetActive(true);
+
+        eventBus.Subscribe<OnRewardItemPicked>(OnRewardItemPicked);
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class InstantiableAssets
+{
+    public GameObject assets;
+    public GameObject[] traps;
+}

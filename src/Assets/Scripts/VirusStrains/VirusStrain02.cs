@@ -1,0 +1,27 @@
+using Dorradex.Managers;
+using UnityEngine;
+
+public class VirusStrain02 : VirusStrain
+{
+    private int priceIncPerc;
+
+    private void Start()
+    {
+        priceIncPerc = (int)virusData.variables[0];
+        eventManager.Subscribe<OnShopInitialized>(OnShopInitialized);
+    }
+
+    private void OnDestroy()
+    {
+        eventManager.Unsubscribe<OnShopInitialized>(OnShopInitialized);
+    }
+
+    private void OnShopInitialized(OnShopInitialized eventData)
+    {
+        float price = eventData.Shop.GetPrice();
+        eventData.Shop.IncrementPrice((int)(price * priceIncPerc * 0.01f));
+    }
+
+
+
+}

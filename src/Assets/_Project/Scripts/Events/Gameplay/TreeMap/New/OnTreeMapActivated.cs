@@ -1,0 +1,7 @@
+using Dorradex.Managers;
+using UnityEngine;
+
+public class OnTreeMapActivated : Dorradex.Managers.Event
+{
+    public OnTreeMapActivated() { }
+}

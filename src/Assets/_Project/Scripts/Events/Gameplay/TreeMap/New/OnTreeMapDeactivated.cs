@@ -1,0 +1,7 @@
+using Dorradex.Managers;
+using UnityEngine;
+
+public class OnTreeMapDeactivated : Dorradex.Managers.Event
+{
+    public OnTreeMapDeactivated() { }
+}

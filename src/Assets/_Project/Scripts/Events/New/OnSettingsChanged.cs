@@ -1,0 +1,6 @@
+using Dorradex.Managers;
+
+public class OnSettingsChanged : Event
+{
+
+}

@@ -1,0 +1,7 @@
+using Dorradex.Managers;
+using UnityEngine;
+
+public class OnSparkOrbitStarted : Dorradex.Managers.Event
+{
+    public OnSparkOrbitStarted() { }
+}

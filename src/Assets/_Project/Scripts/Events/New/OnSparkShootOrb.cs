@@ -1,0 +1,11 @@
+using Dorradex.Managers;
+
+public class OnSparkShootOrb : Event
+{
+    public OrbBehaviour Orb;
+
+    public OnSparkShootOrb(OrbBehaviour orb)
+    {
+        Orb = orb;
+    }
+}

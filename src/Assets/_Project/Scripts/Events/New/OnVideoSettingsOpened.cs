@@ -1,0 +1,7 @@
+using Dorradex.Managers;
+using UnityEngine;
+
+public class OnVideoSettingsOpened : Dorradex.Managers.Event
+{
+    public OnVideoSettingsOpened() { }
+}

@@ -1,0 +1,1 @@
+public class OnPlayerActiveReach : Dorradex.Managers.Event { }

@@ -1,0 +1,1 @@
+public class OnPlayerActiveUsed : Dorradex.Managers.Event { }

@@ -1,0 +1,2 @@
+using Dorradex.Managers;
+public class OnPlayerHitByTrap : Event { }

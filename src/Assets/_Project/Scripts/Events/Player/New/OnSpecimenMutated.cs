@@ -1,0 +1,3 @@
+using Dorradex.Managers;
+
+public class OnSpecimenMutated : Event { }

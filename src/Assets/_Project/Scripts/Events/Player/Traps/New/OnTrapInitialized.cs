@@ -1,0 +1,11 @@
+using Dorradex.Managers;
+
+public class OnTrapInitialized : Event
+{
+    public TrapBehaviour Trap;
+
+    public OnTrapInitialized(TrapBehaviour trap)
+    {
+        Trap = trap;
+    }
+}

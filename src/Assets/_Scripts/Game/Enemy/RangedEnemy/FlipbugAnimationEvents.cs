@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class FlipbugAnimationEvents : MonoBehaviour
+{
+    [SerializeField] private Flipbug owner = null;
+
+    private void ShootEvent() { owner.Shoot(); }
+
+}

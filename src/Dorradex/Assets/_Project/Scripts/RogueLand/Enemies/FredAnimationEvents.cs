@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class FredAnimationEvents : MonoBehaviour
+{
+	[SerializeField] private Fred owner;
+
+	private void ShootEvent()
+	{
+		owner.Shoot();
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class GoreslugAnimationEvents : MonoBehaviour
+{
+	[SerializeField] private Goreslug owner;
+
+	private void ShootEvent()
+	{
+		owner.Shoot();
+	}
+}

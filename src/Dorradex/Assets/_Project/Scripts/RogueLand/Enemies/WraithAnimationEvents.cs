@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class WraithAnimationEvents : MonoBehaviour
+{
+	[SerializeField] private Wraith owner;
+
+	private void ShootEvent()
+	{
+		owner.Shoot();
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class LarveAnimationEvents : MonoBehaviour
+{
+    [SerializeField] private Larve owner;
+
+    private void ShootEvent()
+    {
+        owner.Shoot();
+    }
+}

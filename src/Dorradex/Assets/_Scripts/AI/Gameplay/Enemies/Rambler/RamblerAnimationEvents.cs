@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class RamblerAnimationEvents : MonoBehaviour
+{
+    [SerializeField] private Rambler owner;
+
+    private void ShootEvent()
+    {
+        owner.Shoot();
+    }
+}

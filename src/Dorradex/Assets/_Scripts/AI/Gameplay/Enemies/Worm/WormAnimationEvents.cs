@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class WormAnimationEvents: MonoBehaviour
+{
+    [SerializeField] private Worm owner;
+
+    private void ShootEvent()
+    {
+        owner.Shoot();
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class WavecoilAnimationEvents : MonoBehaviour
+{
+    [SerializeField] private Wavecoil owner;
+}

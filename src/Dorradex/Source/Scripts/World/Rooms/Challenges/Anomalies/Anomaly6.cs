@@ -1,0 +1,3 @@
+public class Anomaly6 : RoomHandicap
+{
+}

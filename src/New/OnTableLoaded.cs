@@ -1,0 +1,10 @@
+using Dorradex.Managers;
+using UnityEngine;
+
+
+public class OnTableLoaded : Dorradex.Managers.Event
+{
+    public OnTableLoaded()
+    {
+    }
+}

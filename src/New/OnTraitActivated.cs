@@ -1,0 +1,4 @@
+using Dorradex.Managers;
+
+
+public class OnTraitActivated : Event { }

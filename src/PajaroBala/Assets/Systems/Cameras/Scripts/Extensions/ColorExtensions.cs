@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public static class ColorExtensions
+{
+    public static void SetColorWithoutAlpha(this Color color, Color newColor)
+    {
+        Color temp = newColor;
+        temp.a = color.a;
+        color = temp;
+    }
+}

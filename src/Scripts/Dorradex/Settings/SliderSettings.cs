@@ -1,0 +1,41 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class SliderSettings : MonoBehaviour
+{
+    [Header("SETTINGS OWNER")]
+    [SerializeField]
+    private SettingsMenu settings;
+
+    [Header("SLIDER SPECIFICS")]
+    [SerializeField]
+    private int id;
+    [SerializeField]
+    private float initialValue;
+    [SerializeField]
+    private float maxValue;
+    [SerializeField]
+    private float minValue;
+
+    [SerializeField]
+    private Slider slider;
+
+    [Header("UI")]
+    [SerializeField]
+    private Text valueText;
+
+    private float oldValue;
+    private float currentValue;
+
+    private void Awake()
+    {
+        slider.value = initialValue;
+        slider.maxValue = maxValue;
+        slider.minValue = minValue;
+    }
+
+    public void ChangeValue()
+    {
+        valueText.text = slider.value.ToString();
+    }
+}

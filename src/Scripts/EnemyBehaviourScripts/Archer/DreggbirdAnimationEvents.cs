@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class DreggbirdAnimationEvents : MonoBehaviour
+{
+    [SerializeField] private Dreggbird owner;
+
+    private void ShootEvent()
+    {
+        owner.Shoot();
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class InteractiveCameraZoom : InteractiveDialog
+{
+    public bool hasDialog;
+    protected override void Interact()
+    {
+        if (hasDialog) { StartDialog(dialog); }
+    }
+}
