@@ -343,9 +343,9 @@ public class Challenges : MonoBehaviour
 
         challengeImage.sprite = challengeLibrary.ReturnChallengeBasedOnId(data.id).icon;
 
-        AppController.Instance.FadeScreen(challengePopUp, 1, 0.3f, useUnscaledTime: true);
+        AppController.Instance.FadeScreen(challengePopUp, 1, 0.3f);
         yield return new WaitForSecondsRealtime(4f);
-        AppController.Instance.FadeScreen(challengePopUp, 0, 0.3f, useUnscaledTime: true);
+        AppController.Instance.FadeScreen(challengePopUp, 0, 0.3f);
         yield return new WaitForSecondsRealtime(0.3f);
 
         usingPopUp = false;
@@ -578,7 +578,7 @@ public class Challenges : MonoBehaviour
 
         if(player.GetCharacterType() == CharacterType.Gunslinger)
         {
-            GunslingerTurret[] turrets = ((Gunslinger)player).GetTurrets();
+            GunslingerTurret[] turrets = ((Gunslinger)player).GetTurrets().ToArray();
             for (int i = 0; i < turrets.Length; i++)
             {
                 if(turrets[i].IsDamageSourceFromTurret(eventData.DamageSource.GetId()))

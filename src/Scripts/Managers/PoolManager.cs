@@ -11,6 +11,7 @@ namespace Dorradex.Managers
         private Transform enemyRoot;
 
         [SerializeField] private List<PoolItem<DamageSource>> damageSources;
+        private readonly HashSet<int> keptOnRoomUnload = new HashSet<int>();
 
         void Awake()
         {
@@ -28,9 +29,11 @@ namespace Dorradex.Managers
         }
 
 
-        public int AddDamageSource(GameObject go, int amount, bool expandable = true)
+        public int AddDamageSource(GameObject go, int stackAmount, bool expandable = true, bool pierce = false, bool ignoreParent = false)
         {
             poolId++;
+            if (pierce) go.GetComponent<ProjectileBehaviour>().SetInitialPierce(true);
+            if (ignoreParent) keptOnRoomUnload.Add(poolId);
 
             PoolItem<DamageSource> damageSource;
             damageSource.item = go.GetComponent<DamageSource>();
@@ -40,7 +43,7 @@ namespace Dorradex.Managers
             damageSource.item.SetId(damageSource.id);
             damageSources.Add(damageSource);
 
-            for (int i = 1; i < amount; i++)
+            for (int i = 1; i < stackAmount; i++)
             {
                 PoolItem<DamageSource> instancedSource;
                 instancedSource.item = Instantiate(go, go.transform.parent).GetComponent<DamageSource>();
@@ -154,6 +157,7 @@ namespace Dorradex.Managers
         {
             for (int i = damageSources.Count - 1; i>= 0; i--)
             {
+                if (keptOnRoomUnload.Contains(damageSources[i].id)) continue;
                 if (enemyRoot != null && damageSources[i].item != null)
                 {
                     if(damageSources[i].item.transform.parent == enemyRoot)

@@ -117,7 +117,7 @@ public class DnaUpgrades : MonoBehaviour
     /// <summary>
     /// Returns true if the upgrade is active and meets the conditions
     /// </summary>
-    public bool IsEquipped(int id,bool withCondition)
+    public bool IsEquipped(int id,bool withCondition = false)
     {
         bool val = upgradesEquipped.Contains(id);
         if (withCondition)
@@ -153,7 +153,7 @@ public class DnaUpgrades : MonoBehaviour
     /// <summary>
     /// Returns the value of an upgrade from the upgrades library
     /// </summary>
-    public int GetValue(int id,int valueId)
+    public int GetValue(int id,int valueId = 0)
     {
         return unlocksLibrary.upgrades[id].values[valueId];
     }

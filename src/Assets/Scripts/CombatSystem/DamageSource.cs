@@ -307,7 +307,7 @@ public class DamageSource : MonoBehaviour
         return tickTime;
     }
 
-    public virtual void SetDamage(float newDamage, MutationFamily newDamageFamily)
+    public virtual void SetDamage(float newDamage, MutationFamily newDamageFamily = MutationFamily.None)
     {
         damage = newDamage;
         damageFamily = newDamageFamily;

@@ -197,9 +197,11 @@ public class ProjectileBehaviour : DamageSource
         }
     }
 
-    public void Shoot(Vector3 newPosition, Vector3 newDirection, float bulletSpeed, float newDamage, MutationFamily newDamageFamily, bool move = true)
+    public void Shoot(Vector3 newPosition, Vector3 newDirection, float bulletSpeed, float newDamage, MutationFamily newDamageFamily = MutationFamily.None, bool move = true, bool isPlayerShot = false, bool autoRaycast = false)
     {
         SetDamage(newDamage, newDamageFamily);
+        if (isPlayerShot) SetDeflectedByPlayer(true);
+        if (autoRaycast) newDirection = new AutoAim().GetSphereAutoAimDirection(newPosition, newDirection);
 
         activeTimer = activeTime;
         lifeTimer = lifeTime;
@@ -212,7 +214,7 @@ public class ProjectileBehaviour : DamageSource
         eventBus.Publish(new OnProjectileShot(this));
     }
 
-    public void Follow(Entity entity, Transform transform, bool stopWhenArrived)
+    public void Follow(Entity entity, Transform transform, bool stopWhenArrived = false)
     {
         entityToFollow = entity;
         targetToFollow = transform;

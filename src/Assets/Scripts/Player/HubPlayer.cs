@@ -202,7 +202,7 @@ public class HubPlayer : MonoBehaviour
         if (!newState) StopMovement();
     }
 
-    public void SelectCharacterAndSkin(CharacterType newChar, int newSkin, bool hidden)
+    public void SelectCharacterAndSkin(CharacterType newChar, int newSkin, bool hidden = false)
     {
         skin = newSkin;
         characterType = newChar;

@@ -60,7 +60,7 @@ public class Wavecoil : EnemyBehaviour
         {
             if (targetSpotted || followingTarget)
             {
-                UpdatePath();
+                UpdatePath(true);
             }
             else
             {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Dorradex.Managers;
 
 public class OrbBehaviour : DamageSource
 {

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Dorradex.Managers;
-using DefaultNamespace;
 using UnityEngine;
 
 public class Dreggbird : EnemyBehaviour

@@ -1,5 +1,4 @@
 using Dorradex.Managers;
-using DefaultNamespace;
 using UnityEngine;
 
 public class Grage : EnemyBehaviour

@@ -6,7 +6,7 @@ namespace Dorradex.Managers
 {
     public static class IStringExtension
     {
-        public static string MergeStrings(string baseString, string newString, string colorCode)
+        public static string MergeStrings(this string baseString, string newString, string colorCode)
         {
             char[] baseArray = baseString.ToCharArray();
             char[] newArray = newString.ToCharArray();

@@ -1,4 +1,3 @@
-using Dorradex.ProgressionSystem;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -195,7 +194,7 @@ namespace Dorradex.Managers
 
         private void CreateRoom(RoomController room)
         {
-            room.Create();
+            room.Create(RunManager.Instance.GetWorldsCompleted() + 1);
             activeRoom = room;
 
             eventBus.Publish(new OnRoomLoaded(room));
@@ -288,7 +287,7 @@ namespace Dorradex.Managers
             return challengeRoom;
         }
 
-        public Vector3 GetFloorPoint(Vector3 center, float radius, bool onlyPerimeter, bool checkPathViable = true)
+        public Vector3 GetFloorPoint(Vector3 center, float radius, bool onlyPerimeter = false, bool checkPathViable = true)
         {
             for (int i = 0; i < 20; i++)
             {

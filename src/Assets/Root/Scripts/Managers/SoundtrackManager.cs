@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using MoreMountains.Tools;
 using UnityEngine;
-using Useful;
-using Useful.Extensions;
 using UnityEngine.Audio;                // for audiomixer
 using MoreMountains.Feedbacks;          // for feelfeedbacks
 using System.Collections;               // for coroutines

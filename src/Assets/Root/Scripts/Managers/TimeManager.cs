@@ -1,5 +1,4 @@
 using UnityEngine;
-using Useful;
 
 
 namespace Dorradex.Managers

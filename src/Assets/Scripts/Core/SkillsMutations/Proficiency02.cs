@@ -1,3 +1,5 @@
+using Dorradex.Managers;
+
 public class Proficiency02 : Proficiency
 {
     private int deflectIncPerc;

@@ -156,7 +156,7 @@ public class PlayerAlteredStates : MonoBehaviour
         ResetForceFields();
     }
 
-    public int ApplySlow(int percent, float duration)
+    public int ApplySlow(int percent, float duration = 0)
     {
         if(percent == -1)
         {

@@ -1,6 +1,5 @@
 using System;
 using Dorradex.Managers;
-using Assets.Source.Scripts.Utils;
 using UnityEngine;
 
 public class Entity : MonoBehaviour

@@ -82,7 +82,7 @@ public class TreeMapNode : MonoBehaviour
     //Sets the reward item type of this node
     public void SetReward(RewardItemType reward)
     {
-        if (reward == RewardItemType.NONE)
+        if (reward == RewardItemType.None)
             return;
 
         rewardType = reward;

@@ -45,7 +45,7 @@ public class SpecimenSkill14 : Skill
         for (int i = 0; i < numClones; i++)
         {
             List<EnemyBehaviour> enemies = FindCloseEnemies(player.GetPosition(),
-            maxRange: 12.0f);
+            range: 12.0f);
 
             if (enemies.Count > 0)
             {

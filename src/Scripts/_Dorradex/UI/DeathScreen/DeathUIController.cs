@@ -148,7 +148,7 @@ public class DeathUIController : UIMainScreen
             go.SetActive(gameMode == GameMode.Standard);
         }
 
-        EnableScreen(enableCanvas: true);
+        EnableScreen(interactable: true);
     }
 
     protected override void OnScreenEnabled()
@@ -199,7 +199,7 @@ public class DeathUIController : UIMainScreen
 
         AppController.Instance.GetInputManager().SwitchInputMap("Menu");
 
-        AppController.Instance.FadeScreen(summaryScreen, 1, 0.5f, enableInteraction: true);
+        AppController.Instance.FadeScreen(summaryScreen, 1, 0.5f, interactable: true);
 
         currentScreen = DeathScreen.Summary;
 

@@ -2,7 +2,6 @@ using System.Runtime.CompilerServices;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using UnityEngine;
-using Dorradex.ProgressionSystem;
 
 namespace Dorradex.Managers
 {

@@ -77,7 +77,7 @@ public class PopUpsUIController : MonoBehaviour
         eventBus.Unsubscribe<OnRunCompleted>(OnRunCompleted);
     }
 
-    public void ShowWorldEnterPopUp(World worldType, float delay, float idleTime, float endTime)
+    public void ShowWorldEnterPopUp(World worldType, float delay = 1f, float idleTime = 2f, float endTime = 1f)
     {
         Color color = Color.white;
 

@@ -1,15 +1,13 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Dorradex.Managers;
-using Assets.Source.Scripts.Utils;
-using Dorradex.PlayerController;
 
 public class RoomHandicap : MonoBehaviour
 {
-    protected PlayerController player;
+    protected PlayerBehaviour player;
     protected IEventBus eventBus;
     protected PoolManager poolManager;
-    protected List<ChallengeData> challengeData;
+    protected List<AnomalyData> challengeData;
     protected int id;
 
     [SerializeField] protected Transform enemyRoot;
@@ -19,10 +17,12 @@ public class RoomHandicap : MonoBehaviour
         eventBus = AppController.Instance.GetEventManager();
         poolManager = RunManager.Instance.GetPoolManager();
         player = RunManager.Instance.GetActivePlayer();
-        challengeData = SOData.Instance.GetChallengeData();
+        challengeData = AppController.Instance.GetStatsManager().GetDataLibrary().challengeRooms;
     }
 
     protected virtual void Start()
     {
     }
+
+    public void SetId(int id) { this.id = id; }
 }

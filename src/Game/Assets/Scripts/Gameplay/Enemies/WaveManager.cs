@@ -486,7 +486,7 @@ public class WaveManager : MonoBehaviour
 
     public int GetCurrentWave()
     {
-        return maxWaves;
+        return currentWave;
     }
 
     public bool IsLastEnemy(EnemyBehaviour lastEnemy)

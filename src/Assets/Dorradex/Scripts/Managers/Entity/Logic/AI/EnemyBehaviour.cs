@@ -278,7 +278,7 @@ public class EnemyBehaviour : Entity
             }
         }
     }
-    protected void UpdatePath(bool followTarget, bool offset = true)
+    protected void UpdatePath(bool followTarget = false, bool offset = true)
     {
         float randomDist = UnityEngine.Random.Range(MinTravelDist, MaxTravelDist);
         var dirToTarget = target - transform.position;
@@ -318,6 +318,10 @@ public class EnemyBehaviour : Entity
             agent.SetDestination(destination);
             Debug.DrawLine(transform.position, destination, Color.yellow, 2f);
         }
+    }
+    protected bool CheckStopDistance()
+    {
+        return targetSpotted && (target - transform.position).magnitude < stopDistance;
     }
     protected virtual void Rotate()
     {
@@ -458,7 +462,7 @@ public class EnemyBehaviour : Entity
     {
         Ouch(ds, ds.GetDamage());
     }
-    public void ForceReceiveDamage(float damageReceived, MutationFamily damageFamily)
+    public void ForceReceiveDamage(float damageReceived, MutationFamily damageFamily = MutationFamily.None)
     {
         var ds = RunManager.Instance.GetForcedDS(Source.Player);
         ds.SetDamage(damageReceived, damageFamily);

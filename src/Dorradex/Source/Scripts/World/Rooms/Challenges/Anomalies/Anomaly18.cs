@@ -1,5 +1,4 @@
 using Dorradex.Managers;
-using Dorradex.PlayerController;
 using UnityEngine;
 
 public class DashDoesDamageHandicap : RoomHandicap

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Dorradex.Managers;
-using Dorradex.PlayerController;
 
 public class CloseCombatHandicap : RoomHandicap
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Dorradex.Managers;
-using Dorradex.PlayerController;
 
 public class BulletOnDeathHandicap : RoomHandicap
 {

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public struct ProgressionChallenge
+{
+    public int currentProgress, completed;
+}

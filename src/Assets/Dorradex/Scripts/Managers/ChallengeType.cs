@@ -1,0 +1,4 @@
+public enum ChallengeType
+{
+    FewMinionKill = 0
+}

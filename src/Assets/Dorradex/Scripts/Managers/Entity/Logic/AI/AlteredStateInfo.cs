@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class AlteredStateInfo : MonoBehaviour
+{
+    public Effect effect;
+}

@@ -1,0 +1,9 @@
+public enum EnemyDifficulty
+{
+    Normal,
+    Elite,
+    Champion,
+    Miniboss,
+    Boss,
+    Basic = Normal
+}

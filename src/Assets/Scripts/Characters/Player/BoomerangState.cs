@@ -1,0 +1,7 @@
+public enum BoomerangState
+{
+    Idle,
+    Going,
+    Floating,
+    Coming
+}

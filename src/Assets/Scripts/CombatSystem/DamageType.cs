@@ -1,0 +1,10 @@
+public enum DamageType
+{
+    Projectile,
+    Area,
+    Laser,
+    Boomerang,
+    Orb,
+    Fist,
+    Trap
+}

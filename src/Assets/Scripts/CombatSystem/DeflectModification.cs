@@ -1,0 +1,5 @@
+public enum DeflectModification
+{
+    None,
+    Modify
+}

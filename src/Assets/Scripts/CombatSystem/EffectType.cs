@@ -1,0 +1,5 @@
+public enum EffectType
+{
+    OnHit,
+    OnStay
+}

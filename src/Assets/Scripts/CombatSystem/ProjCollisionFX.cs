@@ -1,0 +1,5 @@
+public enum ProjCollisionFX
+{
+    Normal,
+    Big
+}

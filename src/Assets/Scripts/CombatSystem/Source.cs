@@ -1,0 +1,7 @@
+public enum Source
+{
+    None,
+    Player,
+    Enemy,
+    Object
+}

@@ -1,0 +1,9 @@
+using System;
+using MoreMountains.Feedbacks;
+
+[Serializable]
+public class FeedbackObject
+{
+    public string name;
+    public MMFeedbacks feedback;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public struct SparkOrbStats
+{
+    public float size, travelDistance, forwardSpeed, backwardSpeed;
+}

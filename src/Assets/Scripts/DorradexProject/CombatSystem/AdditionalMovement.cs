@@ -1,0 +1,5 @@
+public enum AdditionalMovement
+{
+    Translation,
+    Rotation
+}

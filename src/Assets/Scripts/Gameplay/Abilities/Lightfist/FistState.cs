@@ -1,0 +1,6 @@
+public enum FistState
+{
+    Idle,
+    Going,
+    Coming
+}

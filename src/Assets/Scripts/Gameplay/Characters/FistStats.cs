@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public struct FistStats
+{
+    public float travelDist, forwardSpeed, backwardSpeed, size;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public struct BoomerangStats
+{
+    public float size, timeFloating, travelDistance, forwardSpeed, backwardSpeed;
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class ArenaWave
+{
+    public float hardPercentage;
+    public int pointsPercentage, champions;
+}

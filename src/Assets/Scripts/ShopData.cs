@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class ShopData
+{
+    public int attributeCost, healthCost, mutationCost;
+    public int mutationHealthCostPerc, cellHealthCostPerc, discountPerc;
+}

@@ -1,0 +1,7 @@
+public enum PauseScreen
+{
+    General,
+    DnaBoard,
+    Settings,
+    VirusStrain
+}

@@ -1,0 +1,5 @@
+public enum PermanentUpgradeType
+{
+    AttributeBonus = 9,
+    SkillSlot = 37
+}

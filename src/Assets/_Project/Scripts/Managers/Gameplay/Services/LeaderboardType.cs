@@ -1,0 +1,6 @@
+public enum LeaderboardType
+{
+    Weekly,
+    Monthly,
+    Historic
+}

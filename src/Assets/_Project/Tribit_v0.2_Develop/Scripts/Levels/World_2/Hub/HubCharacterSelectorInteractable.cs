@@ -1,0 +1,8 @@
+public class HubCharacterSelectorInteractable : InteractiveObject
+{
+    protected override void Interact()
+    {
+        HubManager.Instance.StartCharacterSelection();
+        DisableInteraction();
+    }
+}

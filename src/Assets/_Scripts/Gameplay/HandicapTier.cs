@@ -1,0 +1,5 @@
+public enum HandicapTier
+{
+    One,
+    Two
+}

@@ -1,0 +1,13 @@
+public enum RewardItemType
+{
+    None,
+    NONE,
+    Cells,
+    Attribute,
+    Health,
+    Mutation,
+    MutationUpgrade,
+    Evolution,
+    Nucleolus,
+    Trait
+}

@@ -1,0 +1,6 @@
+public enum EnhancemenType
+{
+    Offensive,
+    Deffensive,
+    Utility
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class SpawnableEnemy
+{
+    public int id;
+    public EnemyBehaviour enemy;
+}

@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public class WaveEnemyInfo
+{
+    public int id;
+    public float points;
+    public int champion;
+}

@@ -1,0 +1,6 @@
+public enum SlasherComboState
+{
+    One,
+    Two,
+    Three
+}

@@ -1,0 +1,8 @@
+public enum SparkOrbState
+{
+    Idle,
+    Rotating,
+    Going,
+    Coming,
+    Attacking = Going
+}

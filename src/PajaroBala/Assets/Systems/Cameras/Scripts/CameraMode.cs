@@ -1,0 +1,9 @@
+namespace Dorradex.Managers
+{
+    public enum CameraMode
+    {
+        Follow,
+        Waypoint,
+        Free
+    }
+}

@@ -1,0 +1,10 @@
+namespace Dorradex.Managers
+{
+    public enum InputInteraction
+    {
+        MoveUp,
+        MoveDown,
+        MoveLeft,
+        MoveRight
+    }
+}

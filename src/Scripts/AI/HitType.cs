@@ -1,0 +1,5 @@
+public enum HitType
+{
+    Once,
+    Tick
+}

@@ -1,0 +1,8 @@
+public enum UnlockType
+{
+    None,
+    Character,
+    Essence,
+    CharacterSkin,
+    SpecimenSkill
+}

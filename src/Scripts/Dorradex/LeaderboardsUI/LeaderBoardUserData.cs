@@ -1,0 +1,5 @@
+public struct LeaderBoardUserData
+{
+    public string userId, name;
+    public int position, score;
+}

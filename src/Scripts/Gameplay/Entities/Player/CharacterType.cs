@@ -1,0 +1,11 @@
+public enum CharacterType
+{
+    Eradicator,
+    Slasher,
+    Gunslinger,
+    Spark,
+    Lightfist,
+    Corrupted,
+    None,
+    Arrow = Eradicator
+}

@@ -1,0 +1,6 @@
+public enum DNAEffect
+{
+    Revive = 5,
+    AdrenalRush = 7,
+    Overheal = 8
+}

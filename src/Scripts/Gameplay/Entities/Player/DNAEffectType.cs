@@ -1,0 +1,5 @@
+public enum DNAEffectType
+{
+    Value1,
+    Value2
+}

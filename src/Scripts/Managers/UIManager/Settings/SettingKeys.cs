@@ -1,0 +1,4 @@
+public enum SettingKeys
+{
+    CAMERA = 22
+}

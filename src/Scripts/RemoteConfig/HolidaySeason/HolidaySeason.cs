@@ -1,0 +1,9 @@
+namespace RemoteConfig.HolidaySeason
+{
+    public enum HolidaySeason
+    {
+        Any,
+        Halloween,
+        Christmas
+    }
+}

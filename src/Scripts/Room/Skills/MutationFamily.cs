@@ -1,0 +1,8 @@
+public enum MutationFamily
+{
+    Damage,
+    Deflect,
+    Support,
+    Special,
+    None
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class SkillChoice
+{
+    public SkillObject skillObject;
+    public SkillPlacementOption placementOption;
+}

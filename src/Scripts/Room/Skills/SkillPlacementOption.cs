@@ -1,0 +1,6 @@
+public enum SkillPlacementOption
+{
+    Add,
+    Upgrade,
+    Replace
+}

@@ -1,0 +1,8 @@
+public enum SkillType
+{
+    None,
+    Mutation,
+    Essence,
+    Specimen,
+    Neutral = Mutation
+}

@@ -1,0 +1,9 @@
+public enum GameStage
+{
+    Zero,
+    One,
+    Two,
+    MainMenu = Zero,
+    Prologue = Zero,
+    Tutorial = One
+}

@@ -1,0 +1,6 @@
+namespace Dorradex.Managers
+{
+    public enum QuestItemType
+    {
+    }
+}

@@ -1,0 +1,6 @@
+public enum HubScreen
+{
+    None,
+    Character,
+    Upgrades
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class SurvivalData
+{
+    public int scorePerSecond, scorePerKill;
+}

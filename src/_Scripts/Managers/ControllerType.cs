@@ -1,0 +1,7 @@
+public enum ControllerType
+{
+    AUTO,
+    XBOX,
+    PS4,
+    Switch
+}

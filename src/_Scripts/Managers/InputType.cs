@@ -1,0 +1,6 @@
+public enum InputType
+{
+    None,
+    Controller,
+    MouseKeyboard
+}

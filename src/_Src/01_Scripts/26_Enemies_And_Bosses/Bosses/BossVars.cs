@@ -1,0 +1,19 @@
+public enum BossVars
+{
+    ReallocNum,
+    TimeBtwReallocs,
+    ReallocAwareTime,
+    ReallocLineSpeed,
+    ErantCircleNum,
+    ErantCircleTimeBtw,
+    ErantCircleNumBullets,
+    ErantCircleTimeToExpand,
+    ErantCircleMaxMoves,
+    ErantCircleSpeed,
+    RingsNumBullets,
+    RingsNum,
+    RingsTimeBtw,
+    BouncingLinesNum,
+    BouncingLinesTimeBtw,
+    BouncingLinesNumBounces
+}
