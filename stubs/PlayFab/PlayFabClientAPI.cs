@@ -8,7 +8,7 @@ using PlayFab.ClientModels;
 
 namespace PlayFab
 {
-    public enum PlayFabErrorCode { InvalidParams, AccountNotFound, NotAuthenticated }
+    public enum PlayFabErrorCode { InvalidParams, AccountNotFound, NotAuthenticated, ServiceUnavailable }
 
     public class PlayFabError
     {
@@ -32,12 +32,16 @@ namespace PlayFab
         internal static Player LoggedIn;
         internal static long UpdateCount;
 
+        // While set, the title cannot be reached and every call fails.
+        public static bool Offline;
+
         // Process-wide state; tests clear it between runs.
         public static void Reset()
         {
             PlayersByCustomId.Clear();
             LoggedIn = null;
             UpdateCount = 0;
+            Offline = false;
         }
 
         // The board of one statistic: highest value first, equal values in the order they were posted.
@@ -57,10 +61,14 @@ namespace PlayFab
         }
 
         private static bool NotLoggedIn(Action<PlayFabError> errorCallback, string api) =>
-            PlayFabServer.LoggedIn == null && Fail(errorCallback, api, PlayFabErrorCode.NotAuthenticated, "Must be logged in to call this method");
+            Unreachable(errorCallback, api) || PlayFabServer.LoggedIn == null && Fail(errorCallback, api, PlayFabErrorCode.NotAuthenticated, "Must be logged in to call this method");
+
+        private static bool Unreachable(Action<PlayFabError> errorCallback, string api) =>
+            PlayFabServer.Offline && Fail(errorCallback, api, PlayFabErrorCode.ServiceUnavailable, "Cannot connect to the PlayFab service");
 
         public static void LoginWithCustomID(LoginWithCustomIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback)
         {
+            if (Unreachable(errorCallback, "LoginWithCustomID")) return;
             if (string.IsNullOrEmpty(request.CustomId))
             {
                 Fail(errorCallback, "LoginWithCustomID", PlayFabErrorCode.InvalidParams, "CustomId is required");

@@ -161,7 +161,7 @@ namespace Dorradex.Managers {
 
         public void UpdateInputChecker() {
 
-            if (inputState == InputType.None) {
+            if (inputState != InputType.Controller) {
                 if (IsControllerInput() && Gamepad.current != null) {
                     playerInput.SwitchCurrentControlScheme("Gamepad");
                     inputState = InputType.Controller;

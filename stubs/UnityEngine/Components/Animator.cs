@@ -31,7 +31,10 @@ namespace UnityEngine
         public void ResetTrigger(string name) => Set(name, AnimatorControllerParameterType.Trigger, false);
 
         public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
-        public void Play(string stateName, int layer, float normalizedTime) => state = stateName;
+        public void Play(string stateName, int layer, float normalizedTime) { state = stateName; Plays++; }
+        // Host view: the state last played and how many plays so far (the host fires that clip's animation events).
+        public string CurrentState => state;
+        public int Plays { get; private set; }
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) =>
             state == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo() };

@@ -69,15 +69,27 @@ namespace UnityEngine
             return messages[t] = m;
         }
 
+        static readonly Dictionary<MethodInfo, Func<Component, object>> callers = new Dictionary<MethodInfo, Func<Component, object>>();
+        static Func<Component, object> Caller(MethodInfo mi)
+        {
+            if (callers.TryGetValue(mi, out var f)) return f;
+            var p = System.Linq.Expressions.Expression.Parameter(typeof(Component));
+            var call = System.Linq.Expressions.Expression.Call(System.Linq.Expressions.Expression.Convert(p, mi.DeclaringType), mi);
+            System.Linq.Expressions.Expression body = mi.ReturnType == typeof(void)
+                ? System.Linq.Expressions.Expression.Block(call, System.Linq.Expressions.Expression.Constant(null))
+                : System.Linq.Expressions.Expression.Convert(call, typeof(object));
+            return callers[mi] = System.Linq.Expressions.Expression.Lambda<Func<Component, object>>(body, p).Compile();
+        }
+
         internal static void Send(Component c, MethodInfo mi)
         {
             if (mi == null) return;
             try
             {
-                var r = mi.Invoke(c, null);
+                var r = Caller(mi)(c);
                 if (r is System.Collections.IEnumerator e && c is MonoBehaviour mb && !mb.destroyed) mb.StartCoroutine(e);
             }
-            catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException ?? ex); }
+            catch (Exception ex) { Debug.LogException(ex is TargetInvocationException t && t.InnerException != null ? t.InnerException : ex); }
         }
 
         internal static void CallByName(object target, string name)
@@ -159,7 +171,7 @@ namespace UnityEngine
             {
                 bool any = false;
                 foreach (var c in ticking.ToArray())
-                    if (!c.started && Runs(c)) { c.started = true; any = true; Send(c, For(c.GetType()).Start); }
+                    if (!c.started && Runs(c) && !Doomed(c)) { c.started = true; any = true; Send(c, For(c.GetType()).Start); }
                 if (!any) break;
             }
         }
@@ -169,6 +181,9 @@ namespace UnityEngine
                 if (c.started && Runs(c)) Send(c, pick(For(c.GetType())));
         }
 
+        // Destroyed this frame (e.g. in its Awake): Unity does not start it.
+        static bool Doomed(Component c) =>
+            pendingDestroy.Any(p => p.due <= Time.timeD + 1e-6 && (ReferenceEquals(p.obj, c) || p.obj is GameObject g && c.go.tr.IsChildOf(g.tr)));
         internal static void QueueDestroy(Object o, float t)
         {
             pendingDestroy.Add((o, Time.timeD + Math.Max(0f, t)));
@@ -182,14 +197,18 @@ namespace UnityEngine
                 pendingDestroy.RemoveAll(p => p.due <= Time.timeD + 1e-6);
                 foreach (var p in due) DestroyNow(p.obj);
             }
+            if (!anyDestroyed) return;
+            anyDestroyed = false;
             objects.RemoveAll(g => g.destroyed);
             components.RemoveAll(c => c.destroyed);
             ticking.RemoveAll(c => c.destroyed);
         }
+        static bool anyDestroyed;
 
         internal static void DestroyNow(Object o)
         {
             if (Object.IsNull(o)) return;
+            anyDestroyed = true;
             if (o is GameObject g) DestroyGameObject(g);
             else if (o is Transform) Debug.LogError("Destroying the transform component is not allowed.");
             else if (o is Component c)
@@ -213,12 +232,13 @@ namespace UnityEngine
         static void DestroyTree(GameObject g)
         {
             bool live = g.Live;
+            // As in Unity, the object's components are still there for each other's OnDestroy.
             foreach (var c in g.components.ToArray())
             {
                 if (c is MonoBehaviour mb) { Coroutines.StopAll(mb); Invoker.Cancel(mb, null); }
                 if (live && c.awoken) Send(c, For(c.GetType()).OnDestroy);
-                c.destroyed = true;
             }
+            foreach (var c in g.components) c.destroyed = true;
             foreach (var ch in g.tr.children.ToArray()) DestroyTree(ch.go);
             g.destroyed = true;
         }

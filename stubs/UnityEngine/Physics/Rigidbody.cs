@@ -14,11 +14,17 @@ namespace UnityEngine
         public bool isKinematic { get; set; }
         public RigidbodyInterpolation interpolation { get; set; }
 
+        static readonly System.Collections.Generic.List<Rigidbody> bodies = new System.Collections.Generic.List<Rigidbody>();
         static Rigidbody() { EngineHost.FixedStepHooks.Add(Simulate); }
+        public Rigidbody() { bodies.Add(this); }
 
         public void AddForce(Vector3 f) { if (!isKinematic) force += f; }
 
-        static void Simulate() { foreach (Rigidbody rb in FindObjectsOfType<Rigidbody>()) rb.Step(); }
+        static void Simulate()
+        {
+            bodies.RemoveAll(rb => rb.destroyed);
+            foreach (Rigidbody rb in bodies.ToArray()) if (rb.go.Live && rb.go.activeInHierarchy) rb.Step();
+        }
 
         void Step()
         {

@@ -292,47 +292,47 @@ namespace Dorradex.Managers
 
                 case Scene.RunHub:
                     currentWorld = World.None;
-                    StartCoroutine(AppController.Instance.LoadWithDelay(Scene.RunHub, delay));
+                    StartCoroutine(AppController.Instance.LoadWithDelay(Scene.RunHub, delay, true));
                     break;
 
                 case Scene.World1: //Blood
                     currentWorld = World.Blood;
-                    StartCoroutine(AppController.Instance.LoadWithDelay(Scene.World1, delay));
+                    StartCoroutine(AppController.Instance.LoadWithDelay(Scene.World1, delay, true));
                     break;
 
                 case Scene.World2: //Poison
                     currentWorld = World.Poison;
-                    StartCoroutine(AppController.Instance.LoadWithDelay(Scene.World2, delay));
+                    StartCoroutine(AppController.Instance.LoadWithDelay(Scene.World2, delay, true));
                     break;
 
                 case Scene.World3: //Laser
                     currentWorld = World.Laser;
-                    StartCoroutine(AppController.Instance.LoadWithDelay(Scene.World3, delay));
+                    StartCoroutine(AppController.Instance.LoadWithDelay(Scene.World3, delay, true));
                     break;
 
                 case Scene.World4: //Nest
                     currentWorld = World.Nest;
-                    StartCoroutine(AppController.Instance.LoadWithDelay(Scene.World4, delay));
+                    StartCoroutine(AppController.Instance.LoadWithDelay(Scene.World4, delay, true));
                     break;
 
                 case Scene.WorldFinal: //Internals
                     currentWorld = World.Final;
-                    StartCoroutine(AppController.Instance.LoadWithDelay(Scene.WorldFinal, delay));
+                    StartCoroutine(AppController.Instance.LoadWithDelay(Scene.WorldFinal, delay, true));
                     break;
 
                 case Scene.TrainingWorld:
                     currentWorld = World.Training;
-                    StartCoroutine(AppController.Instance.LoadWithDelay(Scene.TrainingWorld, delay));
+                    StartCoroutine(AppController.Instance.LoadWithDelay(Scene.TrainingWorld, delay, true));
                     break;
 
                 case Scene.SurvivalChamber:
                     currentWorld = World.None;
-                    StartCoroutine(AppController.Instance.LoadWithDelay(Scene.SurvivalChamber, delay));
+                    StartCoroutine(AppController.Instance.LoadWithDelay(Scene.SurvivalChamber, delay, true));
                     break;
 
                 case Scene.BossRush:
                     currentWorld = World.BossRush;
-                    StartCoroutine(AppController.Instance.LoadWithDelay(Scene.BossRush, delay));
+                    StartCoroutine(AppController.Instance.LoadWithDelay(Scene.BossRush, delay, true));
                     break;
             }
 

@@ -213,7 +213,7 @@ public class HubPlayer : MonoBehaviour
         else
         {
             rotationRoot = characters[(int)newChar].skin[newSkin];
-            anim = rotationRoot.transform.GetComponentInChildren<Animator>();
+            anim = rotationRoot.transform.GetComponentInChildren<Animator>(true);
         }
 
         rotationRoot.transform.parent.gameObject.SetActive(true);

@@ -119,7 +119,7 @@ public class OrbBehaviour : DamageSource
                     targetPosition = transform.position + direction * 3;
                 }
             }
-            else if (collider.gameObject.layer == LayerMask.NameToLayer("Deflectors") && state == SparkOrbState.Going)
+            else if (collider.gameObject.layer == LayerMask.NameToLayer("Deflectors") && state == SparkOrbState.Rotating)
             {
                 eventBus.Publish(new OnDamageSourceDeflectorCollide(this, collider));
             }

@@ -29,7 +29,7 @@ public class SliderSettings : MonoBehaviour
 
     private void Awake()
     {
-        slider.value = initialValue;
+        slider.value = PlayerPrefs.GetInt("setting_" + id, (int)initialValue);
         slider.maxValue = maxValue;
         slider.minValue = minValue;
     }
@@ -37,5 +37,6 @@ public class SliderSettings : MonoBehaviour
     public void ChangeValue()
     {
         valueText.text = slider.value.ToString();
+        settings.ActivateSettingByValue(id, (int)slider.value);
     }
 }

@@ -249,6 +249,7 @@ namespace Dorradex.Managers
                         randomRoom = bossRoom;
                         break;
                     case RoomType.SafePoint:
+                    case RoomType.Golden:
                         randomRoom = safePointRoom;
                         break;
                     case RoomType.HealthShop:

@@ -117,6 +117,13 @@ public class DialogController : UIMainScreen
         eventBus.Publish(new OnDialogFinished(dialog, interactableAfterDialog));
     }
 
+    public void ChooseAnswer(int answerId)
+    {
+        eventBus.Publish(new OnAnswerChosen(currentBlock.decisions[answerId], currentDialog));
+        currentBlockId++;
+        keyPressed = true;
+    }
+
     IEnumerator PlayTalkingSound()
     {
         AppController.Instance.GetSoundtrackManager().PlayDialogSound(currentDialog.dialogAudioName);

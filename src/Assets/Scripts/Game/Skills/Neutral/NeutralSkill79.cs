@@ -37,7 +37,7 @@ public class NeutralSkill79 : Skill
     {
         if (player.GetMainWeapons().Contains(eventData.DamageSource))
         {
-            var currHealth = player.GetBasicStats().health;
+            var currHealth = player.GetBasicStats().currentHealth;
             var maxHealth = player.GetBaseMaxHealth();
             var dmg = (maxHealth - currHealth) * currDamagePerc * 0.01f;
 

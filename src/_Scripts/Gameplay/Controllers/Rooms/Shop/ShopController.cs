@@ -4,7 +4,7 @@ using Dorradex.Managers;
 
 public class ShopController : MonoBehaviour {
     IEventBus eventBus;
-    List<Shop> shops;
+    List<Shop> shops = new List<Shop>();
     ProgressionManager progression;
 
     [SerializeField] RoomController rooomOwner;

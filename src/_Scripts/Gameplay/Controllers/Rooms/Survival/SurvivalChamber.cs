@@ -178,7 +178,7 @@ public class SurvivalChamber : RoomController {
         PlayfabManager pm = AppController.Instance.GetPlayfabManager();
         SoundtrackManager sm = AppController.Instance.GetSoundtrackManager();
 
-        sm.StopAllSongs(0.2f);
+        StartCoroutine(sm.StopAllSongs(0.2f));
 
         if (pm.ReportScores()) {
             AppController.Instance.GetProgressionManager().SaveSurvivalScore(score);

@@ -121,7 +121,7 @@ public class EnemyBehaviour : Entity
     private void SetStatsIncrement()
     {
         //Progession
-        if (IsNormal() && IsElite() && IsChampion())
+        if (IsNormal() || IsElite() || IsChampion())
         {
             basicStats.health += basicStats.health * progression.GetDifficultyProgression("hpPerc") * 0.01f;
             basicStats.damage += basicStats.damage * progression.GetDifficultyProgression("damagePerc") * 0.01f;

@@ -1,0 +1,256 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Dorradex.Managers;
+using DorradexExample;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Scene = Dorradex.Managers.Scene;
+
+public class EnemyTests {
+	// A standard run from the start, into World1 as its selector does; the player stands in the initial room.
+	static PlayerBehaviour EnterWorld () {
+		Game.StartNew();
+		Host.Frames(4f);
+		Host.App.GetInputManager().SwitchInputMap("None");
+		Host.App.SetGameMode(GameMode.Standard);
+		Host.App.Load(Scene.Run);
+		Host.Frames(2f);
+		RunManager.Instance.LoadWorld(Scene.World1, 0.1f);
+		Host.Frames(2f);
+		return RunManager.Instance.GetActivePlayer();
+	}
+
+	// Frames with the player on the floor at the room's centre (the stand-in has no floor contact).
+	static void Frames (PlayerBehaviour player, float seconds) {
+		for (float t = 0; t < seconds; t += 1 / 60f) {
+			player.transform.position = Vector3.zero;
+			Host.Frames(1 / 60f);
+		}
+	}
+
+	// As the wave manager does: pooled from the library, placed by an enemy spawn, added to the wave.
+	static EnemyBehaviour Spawn (EnemyType type, Vector3 position, EnemyDifficulty difficulty = EnemyDifficulty.Normal) {
+		EnemyBehaviour enemy = Object.Instantiate(Host.EnemyPrefabs[(int)type], WorldManager.Instance.GetEnemyRoot()).GetComponent<EnemyBehaviour>();
+		enemy.DisableEntity();
+		enemy.SetDifficulty(difficulty);
+		GameObject spawn = new GameObject("EnemySpawn");
+		spawn.transform.position = position;
+		spawn.AddComponent<EnemySpawn>().CreateEnemy(enemy);
+		WorldManager.Instance.GetWaveManager().AddEnemy(enemy);
+		return enemy;
+	}
+
+	// The host's physics: a damage source's trigger meets a collider.
+	static void Hit (DamageSource ds, Collider hitbox) =>
+		typeof(DamageSource).GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(ds, new object[] { hitbox });
+
+	static BoomerangBehaviour Boomerang (PlayerBehaviour player) {
+		Eradicator eradicator = (Eradicator)player;
+		if (!eradicator.GetBoomerangs().Any(b => b.gameObject.activeInHierarchy)) eradicator.Attack();
+		return eradicator.GetBoomerangs().First(b => b.gameObject.activeInHierarchy);
+	}
+
+	static bool Spotted (EnemyBehaviour enemy) => (bool)Host.Get(enemy, "targetSpotted");
+
+	[Fact]
+	public void RegularEnemiesSeeActThroughTheirAnimationEventsTakeThePlayersDamageAndDie () {
+		PlayerBehaviour player = EnterWorld();
+		EventManager bus = Host.App.GetEventManager();
+		var shots = new List<int>();
+		var deaths = new List<EnemyBehaviour>();
+		bus.Subscribe<OnProjectileShot>(e => shots.Add(e.Projectile.GetId()));
+		bus.Subscribe<OnEnemyDeath>(e => deaths.Add(e.Enemy));
+
+		EnemyBehaviour fred = Spawn(EnemyType.Fred, new Vector3(0, 0, 9));
+		EnemyBehaviour spiky = Spawn(EnemyType.Spiky, new Vector3(4, 0, 4));
+		EnemyBehaviour hive = Spawn(EnemyType.Hive, new Vector3(-7, 0, 7));
+		EnemyBehaviour bomb = Spawn(EnemyType.ExplosiveBot, new Vector3(0, 0, -5));
+		Frames(player, 2f);
+		Assert.True(Spotted(fred) && Spotted(spiky));
+		Frames(player, 9f);
+
+		Assert.Contains(fred.GetDamageSourceId(), shots);
+		Assert.Contains(spiky.GetDamageSourceId(), shots);
+		Assert.Contains(WorldManager.Instance.GetWaveManager().GetActiveEnemies(), e => e.GetEnemyType() == EnemyType.Larve && e.IsMinion());
+		Assert.Contains(bomb, deaths);
+		Assert.False(bomb.gameObject.activeSelf);
+
+		BoomerangBehaviour boomerang = Boomerang(player);
+		Hit(boomerang, hive.GetHitBox());
+		Host.Frames(0.5f);
+		float damage = hive.GetMaxHealth() - hive.GetCurrentHealth();
+		Assert.True(damage > 0);
+		EnemyHud hud = (EnemyHud)Host.Get(hive, "enemyHud");
+		Assert.Equal(hive.GetCurrentHealth() / hive.GetMaxHealth(), ((Image)Host.Get(hud, "healthBar")).fillAmount, 3);
+		Assert.Contains(Object.FindObjectsOfType<DamageNumber>(), n => n.gameObject.activeSelf && ((TMPro.TextMeshPro)Host.Get(n, "damageNum")).text == ((int)damage).ToString());
+
+		for (int i = 0; i < 50 && hive.GetCurrentHealth() > 0; i++) {
+			Hit(Boomerang(player), hive.GetHitBox());
+			Host.Frames(0.3f);
+		}
+		Host.Frames(0.1f);
+		Assert.Contains(hive, deaths);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void BossRoomTriggerStartsTheBattleTheBarFollowsItsHealthAndItsDeathFinishesItWithRewards () {
+		PlayerBehaviour player = EnterWorld();
+		EventManager bus = Host.App.GetEventManager();
+		var events = new List<string>();
+		bus.Subscribe<OnBossBattleStarted>(e => events.Add("started " + e.Boss.GetEnemyType()));
+		bus.Subscribe<OnBossBattleFinished>(e => events.Add("finished " + e.Boss.GetEnemyType()));
+		WorldManager world = WorldManager.Instance;
+		world.TeleportToRoom(world.GetRandomRoom(RoomType.Miniboss), RewardItemType.Attribute);
+		Frames(player, 2f);
+		BossRoomController room = (BossRoomController)world.GetActiveRoom();
+		List<Boss> bosses = (List<Boss>)Host.Get(room, "bosses");
+		Assert.All(bosses, b => Assert.False(b.gameObject.activeSelf));
+
+		Collider body = player.GetComponent<Collider>() ?? player.gameObject.AddComponent<SphereCollider>();
+		Host.Touch(((Collider)Host.Get(room, "cutsceneTrigger")), body);
+		Frames(player, 4f);
+		Assert.Equal(new[] { "started Bastion" }, events);
+		Assert.All(bosses, b => Assert.True(b.gameObject.activeSelf && b.CanReceiveDamage()));
+		MoreMountains.Tools.MMProgressBar bar = (MoreMountains.Tools.MMProgressBar)Host.Get(RunManager.Instance.GetUIManager().GetHudUI(), "bossHealthBar");
+		Assert.Equal(1f, bar.BarProgress);
+
+		Hit(Boomerang(player), bosses[0].GetHitBox());
+		Frames(player, 0.2f);
+		float total = bosses.Sum(b => b.GetMaxHealth());
+		Assert.True(bosses[0].GetCurrentHealth() < bosses[0].GetMaxHealth());
+		Assert.Equal(bosses.Sum(b => b.GetCurrentHealth()) / total, bar.BarProgress, 3);
+
+		foreach (Boss boss in bosses) boss.ForceReceiveDamage(boss.GetMaxHealth());
+		Frames(player, 2f);
+		Assert.Equal(new[] { "started Bastion", "finished Bastion" }, events);
+		Assert.Contains(Object.FindObjectsOfType<RewardOrb>(), o => o.gameObject.activeInHierarchy);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void FreezeFromThePlayersHitSlowsTheEnemyShowsItsIconAndWearsOff () {
+		PlayerBehaviour player = EnterWorld();
+		var applied = new List<Effect>();
+		Host.App.GetEventManager().Subscribe<OnEnemyAlteredStateApplied>(e => applied.Add(e.AlteredState));
+		EnemyBehaviour dummy = Spawn(EnemyType.DummyBot, new Vector3(0, 0, 8));
+		Frames(player, 1.5f);
+		EnemyAlteredStates states = dummy.GetAlteredStates();
+		GameObject icon = ((List<AlteredStateInfo>)Host.Get(Host.Get(dummy, "enemyHud"), "alteredStates")).First(i => i.effect == Effect.Freeze).gameObject;
+
+		for (int i = 0; i < 100 && !states.IsFrozen; i++) {
+			BoomerangBehaviour boomerang = Boomerang(player);
+			boomerang.ChangeEffect(Effect.Freeze);
+			Hit(boomerang, dummy.GetHitBox());
+			Host.Frames(0.05f);
+		}
+		Assert.True(states.IsFrozen);
+		Assert.Equal(new[] { Effect.Freeze }, applied);
+		Assert.Equal(-50, dummy.GetBasicStats().speedIncrement);
+		Assert.Equal(-30, dummy.GetBasicStats().bulletSpeedIncrement);
+		Assert.True(icon.activeSelf);
+
+		Frames(player, 2.2f);
+		Assert.False(states.IsFrozen);
+		Assert.Equal(0, dummy.GetBasicStats().speedIncrement);
+		Assert.False(icon.activeSelf);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void EnemiesSeeTheTargetInTheirConeAndRangeAfterTheDelayUnlessAnObstacleStandsBetween () {
+		PlayerBehaviour player = EnterWorld();
+		EnemyBehaviour fred = Spawn(EnemyType.Fred, new Vector3(0, 0, 8));
+		Frames(player, 1.1f);
+		fred.SetCanMove(false);
+		fred.SetCanRotate(false);
+		GameObject wall = new GameObject("Wall", typeof(BoxCollider)) { layer = LayerMask.NameToLayer("Obstacles") };
+		wall.transform.position = fred.transform.position * 0.5f;
+		Frames(player, 1f);
+		Assert.False(Spotted(fred));
+
+		wall.SetActive(false);
+		Frames(player, 0.3f);
+		Assert.False(Spotted(fred));
+		Frames(player, 0.4f);
+		Assert.True(Spotted(fred));
+
+		fred.GetRotationRoot().localRotation = Quaternion.LookRotation(fred.transform.position);
+		Frames(player, 0.1f);
+		Assert.False(Spotted(fred));
+		fred.GetRotationRoot().localRotation = Quaternion.LookRotation(-fred.transform.position);
+		fred.transform.position *= 2.5f;
+		Frames(player, 1f);
+		Assert.False(Spotted(fred));
+	}
+
+	[Fact]
+	public void EnemiesTakeOnlyThePlayersDamageOnceSpawnedAndDieOnce () {
+		PlayerBehaviour player = EnterWorld();
+		var deaths = new List<EnemyBehaviour>();
+		Host.App.GetEventManager().Subscribe<OnEnemyDeath>(e => deaths.Add(e.Enemy));
+		EnemyBehaviour fred = Spawn(EnemyType.Fred, new Vector3(0, 0, 8));
+		Frames(player, 0.5f);
+		Hit(Boomerang(player), fred.GetHitBox());
+		Frames(player, 0.8f);
+		Assert.Equal(fred.GetMaxHealth(), fred.GetCurrentHealth());
+
+		ProjectileBehaviour bullet = (ProjectileBehaviour)RunManager.Instance.GetPoolManager().GetDamageSource(fred.GetDamageSourceId());
+		bullet.gameObject.SetActive(true);
+		bullet.Shoot(Vector3.zero, Vector3.forward, 1, 50);
+		Hit(bullet, fred.GetHitBox());
+		Frames(player, 0.1f);
+		Assert.Equal(fred.GetMaxHealth(), fred.GetCurrentHealth());
+
+		fred.ReduceDamageTaken(50);
+		fred.ForceReceiveDamage(101);
+		Assert.Equal(fred.GetMaxHealth() - 50, fred.GetCurrentHealth());
+		fred.ForceReceiveDamage(fred.GetMaxHealth() * 2);
+		fred.ForceReceiveDamage(10);
+		Frames(player, 0.1f);
+		Assert.Equal(0, fred.GetCurrentHealth());
+		Assert.Equal(new[] { fred }, deaths);
+	}
+
+	[Fact]
+	public void ElitesVirusStrainsAndWorldsCompletedRaiseTheStatsOfRegularEnemiesOnly () {
+		PlayerBehaviour player = EnterWorld();
+		EnemyBehaviour normal = Spawn(EnemyType.Fred, new Vector3(-4, 0, 8));
+		EnemyBehaviour elite = Spawn(EnemyType.Fred, new Vector3(4, 0, 8), EnemyDifficulty.Elite);
+		Assert.Equal(300, normal.GetMaxHealth());
+		Assert.Equal(450, elite.GetMaxHealth());
+		EnemyHud hud = (EnemyHud)Host.Get(elite, "enemyHud");
+		Assert.Equal((Color)Host.Get(hud, "eliteColor"), ((Image)Host.Get(hud, "healthBarColor")).color);
+
+		Host.App.SetVirusStrainLvl(2);
+		RunManager.Instance.SetWorldsCompleted(1);
+		EnemyBehaviour strained = Spawn(EnemyType.Fred, new Vector3(0, 0, 8));
+		Assert.Equal(300 * 1.2f * 1.2f, strained.GetMaxHealth(), 3);
+		Assert.Equal(10 * 1.15f * 1.2f, strained.GetBasicStats().damage, 3);
+		Assert.Equal(8 * 1.05f, strained.GetBasicStats().bulletSpeed, 3);
+		Frames(player, 0.1f);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void ExploreAll () {
+		PlayerBehaviour player = EnterWorld();
+		player.SetGodMode(true);
+		var types = System.Enum.GetValues(typeof(EnemyType)).Cast<EnemyType>().Where(t => (int)t < 100).ToList();
+		foreach (var t in types) {
+			int before = EngineHost.Exceptions.Count;
+			EnemyBehaviour e = null;
+			try { e = Spawn(t, new Vector3(3, 0, 6), EnemyDifficulty.Elite); } catch (System.Exception ex) { System.Console.WriteLine($"{t} spawn: {ex.GetType().Name} {ex.Message}"); continue; }
+			int shots = 0;
+			Host.App.GetEventManager().Subscribe<OnProjectileShot>(x => shots++);
+			Frames(player, 8f);
+			if (e != null && e.gameObject.activeSelf) { Hit(Boomerang(player), e.GetHitBox()); Frames(player, 0.3f); e.ForceReceiveDamage(99999); Frames(player, 1.5f); }
+			System.Console.WriteLine($"{t}: shots {shots} hp {(e != null ? e.GetCurrentHealth() : -1)} ex {EngineHost.Exceptions.Count - before}");
+			foreach (var x in EngineHost.Exceptions.Skip(before).GroupBy(x => x.Message + x.StackTrace?.Split('\n')[0]).Take(3)) System.Console.WriteLine("   " + x.First().GetType().Name + " " + x.First().Message + " | " + string.Join(" | ", x.First().StackTrace?.Split('\n').Take(3) ?? new string[0]));
+			foreach (var en in WorldManager.Instance.GetWaveManager().GetActiveEnemies().ToList()) if (en != null && en.gameObject.activeSelf) en.ForceReceiveDamage(99999);
+			Frames(player, 1f);
+		}
+	}
+}
