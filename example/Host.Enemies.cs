@@ -31,11 +31,15 @@ namespace DorradexExample {
 			foreach (EnemyType type in Enum.GetValues(typeof(EnemyType)))
 				if ((int)type < 100 && !EnemyPrefabs.ContainsKey((int)type)) EnemyPrefabs[(int)type] = Enemy(type, EnemyDifficulty.Normal);
 			foreach (EnemyType type in BossAttackNames.Keys) EnemyPrefabs[(int)type] = BossPrefab(type);
-			AddPart("World1", root => {
-				WorldManager world = root.GetComponentInChildren<WorldManager>();
-				Set(world, "bossRoomPrefab", BossRoom<BastionBossRoomController>("BastionRoom", EnemyType.Bastion, EnemyType.Bastion));
-				Set(world, "miniBossRoomPrefab", BossRoom<BastionBossRoomController>("BastionMinibossRoom", EnemyType.Bastion, EnemyType.Bastion));
-			});
+			// each world's boss and miniboss rooms; the boss rush scene and its tree
+			AddPart("World1", root => BossRooms(root, () => Room(EnemyType.HornedGiant), BastionRoom));
+			AddPart("World2", root => BossRooms(root, TentaclesRoom, () => Room(EnemyType.Serpent)));
+			AddPart("World3", root => BossRooms(root, () => Room(EnemyType.McQueen), () => Room(EnemyType.Obelisk)));
+			AddPart("World4", root => BossRooms(root, CentipedeRoom, SpiderRoom));
+			AddPart("WorldFinal", root => BossRooms(root, FinalRoom, null));
+			AddPart("TrainingWorld", root => BossRooms(root, () => Room(EnemyType.RoboBoss), null));
+			if (!Scenes.Contains((int)Dorradex.Managers.Scene.BossRush)) RegisterScene(Dorradex.Managers.Scene.BossRush, BossRushScene);
+			AddPart("Run", BossRushTree);
 		}
 
 		static Type EnemyClass (EnemyType type) {
@@ -43,7 +47,8 @@ namespace DorradexExample {
 			return typeof(EnemyBehaviour).Assembly.GetType(name);
 		}
 
-		// An enemy as its prefab holds it: the behaviour with its mesh (animator and animation events), hitbox,
+		// An enemy as its prefab holds it: the behaviour with its mesh (animator and animation events, the generic
+		// DummyBot ones for the enemies without their own), hitbox,
 		// altered states, HUD bar, visual effects, NavMesh agent and bullets.
 		public static GameObject Enemy (EnemyType type, EnemyDifficulty difficulty, Action<GameObject> extra = null) {
 			Type cls = EnemyClass(type);
@@ -66,11 +71,8 @@ namespace DorradexExample {
 				GameObject mesh = Child(go, "Mesh", typeof(Animator));
 				Type events = typeof(EnemyBehaviour).Assembly.GetType(cls.Name + "AnimationEvents") ?? typeof(EnemyBehaviour).Assembly.GetType(cls.Name + "AnimatonEvents")
 					?? typeof(DummyBotAnimationEvents);
-				if (events != null) {
-					Component ev = mesh.AddComponent(events);
-					FieldInfo owner = events.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).FirstOrDefault(f => f.FieldType.IsAssignableFrom(cls));
-					owner?.SetValue(ev, enemy);
-				}
+				Component ev = mesh.AddComponent(events);
+				events.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).First(f => f.FieldType.IsAssignableFrom(cls)).SetValue(ev, enemy);
 				Set(enemy, "mesh", mesh);
 
 				EnemyAlteredStates states = go.AddComponent<EnemyAlteredStates>();
@@ -116,13 +118,23 @@ namespace DorradexExample {
 				Set(boss, "hitboxes", new List<Collider> { boss.GetHitBox() });
 				Set(go.GetComponent<EnemyVisualEffects>(), "dissolveInSpawn", false);
 				Set(Get(boss, "enemyHud"), "hideHealthBar", true);
-				if (type == EnemyType.Bastion) Set(boss, "cellPrefab", EnemyPrefabs[(int)EnemyType.Cell]);
+				if (type == EnemyType.Corrupted) {
+					Set(boss, "corruptedEye", EngineHost.Prefab("CorruptedEye", eye => {
+						CorruptedEye e = eye.AddComponent<CorruptedEye>();
+						Set(e, "anim", eye.AddComponent<Animator>());
+						Set(e, "corruptedCrystal", Bullet("EyeCrystal").GetComponent<DamageSource>());
+					}));
+					SpriteRenderer[] lines = new SpriteRenderer[2];
+					for (int i = 0; i < 2; i++) lines[i] = Child(Child(Child(go, "LineTelegraph" + i), "Pivot"), "Line").AddComponent<SpriteRenderer>();
+					Set(boss, "lineTelegraphs", lines);
+					Set(boss, "tentacleMeshes", new List<GameObject> { Child(go, "Tentacles0"), Child(go, "Tentacles1") });
+				}
 			});
 		}
 
 		// A boss room: its base with the cutscene trigger at the entrance, the bosses waiting inactive ahead, the
 		// cutscene waypoint, the one-way door and the exit pod.
-		public static GameObject BossRoom<T> (string name, params EnemyType[] bosses) where T : BossRoomController => EngineHost.Prefab(name, go => {
+		public static GameObject BossRoom<T> (string name, EnemyType[] bosses, Action<T, List<Boss>> build = null) where T : BossRoomController => EngineHost.Prefab(name, go => {
 			T room = go.AddComponent<T>();
 			GameObject baseRoom = Child(go, "Base");
 			Set(room, "baseRoom", baseRoom);
@@ -153,8 +165,185 @@ namespace DorradexExample {
 				list.Add(boss.GetComponent<Boss>());
 			}
 			Set(room, "bosses", list);
+			build?.Invoke(room, list);
 			Fill(room);
 		});
+
+		// The boss rush: the minibosses' and bosses' rooms in turn, a shop between stages, the final room last.
+		static void BossRushScene () {
+			GameObject root = new GameObject("BossRush");
+			WaveManager waves = Child(root, "WaveManager").AddComponent<WaveManager>();
+			Set(waves, "enemiesLibrary", EnemiesLibrary());
+			GameObject rewardSpawn = Child(root, "RewardSpawn");
+			BossRushManager rush = Child(root, "BossRushManager").AddComponent<BossRushManager>();
+			Set(rush, "rewardSpawn", rewardSpawn.transform);
+			Set(rush, "rewardOrbPrefab", RewardsLibrary().rewards[0].rewardPrefab.GetComponent<RewardOrb>());
+			BossRushWorldManager world = Child(root, "WorldManager").AddComponent<BossRushWorldManager>();
+			Set(world, "waveManager", waves);
+			Set(world, "worldRoot", Child(root, "WorldRoot").transform);
+			Set(world, "enemyRoot", Child(root, "EnemyRoot").transform);
+			Set(world, "combatRoomPrefabs", new List<GameObject>());
+			Set(world, "survivalRoomPrefabs", new List<GameObject>());
+			Set(world, "initialRoomPrefab", InitialRoom("BossRushInitial"));
+			Set(world, "shopRoomPrefab", ShopRoom("BossRushShop", false));
+			Set(world, "bossRoomPrefab", RushRoom(FinalRoom(), World.Final));
+			Set(world, "miniBossRoomPrefabs", new List<GameObject> { RushRoom(BastionRoom(), World.Blood), RushRoom(SpiderRoom(), World.Nest) });
+			Set(world, "bossRoomPrefabs", new List<GameObject> { RushRoom(TentaclesRoom(), World.Poison), RushRoom(CentipedeRoom(), World.Nest) });
+			GameObject poison = Child(root, "Poison");
+			poison.SetActive(false);
+			Set(world, "poison", poison);
+			Set(world, "bossRushManager", rush);
+			BuildParts("BossRush", root);
+		}
+
+		// The boss rush's tree: initial, miniboss, boss, shop, miniboss, boss — one node after the other.
+		static void BossRushTree (GameObject runRoot) {
+			TreeMapManager manager = runRoot.GetComponentInChildren<TreeMapManager>(true);
+			GameObject tree = Child(((GameObject)Get(manager, "treeMapRoot")), "BossRushTree");
+			tree.SetActive(false);
+			GameObject line = EngineHost.Prefab("Line", l => l.AddComponent<LineRenderer>());
+			RoomType[] types = { RoomType.Initial, RoomType.Miniboss, RoomType.Boss, RoomType.Shop, RoomType.Miniboss, RoomType.Boss };
+			List<TreeMapNode> nodes = new List<TreeMapNode>();
+			for (int i = 0; i < types.Length; i++) {
+				nodes.Add(TreeNode(tree, i, new Vector3(0, 0, i * 6), line));
+				Set(nodes[i], "roomType", types[i]);
+				if (i == 0) continue;
+				Set(nodes[i - 1], "connectedNodes", new List<TreeMapNode> { nodes[i] });
+				Set(nodes[i - 1], "connectionLines", new List<LineRenderer> { Child(nodes[i - 1].gameObject, "Line" + i).AddComponent<LineRenderer>() });
+			}
+			Type worldTreeType = typeof(TreeMapManager).GetNestedType("WorldTree", BindingFlags.NonPublic);
+			object worldTree = Activator.CreateInstance(worldTreeType);
+			worldTreeType.GetField("world").SetValue(worldTree, World.BossRush);
+			worldTreeType.GetField("worldTree").SetValue(worldTree, tree);
+			worldTreeType.GetField("firstNode").SetValue(worldTree, nodes[0]);
+			worldTreeType.GetField("initialSafePoint").SetValue(worldTree, new List<TreeMapNode>());
+			worldTreeType.GetField("nodeClusters").SetValue(worldTree, Activator.CreateInstance(typeof(List<>).MakeGenericType(typeof(TreeMapManager).GetNestedType("NodeCluster", BindingFlags.NonPublic))));
+			((System.Collections.IList)Get(manager, "worlds")).Add(worldTree);
+		}
+
+		static GameObject RushRoom (GameObject room, World world) {
+			Set(room.GetComponent<BossRoomController>(), "world", world);
+			return room;
+		}
+
+		static void BossRooms (GameObject worldRoot, Func<GameObject> boss, Func<GameObject> miniboss) {
+			WorldManager world = worldRoot.GetComponentInChildren<WorldManager>();
+			Set(world, "bossRoomPrefab", boss());
+			if (miniboss != null) Set(world, "miniBossRoomPrefab", miniboss());
+		}
+
+		// Two Bastions: when one falls the other spawns cells; the bar shows their health together.
+		public static GameObject BastionRoom () => BossRoom<BastionBossRoomController>("BastionRoom", new[] { EnemyType.Bastion, EnemyType.Bastion });
+
+		static GameObject Room (EnemyType boss) => BossRoom<BossRoomController>(boss + "Room", new[] { boss });
+
+		public static GameObject SpiderRoom () => BossRoom<SpiderBossRoomController>("SpiderRoom", new[] { EnemyType.Spider });
+
+		// Three Centipedes sharing one health pool; the second and third come out as it falls.
+		public static GameObject CentipedeRoom () => BossRoom<CentipedeBossRoomController>("CentipedeRoom", new[] { EnemyType.Centipede, EnemyType.Centipede, EnemyType.Centipede }, (room, bosses) => {
+			Set(room, "secondBossPercent", 66);
+			Set(room, "thirdBossPercent", 33);
+			Transform center = Child(room.gameObject, "Center").transform;
+			List<Transform> corners = new List<Transform>();
+			for (int i = 0; i < 4; i++) {
+				Transform corner = Child(room.gameObject, "Corner" + i).transform;
+				corner.localPosition = new Vector3(i % 2 == 0 ? -10 : 10, 0, i < 2 ? -10 : 10);
+				corners.Add(corner);
+			}
+			foreach (Boss boss in bosses) {
+				Set(boss, "roomController", room);
+				Set(boss, "roomCenter", center);
+				Set(boss, "roomCorners", corners);
+				Set(boss, "roomRadius", 10f);
+			}
+		});
+
+		// The toxic tentacles in their lake: the hallway and path islands that sink, the centre island whose fire point
+		// turns the spiral, the side islands they swallow, the spinning tentacles and the shooting tentacles' spawns.
+		public static GameObject TentaclesRoom () => BossRoom<TentaclesBossRoomController>("TentaclesRoom", new[] { EnemyType.ToxicTentacles }, (room, bosses) => {
+			GameObject go = room.gameObject;
+			Boss boss = bosses[0];
+			Set(room, "hallway", Islands(go, "Hallway"));
+			List<GameObject> decor = new List<GameObject>();
+			for (int i = 0; i < 3; i++) { GameObject t = Child(go, "Tentacle" + i); t.SetActive(false); decor.Add(t); }
+			Set(room, "tentacles", decor);
+			IslandSwallow center = Island(go, "CenterIsland", true);
+			GameObject firePoint = Child(center.gameObject, "CenterFirePoint");
+			Curve(firePoint);
+			Set(boss, "centerFirePoint", firePoint.transform);
+			Set(boss, "centerIsland", center);
+			Set(boss, "pathIsland", Islands(go, "Path"));
+			List<IslandSwallow> sides = new List<IslandSwallow>();
+			List<SpinningTentacle> spinning = new List<SpinningTentacle>();
+			List<Transform> spawns = new List<Transform>();
+			for (int i = 0; i < 4; i++) {
+				Vector3 side = Quaternion.AngleAxis(90 * i, Vector3.up) * new Vector3(0, 0, 8);
+				IslandSwallow island = Island(go, "SideIsland" + i, false);
+				island.transform.localPosition = side;
+				sides.Add(island);
+				GameObject spin = Child(go, "SpinningTentacle" + i);
+				spin.transform.localPosition = side * 0.5f;
+				SpinningTentacle tentacle = spin.AddComponent<SpinningTentacle>();
+				Set(tentacle, "damageSource", Bullet("SpinBullet"));
+				Set(tentacle, "anim", spin.AddComponent<Animator>());
+				Set(tentacle, "rotationRoot", Curve(Child(spin, "RotationRoot")));
+				spin.SetActive(false);
+				spinning.Add(tentacle);
+			}
+			for (int i = 0; i < 8; i++) {
+				Transform spawn = Child(go, "TentacleSpawn" + i).transform;
+				spawn.localPosition = Quaternion.AngleAxis(45 * i, Vector3.up) * new Vector3(0, 0, 11);
+				spawns.Add(spawn);
+			}
+			Set(boss, "sideIslands", sides);
+			Set(boss, "spinningTentacles", spinning);
+			Set(boss, "spawnPoints", spawns);
+		});
+
+		// The final room: the Crystal Shell first, then the Corrupted on the second scenario, with their dialogs.
+		public static GameObject FinalRoom () => BossRoom<FinalBossRoomController>("FinalRoom", new[] { EnemyType.CrystalShell, EnemyType.Corrupted }, (room, bosses) => {
+			GameObject second = Child(room.gameObject, "Scenario1");
+			second.SetActive(false);
+			Set(room, "scenarios", new[] { Child(room.gameObject, "Scenario0"), second });
+			foreach ((string field, int id) in new[] { ("changePhaseDialog", 13), ("endDialog", 14), ("endRepeatDialog", 15), ("virusStrainCompletedDialog", 16), ("apexRushCompletedDialog", 19) }) {
+				DialogSO dialog = ScriptableObject.CreateInstance<DialogSO>();
+				dialog.id = id;
+				dialog.dialogTextKey = "finalBoss_" + field;
+				dialog.dialogAudioName = "";
+				dialog.SaveNarrativeShown = true;
+				dialog.characterImage = new Sprite();
+				dialog.dialogBlocks = new List<DialogBlock> { new DialogBlock { decisions = new List<Answer>() } };
+				Set(room, field, dialog);
+			}
+		});
+
+		static CurveRotation Curve (GameObject go) {
+			CurveRotation curve = go.AddComponent<CurveRotation>();
+			Set(curve, "axis", Vector3.up);
+			Set(curve, "intensityCurve", new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 1)));
+			return curve;
+		}
+
+		static SinkingIslands Islands (GameObject room, string name) {
+			GameObject go = Child(room, name);
+			SinkingIslands islands = go.AddComponent<SinkingIslands>();
+			Set(islands, "sinkOnStart", false);
+			Set(islands, "islands", new List<Transform> { Child(go, "Island0").transform, Child(go, "Island1").transform, Child(go, "Island2").transform });
+			return islands;
+		}
+
+		static IslandSwallow Island (GameObject room, string name, bool center) {
+			GameObject go = Child(room, name);
+			IslandSwallow island = go.AddComponent<IslandSwallow>();
+			Set(island, "centerIsland", center);
+			Set(island, "swallowSpeed", 5f);
+			Set(island, "swallowDistance", 3f);
+			Set(island, "centerTentacles", new List<Animator> { Child(go, "CenterTentacle", typeof(Animator)).GetComponent<Animator>() });
+			Set(island, "swallowTentacles", new List<Animator> { Child(go, "SwallowTentacle", typeof(Animator)).GetComponent<Animator>() });
+			Set(island, "audioEntity", Child(go, "Audio").AddComponent<AudioEntity>());
+			Set(island.GetComponentInChildren<AudioEntity>(), "audioPackage", Package());
+			return island;
+		}
 
 		static EnemyHud Hud (GameObject owner) {
 			GameObject go = Child(owner, "EnemyHud", typeof(RectTransform));
@@ -174,24 +363,49 @@ namespace DorradexExample {
 			return hud;
 		}
 
+		// The enemies that others spawn, by the field that holds them.
+		static readonly Dictionary<string, EnemyType> SpawnedEnemies = new Dictionary<string, EnemyType> {
+			{ "larvePrefab", EnemyType.Larve }, { "rablerJrPrefab", EnemyType.RamblerJr }, { "cellPrefab", EnemyType.Cell }, { "hivePrefab", EnemyType.Hive },
+			{ "shootTentaclePrefab", EnemyType.ShootingTentacle }, { "turretPrefab", EnemyType.ObeliskTurret }, { "eyePrefab", EnemyType.CrystalEye }, { "botPrefab", EnemyType.ExplosiveBot },
+		};
+
 		// The fields of an enemy's own class: bullets and areas (…DS), the enemies it spawns (…Prefab), lists.
 		static void FillEnemyFields (EnemyBehaviour enemy, Type cls) {
 			for (Type t = cls; t != typeof(EnemyBehaviour) && t != null; t = t.BaseType) {
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(enemy) != null) continue;
+					object current = f.GetValue(enemy);
+					if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || (current != null && !(current is System.Collections.IList { Count: 0 } && !f.FieldType.IsArray))) continue;
 					object value = null;
-					if (f.FieldType == typeof(AreaBehaviour)) value = Area(f.Name, enemy.gameObject).GetComponent<AreaBehaviour>();
+					if (f.Name == "suckBloodDS") value = EngineHost.Prefab(f.Name, laser => {
+						laser.AddComponent<LineRenderer>();
+						LaserBehaviour l = laser.AddComponent<LaserBehaviour>();
+						Set(l, "initialSource", Source.Enemy);
+						Set(l, "hitType", HitType.Tick);
+					});
+					else if (f.Name == "autoRotateRoot") value = Bullet(f.Name, build: root => root.AddComponent<CFX_AutoRotate>());
+					else if (f.Name == "cobwebDS" || f.Name == "cobwebEggDsPrefab") value = EngineHost.Prefab(f.Name, egg => {
+						CobwebEggBehaviour e = egg.AddComponent<CobwebEggBehaviour>();
+						Set(e, "initialSource", Source.Enemy);
+						Set(e, "cobwebArea", Area("CobwebArea", egg).GetComponent<AreaBehaviour>());
+						Fill(e);
+					});
+					else if (SpawnedEnemies.TryGetValue(f.Name, out EnemyType spawned))
+						value = f.FieldType == typeof(GameObject) ? (object)EnemyPrefabs[(int)spawned] : EnemyPrefabs[(int)spawned].GetComponent(f.FieldType);
+					else if (f.FieldType == typeof(AreaBehaviour)) value = Area(f.Name, enemy.gameObject).GetComponent<AreaBehaviour>();
 					else if (f.FieldType == typeof(GameObject) && f.Name == "enemyExplosion") value = Area(f.Name);
 					else if (f.FieldType == typeof(GameObject) && (f.Name.EndsWith("PS") || f.Name.EndsWith("FX") || f.Name.Contains("Ps") || f.Name == "markPrefab" || f.Name == "moleSpawnPrefab"))
 						value = Child(enemy.gameObject, f.Name, typeof(ParticleSystem));
 					else if (f.FieldType == typeof(GameObject) && (f.Name.EndsWith("DS") || f.Name.Contains("Ds") || f.Name == "autoRotateRoot" || f.Name == "corruptedCrystal")) value = Bullet(f.Name);
-					else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(f.FieldType);
-					else if (f.FieldType.IsArray) value = Array.CreateInstance(f.FieldType.GetElementType(), 0);
+					else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) {
+						System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(f.FieldType);
+						Type item = f.FieldType.GetGenericArguments()[0];
+						if (typeof(Component).IsAssignableFrom(item) && item.Assembly == typeof(GameObject).Assembly)
+							for (int i = 0; i < 4; i++) list.Add(item == typeof(Transform) ? Child(enemy.gameObject, f.Name + i).transform : Child(enemy.gameObject, f.Name + i).AddComponent(item));
+						value = list;
+					}
 					if (value != null) f.SetValue(enemy, value);
 				}
 			}
-			string spawned = new Dictionary<string, string> { { "Hive", "larvePrefab" }, { "Rambler", "rablerJrPrefab" } }.GetValueOrDefault(cls.Name);
-			if (spawned != null) Set(enemy, spawned, EnemyPrefabs[cls.Name == "Hive" ? (int)EnemyType.Larve : (int)EnemyType.RamblerJr]);
 		}
 
 		static AudioPackage Package () {
@@ -201,7 +415,7 @@ namespace DorradexExample {
 		}
 
 		// A bullet as the projectile prefabs hold it: trigger, mesh, deflector; enemy bullets by default.
-		public static GameObject Bullet (string name, Source source = Source.Enemy, float lifeTime = 5f) => EngineHost.Prefab(name, go => {
+		public static GameObject Bullet (string name, Source source = Source.Enemy, float lifeTime = 5f, Action<GameObject> build = null) => EngineHost.Prefab(name, go => {
 			go.layer = LayerMask.NameToLayer("Damage Source");
 			go.AddComponent<SphereCollider>();
 			ProjectileBehaviour p = go.AddComponent<ProjectileBehaviour>();
@@ -215,6 +429,7 @@ namespace DorradexExample {
 			Set(p, "meshRoot", mesh);
 			Set(p, "meshRenderer", renderer);
 			Fill(p);
+			build?.Invoke(go);
 		});
 
 		// An area damage source (explosions, auras); a child when the owner holds it in place.
@@ -266,6 +481,13 @@ namespace DorradexExample {
 			{ "Blob", new[] { ("isShooting", new[] { "JumpEvent" }), ("Land", new[] { "ShootEvent" }) } },
 			{ "ShootingTentacle", new[] { ("isShooting", new[] { "ShootEvent" }), ("Hide", new[] { "DisableEntityEvent" }), ("Drown", new[] { "DisableEntityEvent" }) } },
 			{ "ObeliskTurret", new[] { ("Shoot Ring", new[] { "ShootRingEvent" }), ("Shoot Fireworks", new[] { "ShootFireworksEvent" }), ("Hide", new[] { "DisableEntityEvent" }) } },
+			{ "Bastion", new[] { ("StartCharge", new[] { "ChargeEvent" }), ("Land", new[] { "BreakGroundEvent", "ShootDiscsEvent" }), ("ShootDisc", new[] { "ShootDiscEvent" }),
+				("SnakeStart", new[] { "ShootRingsEvent" }), ("SnakeShoot", new[] { "ShootSnakesEvent" }) } },
+			{ "HornedGiant", new[] { ("SpikeRise", new[] { "SpikeRiseEvent" }), ("ArmSmash", new[] { "ArmSmashMarkerEvent", "ArmSmashEvent" }), ("HoldHeavySmash", new[] { "HoldHeavySmashEvent" }),
+				("FinishHeavySmash", new[] { "HeavySmashEvent" }), ("HeavySmash", new[] { "HeavySmashEvent" }), ("StartBulletRing", new[] { "SpawnRingEvent" }), ("SecondPhase", new[] { "EndSecondPhaseEvent" }) } },
+			{ "Spider", new[] { ("Shoot Spikes", new[] { "ShootSpikesEvent" }), ("Jump", new[] { "JumpEvent" }), ("Land", new[] { "LandEvent" }), ("Shoot", new[] { "ShootLineEvent" }) } },
+			{ "Centipede", new[] { ("Appear", new[] { "PlaySpawnFXEvent", "EndSpawnEvent" }), ("WaveShoot", new[] { "ShootHalfWaveEvent" }), ("Fall", new[] { "ShootJumpEvent" }),
+				("ShootRing", new[] { "ShootRingEvent" }), ("Chase", new[] { "ShootChaseEvent" }), ("Spawn", new[] { "PlaySpawnFXEvent" }) } },
 		};
 		static readonly (string, string[])[] Shoot = { ("isShooting", new[] { "ShootEvent" }) };
 		Animator anim;

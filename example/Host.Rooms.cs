@@ -50,7 +50,7 @@ namespace DorradexExample {
 			Set(refresh, "shopOwner", controller);
 			Set(controller, "refreshDevice", refresh.gameObject);
 			AlteredStateTransformer transformer = RunInteractable<AlteredStateTransformer>(baseRoom, "AlteredStateTransformer", new Vector3(-6, 0, 0), 1.5f);
-			Set(transformer, "controller", RunMake<AlteredStateTransformerUIController>(baseRoom, "AlteredStateTransformerUI", ui => Set(ui, "interactive", transformer)));
+			Set(transformer, "controller", RunMake<AlteredStateTransformerUIController>(baseRoom, "AlteredStateTransformerUI", ui => { Set(ui, "interactive", transformer); TransformerScreen(ui); }));
 			Set(controller, "alteredStateTransformer", transformer.gameObject);
 			RoomPet(baseRoom);
 		});

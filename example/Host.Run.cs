@@ -32,7 +32,9 @@ namespace DorradexExample {
 			pet.SetActive(false);
 			Set(run, "playerRoot", playerRoot);
 			Set(run, "pet", pet);
-			foreach (string ds in new[] { "noneForcedDS", "enemyForcedDS", "playerForcedDS" }) Set(run, ds, RunMake<DamageSource>(root, ds));
+			// The forced damage sources (damage dealt outside a weapon): areas of each source
+			foreach (Source source in new[] { Source.None, Source.Enemy, Source.Player })
+				Set(run, source.ToString().ToLower() + "ForcedDS", RunMake<AreaBehaviour>(root, source + "ForcedDS", ds => Set(ds, "initialSource", source)));
 			Set(run, "rewardsLibrary", RewardsLibrary());
 			HandicapsLibrary handicaps = ScriptableObject.CreateInstance<HandicapsLibrary>();
 			handicaps.handicaps = new List<HandicapData>();

@@ -68,8 +68,9 @@ namespace DorradexExample {
 			return so;
 		}
 
-		// A skill's prefab: its component, with the prefabs and children its serialized fields name
-		public static GameObject SkillPrefab (string className) {
+		// A skill's prefab: its component, with the prefabs and children its serialized fields name (the items of its
+		// lists, marks or orbiting weapons, shown by the skill when it uses them)
+		static GameObject SkillPrefab (string className) {
 			Type type = typeof(Skill).Assembly.GetType(className);
 			return EngineHost.Prefab(className, go => {
 				SkillAudio(go);
@@ -98,6 +99,7 @@ namespace DorradexExample {
 						for (int i = 0; i < 4; i++) {
 							GameObject child = Child(component.gameObject, f.Name + i);
 							Component item = typeof(DamageSource).IsAssignableFrom(element) ? SkillSource(child, element) : child.AddComponent(element);
+							child.SetActive(false);
 							if (ft.IsArray) items[i] = item; else items.Add(item);
 						}
 						f.SetValue(component, items);
@@ -132,7 +134,7 @@ namespace DorradexExample {
 		}
 
 		// A skill's damage source, as the projectile and area prefabs hold them; the passing ones (explosions, waves,
-		// strikes) end after a moment, the heal orb collides with the player.
+		// strikes) end after a moment, the heal orb collides with the player, the bombs are anyone's until parried.
 		static DamageSource SkillSource (GameObject go, Type kind) {
 			if (kind == typeof(DamageSource)) kind = typeof(AreaBehaviour);
 			string name = go.name.ToLower();
@@ -141,7 +143,7 @@ namespace DorradexExample {
 			go.AddComponent<AudioSource>();
 			SkillAudio(go);
 			DamageSource ds = (DamageSource)go.AddComponent(kind);
-			Set(ds, "initialSource", name.Contains("healorb") ? Source.Enemy : Source.Player);
+			Set(ds, "initialSource", name.Contains("healorb") ? Source.Enemy : name.Contains("bombds") ? Source.None : Source.Player);
 			if (ds is ProjectileBehaviour) {
 				GameObject mesh = Child(go, "Mesh");
 				MeshRenderer renderer = mesh.AddComponent<MeshRenderer>();
@@ -175,7 +177,7 @@ namespace DorradexExample {
 			Set(audio, "audioPackage", package);
 			return audio;
 		}
-	
+
 		// ---------- The DNA board in the Run scene ----------
 		static readonly Effect[] AlteredStates = { Effect.Purify, Effect.Weakness, Effect.Volatile, Effect.Freeze };
 		static readonly string[] BonusSkills = { "PoisonSkill", "WeaknessSkill", "VolatileSkill", "FreezeSkill" };
@@ -197,12 +199,15 @@ namespace DorradexExample {
 			Set(ui, "attackAttribute", Add<AttributeCounter>(Child(ui.gameObject, "AttackAttribute", typeof(Animator))));
 			Set(ui, "deflectAttribute", Add<AttributeCounter>(Child(ui.gameObject, "DeflectAttribute", typeof(Animator))));
 			Set(ui, "healthAttribute", Add<AttributeCounter>(Child(ui.gameObject, "HealthAttribute", typeof(Animator))));
-			foreach (AttributeCounter counter in ui.GetComponentsInChildren<AttributeCounter>()) Set(counter, "anim", counter.GetComponent<Animator>());
+			foreach (string attribute in new[] { "attackAttribute", "deflectAttribute", "healthAttribute" }) {
+				AttributeCounter counter = (AttributeCounter)Get(ui, attribute);
+				Set(Set(counter, "anim", counter.GetComponent<Animator>()), "audioEntity", SkillAudio(counter.gameObject));
+			}
 			AlteredStateCounterPopUp popUp = Add<AlteredStateCounterPopUp>(Child(ui.gameObject, "AlteredStatePopUp", typeof(RectTransform), typeof(CanvasGroup)));
 			List<GameObject> panels = new List<GameObject>();
 			foreach (Effect effect in AlteredStates) panels.Add(Child(popUp.gameObject, effect + "Panel"));
 			Set(popUp, "alteredStateInfoPanels", panels);
-			Set(popUp, "bonus", Structs(typeof(AlteredStateCounterPopUp), "EffectGroup", 3, (group, i) => {
+			Set(popUp, "bonus", Structs(typeof(AlteredStateCounterPopUp), "EffectGroup", 3, i => {
 				GameObject bonus = Child(popUp.gameObject, "Bonus" + i, typeof(CanvasGroup));
 				return new Dictionary<string, object> { ["canvasGroup"] = bonus.GetComponent<CanvasGroup>(), ["effectText"] = Text(bonus, "Text") };
 			}));
@@ -232,7 +237,7 @@ namespace DorradexExample {
 			SkillInventory inventory = Child(parent, type + "Inventory").AddComponent<SkillInventory>();
 			inventory.inventoryType = type;
 			Set(inventory, "skillSOpath", path);
-			Set(inventory, "skillSlotGroups", Structs(typeof(SkillInventory), "InventroySkillGroup", groupSizes.Length, (group, i) => {
+			Set(inventory, "skillSlotGroups", Structs(typeof(SkillInventory), "InventroySkillGroup", groupSizes.Length, i => {
 				GameObject groupObject = Child(inventory.gameObject, "Slots" + i);
 				groupObject.SetActive(i == 0);
 				List<SkillSlot> slots = new List<SkillSlot>();
@@ -243,7 +248,7 @@ namespace DorradexExample {
 		}
 
 		// A skill's slot on the board: frame by tier, altered-state marks, its animation and audio
-		public static SkillSlot Slot (GameObject parent, string name) {
+		static SkillSlot Slot (GameObject parent, string name) {
 			GameObject go = Child(parent, name, typeof(RectTransform), typeof(Animator), typeof(UnityEngine.EventSystems.EventTrigger));
 			SkillAudio(go);
 			SkillSlot slot = go.AddComponent<SkillSlot>();
@@ -308,7 +313,7 @@ namespace DorradexExample {
 			for (int i = 0; i < MutationSlots + 1; i++) slots.Add(Slot(screen.gameObject, "MutationSlot" + i));
 			Set(screen, "mutationSlots", slots);
 			Set(screen, "selectedMutationSlot", Slot(screen.gameObject, "SelectedSlot"));
-			Set(screen, "options", Structs(typeof(AlteredStateTransformerUIController), "AlteredStateOption", 2, (option, i) => {
+			Set(screen, "options", Structs(typeof(AlteredStateTransformerUIController), "AlteredStateOption", 2, i => {
 				GameObject go = Child(screen.gameObject, "Option" + i, typeof(Animator));
 				return new Dictionary<string, object> {
 					["icon"] = Child(go, "Icon").AddComponent<UnityEngine.UI.Image>(), ["alteredStateNameKey"] = Text(go, "Name"),
@@ -326,12 +331,12 @@ namespace DorradexExample {
 		}
 
 		// A list of a class's private serialized struct, each made from its fields' values
-		static IList Structs (Type owner, string name, int count, Func<object, int, Dictionary<string, object>> values) {
+		static IList Structs (Type owner, string name, int count, Func<int, Dictionary<string, object>> values) {
 			Type type = owner.GetNestedType(name, BindingFlags.NonPublic);
 			IList list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(type));
 			for (int i = 0; i < count; i++) {
 				object item = Activator.CreateInstance(type);
-				foreach (KeyValuePair<string, object> value in values(item, i)) type.GetField(value.Key).SetValue(item, value.Value);
+				foreach (KeyValuePair<string, object> value in values(i)) type.GetField(value.Key).SetValue(item, value.Value);
 				list.Add(item);
 			}
 			return list;

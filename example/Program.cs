@@ -12,8 +12,14 @@ namespace DorradexExample {
 			PrintEvents();
 			Console.WriteLine($"Booted: AppController in scene {(Dorradex.Managers.Scene)UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex}");
 			Host.Frames(4f);
-			Console.WriteLine($"Now in scene {(Dorradex.Managers.Scene)UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex}");
-			foreach (Exception e in EngineHost.Exceptions.Take(3)) Console.WriteLine("Error: " + e);
+			Console.WriteLine($"Start menu: {UnityEngine.Object.FindObjectOfType<StartMenu>() != null}. Pressing Play.");
+			UnityEngine.Object.FindObjectOfType<StartMenu>().PlayButton();
+			Host.Frames(1.5f);
+			UnityEngine.Object.FindObjectOfType<CutscenesManager>().DisplayMessage(); // the opening clip's animation event
+			Host.Frames(20f);
+			PlayerBehaviour player = RunManager.Instance != null ? RunManager.Instance.GetActivePlayer() : null;
+			Console.WriteLine(player != null ? $"In a run as {player.GetCharacterType()} ({player.GetCurrentHealth()} HP)" : "No run started");
+			Console.WriteLine($"{EngineHost.Exceptions.Count} exceptions");
 		}
 
 		// Subscribes a printer to every game event, so what happens is shown.

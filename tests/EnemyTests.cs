@@ -16,13 +16,14 @@ public class EnemyTests {
 		Host.App.GetInputManager().SwitchInputMap("None");
 		Host.App.SetGameMode(GameMode.Standard);
 		Host.App.Load(Scene.Run);
-		Host.Frames(2f);
+		Host.Frames(4f);
+		PressAnyKey(); // past the RunHub's first dialog
 		RunManager.Instance.LoadWorld(Scene.World1, 0.1f);
 		Host.Frames(2f);
 		return RunManager.Instance.GetActivePlayer();
 	}
 
-	// Frames with the player on the floor at the room's centre (the stand-in has no floor contact).
+	// Frames with the player standing still at the room's centre.
 	static void Frames (PlayerBehaviour player, float seconds) {
 		for (float t = 0; t < seconds; t += 1 / 60f) {
 			player.transform.position = Vector3.zero;
@@ -109,8 +110,7 @@ public class EnemyTests {
 		List<Boss> bosses = (List<Boss>)Host.Get(room, "bosses");
 		Assert.All(bosses, b => Assert.False(b.gameObject.activeSelf));
 
-		Collider body = player.GetComponent<Collider>() ?? player.gameObject.AddComponent<SphereCollider>();
-		Host.Touch(((Collider)Host.Get(room, "cutsceneTrigger")), body);
+		Host.Touch((Collider)Host.Get(room, "cutsceneTrigger"), player.GetComponent<Collider>());
 		Frames(player, 4f);
 		Assert.Equal(new[] { "started Bastion" }, events);
 		Assert.All(bosses, b => Assert.True(b.gameObject.activeSelf && b.CanReceiveDamage()));
@@ -123,8 +123,8 @@ public class EnemyTests {
 		Assert.True(bosses[0].GetCurrentHealth() < bosses[0].GetMaxHealth());
 		Assert.Equal(bosses.Sum(b => b.GetCurrentHealth()) / total, bar.BarProgress, 3);
 
-		foreach (Boss boss in bosses) boss.ForceReceiveDamage(boss.GetMaxHealth());
-		Frames(player, 2f);
+		Defeat(player, () => events.Contains("finished Bastion"));
+		Frames(player, 1f);
 		Assert.Equal(new[] { "started Bastion", "finished Bastion" }, events);
 		Assert.Contains(Object.FindObjectsOfType<RewardOrb>(), o => o.gameObject.activeInHierarchy);
 		Assert.Empty(EngineHost.Exceptions);
@@ -234,23 +234,99 @@ public class EnemyTests {
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	[Fact]
-	public void ExploreAll () {
-		PlayerBehaviour player = EnterWorld();
-		player.SetGodMode(true);
-		var types = System.Enum.GetValues(typeof(EnemyType)).Cast<EnemyType>().Where(t => (int)t < 100).ToList();
-		foreach (var t in types) {
-			int before = EngineHost.Exceptions.Count;
-			EnemyBehaviour e = null;
-			try { e = Spawn(t, new Vector3(3, 0, 6), EnemyDifficulty.Elite); } catch (System.Exception ex) { System.Console.WriteLine($"{t} spawn: {ex.GetType().Name} {ex.Message}"); continue; }
-			int shots = 0;
-			Host.App.GetEventManager().Subscribe<OnProjectileShot>(x => shots++);
-			Frames(player, 8f);
-			if (e != null && e.gameObject.activeSelf) { Hit(Boomerang(player), e.GetHitBox()); Frames(player, 0.3f); e.ForceReceiveDamage(99999); Frames(player, 1.5f); }
-			System.Console.WriteLine($"{t}: shots {shots} hp {(e != null ? e.GetCurrentHealth() : -1)} ex {EngineHost.Exceptions.Count - before}");
-			foreach (var x in EngineHost.Exceptions.Skip(before).GroupBy(x => x.Message + x.StackTrace?.Split('\n')[0]).Take(3)) System.Console.WriteLine("   " + x.First().GetType().Name + " " + x.First().Message + " | " + string.Join(" | ", x.First().StackTrace?.Split('\n').Take(3) ?? new string[0]));
-			foreach (var en in WorldManager.Instance.GetWaveManager().GetActiveEnemies().ToList()) if (en != null && en.gameObject.activeSelf) en.ForceReceiveDamage(99999);
-			Frames(player, 1f);
+	// Kills what the player can hit, one at a time, until the battle finishes (the Crystal Shell hides while its eyes live).
+	static void Defeat (PlayerBehaviour player, System.Func<bool> finished) {
+		for (int i = 0; i < 60 && !finished(); i++) {
+			EnemyBehaviour enemy = WorldManager.Instance.GetWaveManager().GetActiveEnemies().FirstOrDefault(e => e.gameObject.activeSelf && e.CanReceiveDamage());
+			if (enemy != null) enemy.ForceReceiveDamage(enemy.GetMaxHealth());
+			Frames(player, 0.5f);
 		}
+	}
+
+
+	static void PressAnyKey () {
+		UnityEngine.Input.SetKey(KeyCode.Space, true);
+		Host.Frames(1 / 60f);
+		UnityEngine.Input.SetKey(KeyCode.Space, false);
+	}
+
+	[Fact]
+	public void FinalRoomsCorruptedFollowsTheCrystalShellAndItsDeathEndsTheRun () {
+		PlayerBehaviour player = EnterWorld();
+		var events = new List<string>();
+		EventManager bus = Host.App.GetEventManager();
+		bus.Subscribe<OnBossBattleFinished>(e => events.Add("finished " + e.Boss.GetEnemyType()));
+		bus.Subscribe<OnRunCompleted>(e => events.Add("run completed"));
+
+		RoomController final = Object.Instantiate(Host.FinalRoom()).GetComponent<RoomController>();
+		final.Clear();
+		final.SetRoomType(RoomType.Boss);
+		WorldManager.Instance.TeleportToRoom(final, RewardItemType.None);
+		Frames(player, 1f);
+		BossRoomController room = (BossRoomController)WorldManager.Instance.GetActiveRoom();
+		Host.Touch((Collider)Host.Get(room, "cutsceneTrigger"), player.GetComponent<Collider>());
+		Frames(player, 4f);
+		Defeat(player, () => events.Contains("finished CrystalShell"));
+		Frames(player, 2f);
+		PressAnyKey();
+		Frames(player, 5f);
+		Boss corrupted = ((List<Boss>)Host.Get(room, "bosses"))[1];
+		Assert.True(corrupted.gameObject.activeSelf && corrupted.CanReceiveDamage());
+		Defeat(player, () => events.Contains("finished Corrupted"));
+		Frames(player, 2f);
+		PressAnyKey();
+		Frames(player, 4f);
+		Assert.Equal(new[] { "finished CrystalShell", "finished Corrupted", "run completed" }, events);
+	}
+
+	// The player steps into an interactable and presses Interact; a click on a node of the map.
+	static void Interact (InteractiveObject target) {
+		PlayerBehaviour player = RunManager.Instance.GetActivePlayer();
+		player.SetPosition(target.transform.position);
+		typeof(InteractiveObject).GetMethod("OnTriggerStay", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, new object[] { player.GetComponent<Collider>() });
+		Host.App.GetInputManager().GetInputMap("Game").FindAction("Interact").Trigger();
+	}
+
+	static void Click (TreeMapNode node) {
+		UnityEngine.Input.mousePosition = Camera.main.WorldToScreenPoint(node.transform.position);
+		UnityEngine.Input.SetKey(KeyCode.Mouse0, true);
+		EngineHost.Step();
+		UnityEngine.Input.SetKey(KeyCode.Mouse0, false);
+	}
+
+	[Fact]
+	public void BossRushTakesItsBossRoomsInTurnAndItsSecondStageBringsTheShopReward () {
+		Game.StartNew();
+		Host.Frames(4f);
+		Host.App.GetInputManager().SwitchInputMap("None");
+		Host.App.SetGameMode(GameMode.BossRush);
+		Host.App.Load(Scene.Run);
+		Host.Frames(6f);
+		PlayerBehaviour player = RunManager.Instance.GetActivePlayer();
+		var events = new List<string>();
+		Host.App.GetEventManager().Subscribe<OnBossBattleFinished>(e => events.Add(e.Boss.GetEnemyType().ToString()));
+		Interact(Object.FindObjectOfType<ExitRoomInteractiveObject>());
+		Host.Frames(3f);
+		TreeMapManager map = RunManager.Instance.GetTreeMapManager();
+		BossRushManager rush = Object.FindObjectOfType<BossRushManager>();
+
+		for (int battle = 1; battle <= 2; battle++) {
+			Click(map.GetCurrentNode().GetConnectedNodes()[0]);
+			Frames(player, 3f);
+			BossRoomController room = (BossRoomController)WorldManager.Instance.GetActiveRoom();
+			Host.Touch((Collider)Host.Get(room, "cutsceneTrigger"), player.GetComponent<Collider>());
+			Frames(player, 5f);
+			Defeat(player, () => events.Count == battle);
+			Frames(player, 4f);
+		}
+		Assert.Equal(2, events.Count);
+		Assert.Equal((1, 1), (rush.MiniBossDefeated, rush.BossDefeated));
+		Assert.Equal(BossRushStage.Stage2, rush.Stage);
+		Assert.Equal(1, RunManager.Instance.GetWorldsCompleted());
+
+		Click(map.GetCurrentNode().GetConnectedNodes()[0]);
+		Frames(player, 3f);
+		Assert.Equal(RoomType.Shop, WorldManager.Instance.GetActiveRoom().GetRoomType());
+		Assert.Contains(Object.FindObjectsOfType<RewardOrb>(), o => o.gameObject.activeInHierarchy && o.transform.parent == WorldManager.Instance.GetEnemyRoot());
 	}
 }

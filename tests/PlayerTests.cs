@@ -58,9 +58,9 @@ public class PlayerTests : IDisposable {
 		Action(action).Release();
 	}
 
-	// The room's first enemy, put beside the player.
+	// The room's first enemy that stays hittable (not a burrowing Mole nor a Flipbug), put beside the player.
 	static EnemyBehaviour Target (PlayerBehaviour player, Vector3 offset) {
-		EnemyBehaviour enemy = WorldManager.Instance.GetWaveManager().GetActiveEnemies()[0];
+		EnemyBehaviour enemy = WorldManager.Instance.GetWaveManager().GetActiveEnemies().First(e => !(e is Mole) && !(e is Flipbug));
 		enemy.transform.position = new Vector3(player.transform.position.x, enemy.transform.position.y, player.transform.position.z) + offset;
 		return enemy;
 	}

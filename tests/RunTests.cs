@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Dorradex.Managers;
@@ -78,10 +79,10 @@ public class RunTests {
 		TreeMapNode node = map.GetCurrentNode().GetConnectedNodes().First(n => n.GetRoomType() != RoomType.SafePoint);
 		Click(node);
 		Host.Frames(3f);
-		Assert.True(EngineHost.Exceptions.Count == 0, node.name + node.GetRoomType() + string.Join(",", node.transform.parent.GetComponentsInChildren<TreeMapNode>().Select(n => n.name + n.GetRoomType())) + string.Join("|", EngineHost.Exceptions.Select(e => e.ToString())));
 		Assert.False(map.IsTreeMapEnabled());
 		Assert.Same(node, map.GetCurrentNode());
 		Assert.Equal(node.GetRoomType(), WorldManager.Instance.GetActiveRoom().GetRoomType());
+		Assert.True(RunManager.Instance.GetActivePlayer().gameObject.activeInHierarchy);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -102,7 +103,7 @@ public class RunTests {
 	public void ClearingACombatRoomGivesItsRewardAndLeadsBackToTheMap () {
 		TreeMapManager map = ToWorldMap();
 		TreeMapNode node = CombatNode(map);
-		var waveEvents = new System.Collections.Generic.List<string>();
+		var waveEvents = new List<string>();
 		EventManager bus = Host.App.GetEventManager();
 		bus.Subscribe<OnWaveStarted>(e => waveEvents.Add("started"));
 		bus.Subscribe<OnWaveFinished>(e => waveEvents.Add("finished"));
@@ -133,7 +134,7 @@ public class RunTests {
 	public void FinishingTheLastNodeCompletesTheWorldAndTheRunResumesAfterARestart () {
 		TreeMapManager map = ToWorldMap();
 		Host.App.GetProgressionManager().SetNarrativeToShown(11);
-		var finished = new System.Collections.Generic.List<World>();
+		var finished = new List<World>();
 		Host.App.GetEventManager().Subscribe<OnWorldFinished>(e => finished.Add(e.WorldFinished));
 		for (int room = 0; room < 3; room++) {
 			Click(CombatNode(map));
@@ -149,7 +150,7 @@ public class RunTests {
 		Collider trigger = (Collider)Host.Get(boss, "cutsceneTrigger");
 		typeof(CutsceneTrigger).GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(trigger.GetComponent<CutsceneTrigger>(), new object[] { RunManager.Instance.GetActivePlayer().GetComponent<Collider>() });
 		Host.Frames(4f);
-		foreach (Boss b in (System.Collections.Generic.List<Boss>)Host.Get(boss, "bosses")) {
+		foreach (Boss b in (List<Boss>)Host.Get(boss, "bosses")) {
 			b.ForceReceiveDamage(b.GetMaxHealth());
 			Host.Frames(1f);
 		}
