@@ -235,9 +235,11 @@ namespace DorradexExample {
 		// Two Bastions: when one falls the other spawns cells; the bar shows their health together.
 		public static GameObject BastionRoom () => BossRoom<BastionBossRoomController>("BastionRoom", new[] { EnemyType.Bastion, EnemyType.Bastion });
 
-		static GameObject Room (EnemyType boss) => BossRoom<BossRoomController>(boss + "Room", new[] { boss });
+		public static GameObject Room (EnemyType boss) => BossRoom<BossRoomController>(boss + "Room", new[] { boss });
 
-		public static GameObject SpiderRoom () => BossRoom<SpiderBossRoomController>("SpiderRoom", new[] { EnemyType.Spider });
+		// The spider's nest holds an egg to deflect (Host.EggDeflectable).
+		public static GameObject SpiderRoom () => BossRoom<SpiderBossRoomController>("SpiderRoom", new[] { EnemyType.Spider }, (room, bosses) =>
+			EggDeflectable(room.gameObject).transform.localPosition = new Vector3(5, 0, 0));
 
 		// Three Centipedes sharing one health pool; the second and third come out as it falls.
 		public static GameObject CentipedeRoom () => BossRoom<CentipedeBossRoomController>("CentipedeRoom", new[] { EnemyType.Centipede, EnemyType.Centipede, EnemyType.Centipede }, (room, bosses) => {
@@ -488,12 +490,18 @@ namespace DorradexExample {
 			{ "Spider", new[] { ("Shoot Spikes", new[] { "ShootSpikesEvent" }), ("Jump", new[] { "JumpEvent" }), ("Land", new[] { "LandEvent" }), ("Shoot", new[] { "ShootLineEvent" }) } },
 			{ "Centipede", new[] { ("Appear", new[] { "PlaySpawnFXEvent", "EndSpawnEvent" }), ("WaveShoot", new[] { "ShootHalfWaveEvent" }), ("Fall", new[] { "ShootJumpEvent" }),
 				("ShootRing", new[] { "ShootRingEvent" }), ("Chase", new[] { "ShootChaseEvent" }), ("Spawn", new[] { "PlaySpawnFXEvent" }) } },
+			// "!bool": the clip the animator enters as the bool turns false
+			{ "McQueen", new[] { ("Appear", new[] { "SpawnSmashEvent" }), ("StartSpin", new[] { "StartSpinEvent" }), ("RightSlash", new[] { "RightSlashEvent", "LeftSlashEvent", "StabEvent" }),
+				("RangeHit", new[] { "RangeHitEvent" }), ("FloorJump", new[] { "LandEvent", "PixelWallEvent" }), ("!isFlying", new[] { "LandEvent", "SpawnSmashEvent" }), ("ShootBounceBall", new[] { "ShootBounceBallEvent" }) } },
+			{ "RoboBot", new[] { ("Appear", new[] { "SpawnEffectEvent", "StartMoveEvent" }), ("!canRoll", new[] { "ChooseAttackEvent" }), ("ShootWaveStart", new[] { "ShootEvent" }),
+				("BombSpawn", new[] { "SpawnEffectEvent", "BombSpawnEvent" }), ("HideLegs", new[] { "StartMoveEvent" }) } },
 		};
 		static readonly (string, string[])[] Shoot = { ("isShooting", new[] { "ShootEvent" }) };
 		Animator anim;
 		MonoBehaviour events;
 		(string state, string[] events)[] clips;
 		int plays;
+		readonly HashSet<string> wasOn = new HashSet<string>();
 		readonly List<(float time, string name)> due = new List<(float, string)>();
 
 		void Awake () {
@@ -504,9 +512,15 @@ namespace DorradexExample {
 
 		void OnDisable () => due.Clear();
 
+		bool TurnedOff (string state) {
+			if (!anim.GetBool(state.Substring(1))) return wasOn.Remove(state);
+			wasOn.Add(state);
+			return false;
+		}
+
 		void LateUpdate () {
 			foreach ((string state, string[] names) in clips) {
-				bool entered = anim.GetBool(state) || (anim.CurrentState == state && anim.Plays != plays);
+				bool entered = state.StartsWith("!") ? TurnedOff(state) : anim.GetBool(state) || (anim.CurrentState == state && anim.Plays != plays);
 				if (!entered) continue;
 				if (anim.GetBool(state)) anim.ResetTrigger(state);
 				for (int i = 0; i < names.Length; i++) due.Add((Time.time + EventTime * (i + 1), names[i]));

@@ -131,6 +131,28 @@ public class EnemyTests {
 	}
 
 	[Fact]
+	public void McQueenAndRoboBotAttackThroughTheirClipEvents () {
+		PlayerBehaviour player = EnterWorld();
+		var shots = new List<int>();
+		Host.App.GetEventManager().Subscribe<OnProjectileShot>(e => shots.Add(e.Projectile.GetId()));
+		foreach (EnemyType type in new[] { EnemyType.McQueen, EnemyType.RoboBoss }) {
+			RoomController prefab = Object.Instantiate(Host.Room(type)).GetComponent<RoomController>();
+			prefab.Clear();
+			prefab.SetRoomType(RoomType.Boss);
+			WorldManager.Instance.TeleportToRoom(prefab, RewardItemType.None);
+			Frames(player, 1f);
+			BossRoomController room = (BossRoomController)WorldManager.Instance.GetActiveRoom();
+			Host.Touch((Collider)Host.Get(room, "cutsceneTrigger"), player.GetComponent<Collider>());
+			Boss boss = ((List<Boss>)Host.Get(room, "bosses"))[0];
+			System.Func<bool> attacked = () => shots.Contains(boss.GetDamageSourceId())
+				&& (type == EnemyType.McQueen || WorldManager.Instance.GetWaveManager().GetActiveEnemies().Any(e => e.GetEnemyType() == EnemyType.ExplosiveBot));
+			for (int i = 0; i < 50 && !attacked(); i++) Frames(player, 0.5f);
+			Assert.True(attacked());
+		}
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
 	public void FreezeFromThePlayersHitSlowsTheEnemyShowsItsIconAndWearsOff () {
 		PlayerBehaviour player = EnterWorld();
 		var applied = new List<Effect>();
@@ -251,19 +273,31 @@ public class EnemyTests {
 	}
 
 	[Fact]
-	public void FinalRoomsCorruptedFollowsTheCrystalShellAndItsDeathEndsTheRun () {
-		PlayerBehaviour player = EnterWorld();
+	public void FinalWorldFromTheRunHubCapsuleItsCorruptedFollowsTheCrystalShellAndItsDeathEndsTheRun () {
+		Game.StartNew();
+		Host.Frames(4f);
+		Host.App.GetProgressionManager().GetDataToSave().stage = (int)GameStage.Two;
+		Host.App.GetProgressionManager().SetNarrativeToShown(4);
+		Host.App.GetInputManager().SwitchInputMap("None");
+		Host.App.SetGameMode(GameMode.Standard);
+		Host.App.Load(Scene.Run);
+		Host.Frames(4f);
+		RunManager.Instance.SetWorldsCompleted(3);
+		RunManager.Instance.LoadWorld(Scene.RunHub, 0.1f);
+		Host.Frames(3f);
+		Interact(Object.FindObjectsOfType<WorldSelector>().First(s => (Scene)Host.Get(s, "scene") == Scene.WorldFinal));
+		Host.Frames(4f);
+		Assert.Empty(EngineHost.Exceptions);
+		PlayerBehaviour player = RunManager.Instance.GetActivePlayer();
 		var events = new List<string>();
 		EventManager bus = Host.App.GetEventManager();
 		bus.Subscribe<OnBossBattleFinished>(e => events.Add("finished " + e.Boss.GetEnemyType()));
 		bus.Subscribe<OnRunCompleted>(e => events.Add("run completed"));
 
-		RoomController final = Object.Instantiate(Host.FinalRoom()).GetComponent<RoomController>();
-		final.Clear();
-		final.SetRoomType(RoomType.Boss);
-		WorldManager.Instance.TeleportToRoom(final, RewardItemType.None);
+		WorldManager.Instance.TeleportToRoom(WorldManager.Instance.GetRandomRoom(RoomType.Boss), RewardItemType.None);
 		Frames(player, 1f);
 		BossRoomController room = (BossRoomController)WorldManager.Instance.GetActiveRoom();
+		Assert.IsType<FinalBossRoomController>(room);
 		Host.Touch((Collider)Host.Get(room, "cutsceneTrigger"), player.GetComponent<Collider>());
 		Frames(player, 4f);
 		Defeat(player, () => events.Contains("finished CrystalShell"));

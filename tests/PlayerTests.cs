@@ -58,12 +58,19 @@ public class PlayerTests : IDisposable {
 		Action(action).Release();
 	}
 
-	// The room's first enemy that stays hittable (not a burrowing Mole nor a Flipbug), put beside the player.
+	// The room's first enemy that stays hittable (not a burrowing Mole nor a Flipbug), put beside the player; in
+	// another room when this one (random) has none.
 	static EnemyBehaviour Target (PlayerBehaviour player, Vector3 offset) {
-		EnemyBehaviour enemy = WorldManager.Instance.GetWaveManager().GetActiveEnemies().First(e => !(e is Mole) && !(e is Flipbug));
+		for (int i = 0; i < 4 && !WorldManager.Instance.GetWaveManager().GetActiveEnemies().Any(Hittable); i++) {
+			WorldManager.Instance.TeleportToRoom(WorldManager.Instance.GetRandomRoom(RoomType.Cells), RewardItemType.Attribute);
+			Host.Frames(3f);
+		}
+		EnemyBehaviour enemy = WorldManager.Instance.GetWaveManager().GetActiveEnemies().First(Hittable);
 		enemy.transform.position = new Vector3(player.transform.position.x, enemy.transform.position.y, player.transform.position.z) + offset;
 		return enemy;
 	}
+
+	static bool Hittable (EnemyBehaviour e) => !(e is Mole) && !(e is Flipbug);
 
 	static float ActiveCharge (PlayerBehaviour player) => (float)Host.Get(player, "currActiveCharge");
 
@@ -472,6 +479,28 @@ public class PlayerTests : IDisposable {
 		Assert.Equal("<Keyboard>/w", movement.bindings[0].effectivePath);
 		Assert.Equal("W", PromptText(InputInteraction.MoveUp));
 		Assert.DoesNotContain("upArrow", PlayerPrefs.GetString("rebinds"));
+		NoExceptions();
+	}
+
+	// A fruit in the room, deflected toward an enemy: it flies, bursts on the enemy and the explosion hurts it;
+	// the fruit shows again after its cooldown.
+	[Fact]
+	public void ADeflectedFruitExplodesOnTheEnemy () {
+		PlayerBehaviour player = StartRun(CharacterType.Eradicator);
+		EnemyBehaviour enemy = Target(player, new Vector3(6, 0, 0));
+		FruitDeflectable fruit = UnityEngine.Object.Instantiate(EngineHost.Prefab("Tree", go => Host.FruitDeflectable(go)), player.transform.position + new Vector3(1, 0, 0), Quaternion.identity).GetComponentInChildren<FruitDeflectable>();
+		AreaBehaviour explosion = (AreaBehaviour)Host.Get(fruit, "explosion");
+		List<OnDamageSourceEnemyCollide> hits = Heard<OnDamageSourceEnemyCollide>();
+		float hp = enemy.GetCurrentHealth();
+		Host.Frames(0.1f);
+		AimAt(player, enemy.transform.position);
+		Press("Deflect");
+		Host.Frames(1f);
+		Assert.Contains(hits, h => h.DamageSource == explosion);
+		Assert.True(enemy.GetCurrentHealth() < hp);
+		Assert.False(((GameObject)Host.Get(fruit, "mesh")).activeSelf);
+		Host.Frames((float)Host.Get(fruit, "cooldown"));
+		Assert.True(((GameObject)Host.Get(fruit, "mesh")).activeSelf);
 		NoExceptions();
 	}
 

@@ -39,7 +39,7 @@ public class RoomTests {
 	// presses Interact.
 	static InteractiveObject near;
 	static void Use (InteractiveObject target) {
-		Collider body = Player.GetComponent<Collider>() ?? Player.gameObject.AddComponent<SphereCollider>();
+		Collider body = Player.GetComponent<Collider>();
 		if (near != null && near != target) Trigger(near, "OnTriggerExit", body);
 		near = target;
 		Player.transform.position = target.transform.position;

@@ -249,7 +249,7 @@ public class ServiceTests {
 	static void Interact (InteractiveObject target) {
 		PlayerBehaviour player = RunManager.Instance.GetActivePlayer();
 		player.SetPosition(target.transform.position);
-		Collider body = player.GetComponent<Collider>() ?? player.gameObject.AddComponent<SphereCollider>();
+		Collider body = player.GetComponent<Collider>();
 		typeof(InteractiveObject).GetMethod("OnTriggerStay", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, new object[] { body });
 		Host.App.GetInputManager().GetInputMap("Game").FindAction("Interact").Trigger();
 	}
