@@ -6,6 +6,7 @@ using DorradexExample;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game;
 using Scene = Dorradex.Managers.Scene;
 
 public class EnemyTests {
@@ -314,13 +315,6 @@ public class EnemyTests {
 	}
 
 	// The player steps into an interactable and presses Interact; a click on a node of the map.
-	static void Interact (InteractiveObject target) {
-		PlayerBehaviour player = RunManager.Instance.GetActivePlayer();
-		player.SetPosition(target.transform.position);
-		typeof(InteractiveObject).GetMethod("OnTriggerStay", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, new object[] { player.GetComponent<Collider>() });
-		Host.App.GetInputManager().GetInputMap("Game").FindAction("Interact").Trigger();
-	}
-
 	static void Click (TreeMapNode node) {
 		UnityEngine.Input.mousePosition = Camera.main.WorldToScreenPoint(node.transform.position);
 		UnityEngine.Input.SetKey(KeyCode.Mouse0, true);

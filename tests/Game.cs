@@ -1,8 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using Dorradex.Managers;
 using DorradexExample;
+using UnityEngine;
+using Scene = Dorradex.Managers.Scene;
 
-// Starts the game for a test as the example does, on a save folder of the test's own.
+// Starts the game for a test as the example does, on a save folder of the test's own, and the host's
+// part that tests share (what a player's presence and keys do).
 public static class Game {
 	public static void StartNew () {
 		Environment.SetEnvironmentVariable("DORRADEX_DATA", Path.Combine(Path.GetTempPath(), "DorradexTests", Guid.NewGuid().ToString("N")));
@@ -10,4 +16,21 @@ public static class Game {
 	}
 
 	public static void Restart () => Host.Start();
+
+	public static Scene Active => (Scene)UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex;
+
+	// The events of a kind published from now on.
+	public static List<T> Heard<T> () where T : Dorradex.Managers.Event {
+		List<T> heard = new List<T>();
+		Host.App.GetEventManager().Subscribe<T>(heard.Add);
+		return heard;
+	}
+
+	// The player walks into an interactable's trigger and presses Interact.
+	public static void Interact (InteractiveObject target) {
+		PlayerBehaviour player = RunManager.Instance.GetActivePlayer();
+		player.SetPosition(target.transform.position);
+		typeof(InteractiveObject).GetMethod("OnTriggerStay", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, new object[] { player.GetComponent<Collider>() });
+		Host.App.GetInputManager().GetInputMap("Game").FindAction("Interact").Trigger();
+	}
 }

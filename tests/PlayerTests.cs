@@ -6,6 +6,7 @@ using DorradexExample;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
+using static Game;
 using Xunit.Abstractions;
 using Scene = Dorradex.Managers.Scene;
 
@@ -75,12 +76,6 @@ public class PlayerTests : IDisposable {
 	static float ActiveCharge (PlayerBehaviour player) => (float)Host.Get(player, "currActiveCharge");
 
 	static object Hud (string field) => Host.Get(RunManager.Instance.GetUIManager().GetHudUI(), field);
-
-	static List<T> Heard<T> () where T : Event {
-		List<T> heard = new List<T>();
-		Host.App.GetEventManager().Subscribe<T>(heard.Add);
-		return heard;
-	}
 
 	// An enemy's area on the floor at the player with an altered state (no damage).
 	static DamageSource Puddle (PlayerBehaviour player, Effect effect, EffectType type) {
@@ -270,8 +265,9 @@ public class PlayerTests : IDisposable {
 		Hits(player, enemy, () => Press("Attack"));
 		Parries(player);
 		Dashes(player);
+		var reached = Heard<OnCorruptedActiveLevelReached>(); // an enemy's next hit takes the level back down
 		UsesActive(player);
-		Assert.Equal(1, player.GetActiveLvl());
+		Assert.Equal(1, Assert.Single(reached).Level);
 		Dies(player);
 		NoExceptions();
 	}

@@ -5,6 +5,7 @@ using Dorradex.Managers;
 using DorradexExample;
 using UnityEngine;
 using Xunit;
+using static Game;
 using Scene = Dorradex.Managers.Scene;
 
 public class RunTests {
@@ -38,13 +39,6 @@ public class RunTests {
 	}
 
 	// The player steps into an interactable's trigger and presses Interact.
-	static void Interact (InteractiveObject target) {
-		PlayerBehaviour player = RunManager.Instance.GetActivePlayer();
-		player.SetPosition(target.transform.position);
-		typeof(InteractiveObject).GetMethod("OnTriggerStay", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, new object[] { player.GetComponent<Collider>() });
-		Host.App.GetInputManager().GetInputMap("Game").FindAction("Interact").Trigger();
-	}
-
 	// The run hub's selector of a world taken: the world loads, its map is laid out, the player stands in its initial room.
 	static TreeMapManager EnterWorld (World world) {
 		Interact(Object.FindObjectsOfType<WorldSelector>().First(s => s.name == world + "Selector"));

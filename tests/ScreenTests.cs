@@ -6,11 +6,11 @@ using DorradexExample;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
+using static Game;
 using Object = UnityEngine.Object;
 using Scene = Dorradex.Managers.Scene;
 
 public class ScreenTests {
-	static Scene Active => (Scene)UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex;
 	static ProgressionManager Progression => Host.App.GetProgressionManager();
 	static InputAction Action (string map, string name) => Host.App.GetInputManager().GetInputMap(map).FindAction(name);
 	static T Find<T> () where T : Object => Object.FindObjectOfType<T>();

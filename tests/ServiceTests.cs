@@ -13,12 +13,11 @@ using UnityEngine.Audio;
 using MoreMountains.Tools;
 using UnityEngine.Rendering.Universal;
 using Xunit;
+using static Game;
 using Scene = Dorradex.Managers.Scene;
 using Tracks = MoreMountains.Tools.MMSoundManager.MMSoundManagerTracks;
 
 public class ServiceTests {
-	static Scene Active => (Scene)UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex;
-
 	static T[] InScene<T> () where T : Component =>
 		UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects().SelectMany(g => g.GetComponentsInChildren<T>(true)).ToArray();
 
@@ -246,14 +245,6 @@ public class ServiceTests {
 		.Select(s => (s.Source.clip.name, (float)System.Math.Round(s.Source.volume, 2))).OrderBy(m => m.name).ToArray();
 
 	// The player steps into an interactable's trigger and presses Interact.
-	static void Interact (InteractiveObject target) {
-		PlayerBehaviour player = RunManager.Instance.GetActivePlayer();
-		player.SetPosition(target.transform.position);
-		Collider body = player.GetComponent<Collider>();
-		typeof(InteractiveObject).GetMethod("OnTriggerStay", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, new object[] { body });
-		Host.App.GetInputManager().GetInputMap("Game").FindAction("Interact").Trigger();
-	}
-
 	// A click on a node of the map, through the tree camera.
 	static void Click (TreeMapNode node) {
 		Input.mousePosition = Camera.main.WorldToScreenPoint(node.transform.position);

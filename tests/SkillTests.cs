@@ -6,6 +6,7 @@ using DorradexExample;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
+using static Game;
 using Scene = Dorradex.Managers.Scene;
 
 public class SkillTests : IDisposable {
@@ -48,12 +49,6 @@ public class SkillTests : IDisposable {
 		Host.Frames(0.1f);
 		UnityEngine.Input.SetAxis("Controller Horizontal", 0);
 		return Run;
-	}
-
-	static List<T> Heard<T> () where T : Dorradex.Managers.Event {
-		List<T> heard = new List<T>();
-		Host.App.GetEventManager().Subscribe<T>(heard.Add);
-		return heard;
 	}
 
 	static InputAction Action (string name) => Host.App.GetInputManager().GetInputMap("Game").FindAction(name);
