@@ -185,6 +185,7 @@ public class SkillTests : IDisposable {
 		Assert.Contains(Active<AreaBehaviour>(), a => a.name.Contains("dashWave"));
 		Host.Frames(1.8f);
 		Assert.Contains(Active<ProjectileBehaviour>(), p => p.name.Contains("bombDS"));
+		Target(3); // the missiles of the active fall on enemies in range
 		Player.ChargeActive(true);
 		Press("Active");
 		Host.Frames(0.2f);
