@@ -374,17 +374,8 @@ namespace DorradexExample {
 		// A component on a child object (or on `on`), its engine fields filled and its serialized lists empty, as Unity gives them.
 		static T Make<T> (GameObject parent, string name, GameObject on = null) where T : Component {
 			T component = Add<T>(on ?? Child(parent, name));
-			UnityLists(component);
+			EmptyLists(component);
 			return component;
-		}
-
-		static void UnityLists (Component component) {
-			for (Type t = component.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType) {
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && f.GetValue(component) == null && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>))
-						f.SetValue(component, Activator.CreateInstance(f.FieldType));
-				}
-			}
 		}
 	}
 }

@@ -85,11 +85,13 @@ namespace Dorradex.Managers {
 
         // The reward of a finished room; the samples (ParticlesDNA) credit it to the run
         public int GetCurrencyQuantity (CurrencyType currency, RoomType room, int worldsCompleted) {
-            var reward = stats.GetGeneralLibrary().roomRewards.Find(r => r.room == room);
+            var reward = RoomReward(room);
             if (reward == null) return 0;
             List<int> values = currency == CurrencyType.Cells ? reward.cells : reward.dna;
             return values[Mathf.Min(worldsCompleted, values.Count - 1)];
         }
+
+        private GeneralLibrary.RoomRewardData RoomReward (RoomType room) => stats.GetGeneralLibrary().roomRewards.Find(r => r.room == room);
 
         public void ClearRunRewards () {
             save.refundDNA = 0;
@@ -115,7 +117,7 @@ namespace Dorradex.Managers {
         }
 
         public void IncreaseRunResearchPoints (RoomType room) {
-            var reward = stats.GetGeneralLibrary().roomRewards.Find(r => r.room == room);
+            var reward = RoomReward(room);
             if (reward != null) save.refundResearch += reward.research;
         }
 
