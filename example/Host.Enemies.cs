@@ -48,12 +48,13 @@ namespace DorradexExample {
 		}
 
 		// An enemy as its prefab holds it: the behaviour with its mesh (animator and animation events, the generic
-		// DummyBot ones for the enemies without their own), hitbox,
+		// DummyBot ones for the enemies without their own), body collider, hitbox,
 		// altered states, HUD bar, visual effects, NavMesh agent and bullets.
 		public static GameObject Enemy (EnemyType type, EnemyDifficulty difficulty, Action<GameObject> extra = null) {
 			Type cls = EnemyClass(type);
 			return EngineHost.Prefab(type.ToString(), go => {
 				go.AddComponent<Rigidbody>();
+				go.AddComponent<SphereCollider>();
 				go.AddComponent<NavMeshAgent>();
 				Set(go.AddComponent<AudioEntity>(), "audioPackage", Package());
 				Set(go.AddComponent<EnemyVisualEffects>(), "mainMaterial", new Renderer[0]);

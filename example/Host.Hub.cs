@@ -67,7 +67,7 @@ namespace DorradexExample {
 
 			var selectors = new List<HubCharacterSelector>();
 			foreach (CharacterType type in Characters) selectors.Add(Set(Make<HubCharacterSelector>(root, type + "Pod"), "character", type));
-			HubCharacterSelectorInteractable selectorInteractable = Interactable<HubCharacterSelectorInteractable>(root, "CharacterSelector");
+			HubCharacterSelectorInteractable selectorInteractable = Interactable<HubCharacterSelectorInteractable>(root, "CharacterSelector", new Vector3(-6, 0, 6));
 
 			HubUICharacterSelection selection = Make<HubUICharacterSelection>(canvas, "CharacterSelection");
 			Set(selection, "hubPlayer", player);
@@ -75,7 +75,7 @@ namespace DorradexExample {
 			Set(selection, "characterData", Make<CharacterDataUI>(selection.gameObject, "CharacterData"));
 			Set(selection, "proficencyUpgrades", ProficiencyUpgrades(selection.gameObject));
 
-			UpgradesShopInteractable shopInteractable = Interactable<UpgradesShopInteractable>(root, "UpgradesShop");
+			UpgradesShopInteractable shopInteractable = Interactable<UpgradesShopInteractable>(root, "UpgradesShop", new Vector3(6, 0, 6));
 			HubUpgradesShopUI shop = BuildUpgradesShop(canvas, shopInteractable);
 
 			CollectorMenu collector = Make<CollectorMenu>(canvas, "Collector");
@@ -90,7 +90,7 @@ namespace DorradexExample {
 			Set(pause, "pause", Make<UIScreen>(pause.gameObject, "PausePanel"));
 			Set(pause, "settings", settings);
 
-			HubRunStart runStart = Interactable<HubRunStart>(root, "RunStart");
+			HubRunStart runStart = Interactable<HubRunStart>(root, "RunStart", new Vector3(0, 0, 10));
 			Set(runStart, "virusStrains", BuildRunLauncher(canvas, runStart));
 			Set(runStart, "hubFirstTimeDialog", Dialog((int)NarrativeData.FirstTimeInHub, 2));
 			Set(runStart, "virusStrainDialog", Dialog((int)NarrativeData.SeeVirusMenu, 2));
@@ -155,8 +155,10 @@ namespace DorradexExample {
 			return player;
 		}
 
-		static T Interactable<T> (GameObject root, string name) where T : InteractiveObject {
+		// An interactable where the hub scene holds it, away from the player's start point.
+		static T Interactable<T> (GameObject root, string name, Vector3 position) where T : InteractiveObject {
 			GameObject go = Child(root, name);
+			go.transform.position = position;
 			BoxCollider trigger = go.AddComponent<BoxCollider>();
 			T interactable = Make<T>(go.transform.parent.gameObject, null, go);
 			Set(interactable, "trigger", trigger);

@@ -60,6 +60,7 @@ namespace DorradexExample {
 				reveal.TargetTMPText = Child(message, "MessageText").AddComponent<TMPro.TextMeshProUGUI>();
 				CutscenesManager cutscenes = root.AddComponent<CutscenesManager>();
 				Set(cutscenes, "anim", root.AddComponent<Animator>());
+				root.AddComponent<CutsceneClips>();
 				Set(cutscenes, "credits", CreditsScreen(root, null));
 				Set(cutscenes, "green", new Material((Shader)null));
 				Set(cutscenes, "displayMessageFeedback", feedback);
@@ -118,5 +119,24 @@ namespace DorradexExample {
 			Fill(leaderboards);
 			return leaderboards;
 		}
+	}
+
+	// The cutscenes' clips (Initial, Tutorial, End) as the Animator plays them: each raises its DisplayMessage event when
+	// the console lights up, half a second in.
+	public class CutsceneClips : MonoBehaviour {
+		const float EventTime = 0.5f;
+		Animator anim;
+		int plays;
+
+		void Awake () => anim = GetComponent<Animator>();
+
+		void LateUpdate () {
+			if (anim.Plays == plays) return;
+			plays = anim.Plays;
+			CancelInvoke();
+			Invoke(nameof(DisplayMessage), EventTime);
+		}
+
+		void DisplayMessage () => GetComponent<CutscenesManager>().DisplayMessage();
 	}
 }

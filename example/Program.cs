@@ -14,11 +14,10 @@ namespace DorradexExample {
 			Host.Frames(4f);
 			Console.WriteLine($"Start menu: {UnityEngine.Object.FindObjectOfType<StartMenu>() != null}. Pressing Play.");
 			UnityEngine.Object.FindObjectOfType<StartMenu>().PlayButton();
-			Host.Frames(1.5f);
-			UnityEngine.Object.FindObjectOfType<CutscenesManager>().DisplayMessage(); // the opening clip's animation event
-			Host.Frames(20f);
+			Host.Frames(21.5f);
 			PlayerBehaviour player = RunManager.Instance != null ? RunManager.Instance.GetActivePlayer() : null;
 			Console.WriteLine(player != null ? $"In a run as {player.GetCharacterType()} ({player.GetCurrentHealth()} HP)" : "No run started");
+			Console.WriteLine($"FPS display: {GUI.LastLabel}");
 			Console.WriteLine($"{EngineHost.Exceptions.Count} exceptions");
 		}
 

@@ -13,9 +13,8 @@ using Scene = Dorradex.Managers.Scene;
 public class PlayerTests : IDisposable {
 	readonly ITestOutputHelper output;
 	Gamepad pad;
-	public PlayerTests (ITestOutputHelper output) { this.output = output; EngineHost.FixedStepHooks.Add(Host.Contacts); }
+	public PlayerTests (ITestOutputHelper output) { this.output = output; }
 	public void Dispose () {
-		EngineHost.FixedStepHooks.Remove(Host.Contacts);
 		if (pad != null) InputSystem.RemoveDevice(pad);
 	}
 
@@ -296,6 +295,19 @@ public class PlayerTests : IDisposable {
 		player.GetAlteredStates().ApplyRoot();
 		Press("Dash");
 		Assert.Equal(2, player.GetDashStats().currCharges);
+		NoExceptions();
+	}
+
+	// An enemy's body reaching the player's hit box hurts the player (OnEnemyPlayerCollide).
+	[Fact]
+	public void AnEnemysBodyHurtsThePlayerOnContact () {
+		PlayerBehaviour player = StartRun(CharacterType.Eradicator);
+		List<OnEnemyPlayerCollide> collided = Game.Heard<OnEnemyPlayerCollide>();
+		float hp = player.GetCurrentHealth();
+		Target(player, new Vector3(0.2f, 0, 0));
+		Host.Frames(0.2f);
+		Assert.NotEmpty(collided);
+		Assert.True(player.GetCurrentHealth() < hp);
 		NoExceptions();
 	}
 

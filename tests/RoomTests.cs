@@ -129,21 +129,18 @@ public class RoomTests {
 
 	[Fact]
 	public void TrapDamagesThePlayer () {
-		EngineHost.FixedStepHooks.Add(Host.Contacts);
-		try {
-			StartRun();
-			EnterRoom<ArenaRoomController>(Scene.World1, RoomType.Nest);
-			TrapBehaviour trap = Object.FindObjectOfType<TrapBehaviour>();
-			float health = Player.GetCurrentHealth();
-			var hits = new List<OnPlayerHitByTrap>();
-			Host.App.GetEventManager().Subscribe<OnPlayerHitByTrap>(hits.Add);
+		StartRun();
+		EnterRoom<ArenaRoomController>(Scene.World1, RoomType.Nest);
+		TrapBehaviour trap = Object.FindObjectOfType<TrapBehaviour>();
+		float health = Player.GetCurrentHealth();
+		var hits = new List<OnPlayerHitByTrap>();
+		Host.App.GetEventManager().Subscribe<OnPlayerHitByTrap>(hits.Add);
 
-			Player.transform.position = trap.transform.position;
-			Host.Frames(0.5f);
-			Assert.Equal(health - 10, Player.GetCurrentHealth(), 1);
-			Assert.NotEmpty(hits);
-			Assert.Empty(EngineHost.Exceptions);
-		} finally { EngineHost.FixedStepHooks.Remove(Host.Contacts); }
+		Player.transform.position = trap.transform.position;
+		Host.Frames(0.5f);
+		Assert.Equal(health - 10, Player.GetCurrentHealth(), 1);
+		Assert.NotEmpty(hits);
+		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	[Fact]
@@ -160,7 +157,10 @@ public class RoomTests {
 		TMPro.TextMeshProUGUI score = (TMPro.TextMeshProUGUI)Host.Get(chamber, "scoreText");
 		Assert.InRange(int.Parse(score.text) - RunManager.Instance.GetRunTimerInSeconds(), 9, 11);
 
-		for (int i = 0; i < 60 && completed.Count == 0; i++) Host.Frames(1f);
+		for (int i = 0; i < 60 && completed.Count == 0; i++) {
+			Player.Heal(1000); // the player holds out against the enemies until the time is up
+			Host.Frames(1f);
+		}
 		Assert.Single(completed);
 		Assert.Equal(0, ((MoreMountains.Tools.MMProgressBar)Host.Get(chamber, "bossHealthBar")).BarProgress);
 		int saved = Host.App.GetProgressionManager().GetSurvivalScore();
@@ -185,6 +185,7 @@ public class RoomTests {
 		room.SetAnomaly(true);
 		WorldManager.Instance.TeleportToRoom(room, RewardItemType.Mutation);
 		for (int i = 0; i < 60 && Object.FindObjectOfType<RoomHandicap>() == null; i++) Host.Frames(0.1f);
+		Host.Frames(0.1f); // the teleport ends: the player has control
 		Assert.IsType<DashDoesDamageHandicap>(Object.FindObjectOfType<RoomHandicap>());
 		float health = Player.GetCurrentHealth();
 
@@ -209,11 +210,17 @@ public class RoomTests {
 		progression.EarnCells(1000);
 		PrisionerRobot robot = Object.FindObjectOfType<PrisionerRobot>();
 
+		DialogController dialogs = RunManager.Instance.GetUIManager().GetDialogUI();
+
 		Use(robot);
 		Host.Frames(1.5f);
-		RunManager.Instance.GetUIManager().GetDialogUI().ChooseAnswer(0);
-		Host.Frames(0.5f);
+		dialogs.ChooseAnswer(0);
+		Host.Frames(1.5f);
 		Assert.Equal(200, progression.GetCells()); // TryBuyFreedom: 800 cells
+		Assert.Equal(21, ((DialogSO)Host.Get(dialogs, "currentDialog")).id); // its follow-up dialog
+		dialogs.ChooseAnswer(0);
+		Host.Frames(3f);
+		Assert.False(robot.gameObject.activeSelf); // FreeRobot
 		Assert.Empty(EngineHost.Exceptions);
 	}
 

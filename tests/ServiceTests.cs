@@ -193,8 +193,7 @@ public class ServiceTests {
 
 		CutscenesManager cutscenes = Object.FindObjectOfType<CutscenesManager>();
 		Assert.Equal("Initial", cutscenes.GetComponent<Animator>().CurrentState);
-		cutscenes.DisplayMessage(); // the Initial clip's animation event
-		Host.Frames(0.6f);
+		Host.Frames(0.6f); // the Initial clip's event lights the console
 		Assert.Contains(MMSoundManager.Instance.Sounds, s => s.Track == Tracks.UI && s.Source.clip.name == "consoleOpen");
 		Assert.Contains("deflectorAi", Sfx());
 		Host.Frames(1.4f);
@@ -218,7 +217,6 @@ public class ServiceTests {
 		Host.Frames(2f);
 		CutscenesManager cutscenes = Object.FindObjectOfType<CutscenesManager>();
 		Assert.Equal("Tutorial", cutscenes.GetComponent<Animator>().CurrentState);
-		cutscenes.DisplayMessage(); // the Tutorial clip's animation event
 		Host.Frames(6f);
 		Assert.Equal(Scene.Hub, Active);
 		Assert.Equal(GameStage.One, Host.App.GetProgressionManager().GetGameStage());
@@ -271,6 +269,10 @@ public class ServiceTests {
 		ToHub();
 		Host.Frames(2f);
 		Assert.Equal(new[] { ("Hub", 1f) }, Music());
+		Host.App.GetSoundtrackManager().SetTrackVolume(Tracks.Music, 0.3f); // the music volume set to 3
+		Host.Frames(0.1f);
+		Assert.Equal(new[] { ("Hub", 0.3f) }, Music());
+		Host.App.GetSoundtrackManager().SetTrackVolume(Tracks.Music, 1f);
 
 		TreeMapManager map = ToWorldMap();
 		Assert.Equal(new[] { ("W1_Ambience", 1f), ("W1_Combat", 0f) }, Music());
@@ -364,6 +366,7 @@ public class ServiceTests {
 		StartRun();
 		Assert.NotNull(Host.App.GetDevKeys());
 		Assert.Equal(1f / 60, (float)Host.Get(Object.FindObjectOfType<FPSDisplay>(), "deltaTime"), 4);
+		Assert.Equal("16.7 ms (60 fps)", GUI.LastLabel);
 		Assert.False(Object.FindObjectsOfType<DPSDisplay>(true).Single().gameObject.activeSelf);
 	}
 

@@ -11,9 +11,7 @@ using Scene = Dorradex.Managers.Scene;
 
 public class SkillTests : IDisposable {
 	Gamepad pad;
-	public SkillTests () { EngineHost.FixedStepHooks.Add(Host.Contacts); }
 	public void Dispose () {
-		EngineHost.FixedStepHooks.Remove(Host.Contacts);
 		if (pad != null) InputSystem.RemoveDevice(pad);
 	}
 

@@ -1,4 +1,5 @@
-// Stand-in for Feel's MoreMountains.Tools: MMProgressBar keeps its progress; MMSoundManager plays clips on AudioSources recorded by ID and track, and stops, frees and fades them.
+// Stand-in for Feel's MoreMountains.Tools: MMProgressBar keeps its progress; MMSoundManager plays clips on AudioSources recorded by ID and track, and stops, frees and fades them;
+// a sound plays at its own volume times its track's and the master's.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -67,11 +68,12 @@ namespace MoreMountains.Tools
             public MMSoundManagerTracks Track;
             public AudioSource Source;
             public bool Persistent;
+            public float Volume;
         }
 
         private class Fade
         {
-            public AudioSource Source;
+            public PlayingSound Sound;
             public float From, To, Duration, Elapsed;
             public MMTweenType Tween;
         }
@@ -122,10 +124,11 @@ namespace MoreMountains.Tools
             source.clip = clip;
             source.loop = options.Loop;
             source.spatialBlend = options.SpatialBlend;
-            source.volume = options.Fade ? 0f : options.Volume;
+            var sound = new PlayingSound { ID = options.ID, Track = options.MmSoundManagerTrack, Source = source, Persistent = options.Persistent, Volume = options.Fade ? 0f : options.Volume };
             source.Play();
-            if (options.Fade) StartFade(source, options.Volume, options.FadeDuration, new MMTweenType(MMTween.MMTweenCurve.LinearTween));
-            sounds.Add(new PlayingSound { ID = options.ID, Track = options.MmSoundManagerTrack, Source = source, Persistent = options.Persistent });
+            if (options.Fade) StartFade(sound, options.Volume, options.FadeDuration, new MMTweenType(MMTween.MMTweenCurve.LinearTween));
+            sounds.Add(sound);
+            ApplyVolume(sound);
             return source;
         }
 
@@ -142,7 +145,7 @@ namespace MoreMountains.Tools
                     case MMSoundManagerSoundControlEventTypes.Stop: s.Source.Stop(); break;
                     case MMSoundManagerSoundControlEventTypes.Free:
                         s.Source.Stop();
-                        fades.RemoveAll(f => f.Source == s.Source);
+                        fades.RemoveAll(f => f.Sound == s);
                         sounds.Remove(s);
                         break;
                 }
@@ -151,13 +154,19 @@ namespace MoreMountains.Tools
 
         public void FadeSound(int id, float duration, float finalVolume, MMTweenType tween)
         {
-            foreach (var s in Find(id, null)) if (s.Source != null) StartFade(s.Source, finalVolume, duration, tween);
+            foreach (var s in Find(id, null)) if (s.Source != null) StartFade(s, finalVolume, duration, tween);
         }
 
-        private void StartFade(AudioSource source, float to, float duration, MMTweenType tween)
+        private void StartFade(PlayingSound sound, float to, float duration, MMTweenType tween)
         {
-            fades.RemoveAll(f => f.Source == source);
-            fades.Add(new Fade { Source = source, From = source.volume, To = to, Duration = duration, Tween = tween });
+            fades.RemoveAll(f => f.Sound == sound);
+            fades.Add(new Fade { Sound = sound, From = sound.Volume, To = to, Duration = duration, Tween = tween });
+        }
+
+        private void ApplyVolume(PlayingSound s)
+        {
+            float track = settingsSo.GetTrackVolume(s.Track);
+            s.Source.volume = s.Volume * (s.Track == MMSoundManagerTracks.Master ? track : track * settingsSo.GetTrackVolume(MMSoundManagerTracks.Master));
         }
 
         // Sounds that have ended are freed; fades run on unscaled time, so they go on while the game is paused.
@@ -168,9 +177,10 @@ namespace MoreMountains.Tools
             {
                 f.Elapsed += Time.unscaledDeltaTime;
                 float t = f.Duration > 0f ? Mathf.Clamp01(f.Elapsed / f.Duration) : 1f;
-                if (f.Source != null) f.Source.volume = Mathf.Lerp(f.From, f.To, f.Tween.Evaluate(t));
-                if (t >= 1f || f.Source == null) fades.Remove(f);
+                f.Sound.Volume = Mathf.Lerp(f.From, f.To, f.Tween.Evaluate(t));
+                if (t >= 1f || f.Sound.Source == null) fades.Remove(f);
             }
+            foreach (var s in sounds) ApplyVolume(s);
         }
     }
 

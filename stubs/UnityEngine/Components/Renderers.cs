@@ -35,7 +35,7 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        Vector3[] positions = new Vector3[0];
+        Vector3[] positions = new Vector3[2];
 
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;

@@ -1,4 +1,4 @@
-// Stand-in for Unity's native engine loop (engine not available): object registry, lifecycle messages, delayed destroy, main-thread SynchronizationContext.
+// Stand-in for Unity's native engine loop (engine not available): object registry, lifecycle messages (OnGUI once a frame), delayed destroy, main-thread SynchronizationContext.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,8 +30,8 @@ namespace UnityEngine
     {
         internal sealed class Messages
         {
-            public MethodInfo Awake, OnEnable, OnDisable, Start, Update, FixedUpdate, LateUpdate, OnDestroy;
-            public bool Ticks => Start != null || Update != null || FixedUpdate != null || LateUpdate != null;
+            public MethodInfo Awake, OnEnable, OnDisable, Start, Update, FixedUpdate, LateUpdate, OnGUI, OnDestroy;
+            public bool Ticks => Start != null || Update != null || FixedUpdate != null || LateUpdate != null || OnGUI != null;
         }
         const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         static readonly Dictionary<Type, Messages> messages = new Dictionary<Type, Messages>();
@@ -64,7 +64,7 @@ namespace UnityEngine
             m = new Messages
             {
                 Awake = F("Awake"), OnEnable = F("OnEnable"), OnDisable = F("OnDisable"), Start = F("Start"),
-                Update = F("Update"), FixedUpdate = F("FixedUpdate"), LateUpdate = F("LateUpdate"), OnDestroy = F("OnDestroy")
+                Update = F("Update"), FixedUpdate = F("FixedUpdate"), LateUpdate = F("LateUpdate"), OnGUI = F("OnGUI"), OnDestroy = F("OnDestroy")
             };
             return messages[t] = m;
         }

@@ -42,7 +42,6 @@ namespace UnityEngine
             Time.frameDelta = dt * Time.timeScale;
             Time.unscaledTimeD += dt;
             Time.timeD += Time.frameDelta;
-            Engine.Context.Pump();
             SceneManager.ProcessOps();
             Engine.StartPass();
 
@@ -66,7 +65,9 @@ namespace UnityEngine
             Engine.Tick(m => m.Update);
             Invoker.Run();
             Coroutines.Resume(Phase.Update);
+            Engine.Context.Pump();
             Engine.Tick(m => m.LateUpdate);
+            Engine.Tick(m => m.OnGUI);
             Coroutines.Resume(Phase.End);
             Engine.ProcessDestroys();
         }

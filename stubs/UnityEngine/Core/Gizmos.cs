@@ -1,4 +1,5 @@
-// Stand-in for Unity's Gizmos, GL and IMGUI GUI/GUIStyle (engine not available): drawing calls do nothing, styles keep their values.
+// Stand-in for Unity's Gizmos, GL and IMGUI GUI/GUIStyle (engine not available): drawing calls do nothing, styles keep their values,
+// GUI.Label keeps the last text it was given (what the screen shows).
 namespace UnityEngine
 {
     public static class Gizmos
@@ -28,7 +29,9 @@ namespace UnityEngine
 
     public static class GUI
     {
-        public static void Label(Rect position, string text) { }
-        public static void Label(Rect position, string text, GUIStyle style) { }
+        public static string LastLabel { get; private set; }
+
+        public static void Label(Rect position, string text) => LastLabel = text;
+        public static void Label(Rect position, string text, GUIStyle style) => LastLabel = text;
     }
 }
