@@ -38,6 +38,21 @@ public class RunTests {
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
+	// The HUD's counters follow the run's cells (earned, spent) and DNA (its samples).
+	[Fact]
+	public void TheHudShowsTheRunsCellsAndDnaAsTheyChange () {
+		RunManager run = StartRun();
+		HudUIController hud = run.GetUIManager().GetHudUI();
+		string Shown (string field) => ((TMPro.TextMeshProUGUI)Host.Get(hud, field)).text;
+		ProgressionManager progression = Host.App.GetProgressionManager();
+		progression.EarnCells(20);
+		Assert.Equal("20", Shown("cellsText"));
+		progression.SpendCells(5);
+		Assert.Equal("15", Shown("cellsText"));
+		run.GetParticleManager().SpawnDNAParticles(Vector3.zero, 7);
+		Assert.Equal("7", Shown("dnaText"));
+	}
+
 	// The player steps into an interactable's trigger and presses Interact.
 	// The run hub's selector of a world taken: the world loads, its map is laid out, the player stands in its initial room.
 	static TreeMapManager EnterWorld (World world) {

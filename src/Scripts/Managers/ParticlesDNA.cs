@@ -14,6 +14,6 @@ public class ParticlesDNA : MonoBehaviour
 
         ProgressionManager progression = AppController.Instance.GetProgressionManager();
         if (currency == CurrencyType.Cells) progression.EarnCells(amount);
-        else progression.GetDataToSave().refundDNA += amount;
+        else progression.EarnRunDNA(amount);
     }
 }

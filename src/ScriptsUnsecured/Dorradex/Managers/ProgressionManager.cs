@@ -65,16 +65,23 @@ namespace Dorradex.Managers {
 
         #region CURRENCIES
         public int GetCells () => cells;
-        public void EarnCells (int amount) { cells += amount; }
+        public void EarnCells (int amount) { cells += amount; UpdateHud(); }
 
         public bool SpendCells (int amount) {
             if (amount > cells) return false;
             cells -= amount;
+            UpdateHud();
             eventBus.Publish(new OnCellsSpent(amount));
             return true;
         }
 
         public int GetRunDNA () => save.refundDNA;
+        public void EarnRunDNA (int amount) { save.refundDNA += amount; UpdateHud(); }
+
+        // The run's HUD shows its cells and DNA
+        private void UpdateHud () {
+            if (AppController.Instance.GetCurrentScene() == Scene.Run) RunManager.Instance.GetUIManager().GetHudUI().UpdateCurrencies();
+        }
         public int GetTotalDNA () => save.dnaCurrency;
 
         public void UseDNA (int amount) {
@@ -344,6 +351,7 @@ namespace Dorradex.Managers {
             save.refundDNA = 0;
             save.refundResearch = 0;
             save.gameStats = new GameStats { runs = save.gameStats.runs };
+            UpdateHud();
         }
 
         private void OnRunCompleted (OnRunCompleted eventData) {

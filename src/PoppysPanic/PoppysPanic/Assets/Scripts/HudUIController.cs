@@ -183,6 +183,7 @@ public class HudUIController : MonoBehaviour
 
     public void UpdatePoisonBar(float currPoison, float maxPoison)
     {
+        poisonBar.gameObject.SetActive(true);
         poisonBar.UpdateBar(currPoison, 0, maxPoison);
     }
 
