@@ -24,6 +24,21 @@ public class SaveTests {
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
+	// A key rebound and saved (as the controls screen does) is still bound after a restart.
+	[Fact]
+	public void RebindsAreKeptAcrossTwoBoots () {
+		Game.StartNew();
+		UnityEngine.InputSystem.InputAction movement = Host.App.GetInputManager().GetInputMap("Game").FindAction("Movement");
+		movement.ApplyBindingOverride(2, "<Keyboard>/j"); // MoveLeft
+		Host.App.GetInputManager().SaveRebinds();
+
+		Game.Restart();
+		movement = Host.App.GetInputManager().GetInputMap("Game").FindAction("Movement");
+		Assert.Equal("<Keyboard>/j", movement.bindings[2].effectivePath);
+		Assert.Equal("<Keyboard>/w", movement.bindings[0].effectivePath);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
 	[Fact]
 	public void SpendCellsRefusesWhenShort () {
 		Game.StartNew();

@@ -1,5 +1,5 @@
 // Stand-in for the Input System's InputAction/InputActionMap/InputActionAsset: named actions whose callbacks the host raises (Trigger/Release) and whose value it sets (SetValue);
-// interactive rebinding, completed by the control the host presses; InputControlPath display names.
+// the asset written to and read back from JSON; interactive rebinding, completed by the control the host presses; InputControlPath display names.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -160,6 +160,23 @@ namespace UnityEngine.InputSystem
                 bindings = m.actions.SelectMany(a => a.bindings.Select(b => new { action = a.name, b.path, b.overridePath }))
             })
         }, new JsonSerializerOptions { WriteIndented = true });
+
+        // Replaces the maps with those of a JSON that ToJson wrote, their binding overrides included.
+        public void LoadFromJson(string json)
+        {
+            maps.Clear();
+            foreach (JsonElement m in JsonDocument.Parse(json).RootElement.GetProperty("maps").EnumerateArray())
+            {
+                InputActionMap map = AddActionMap(m.GetProperty("name").GetString());
+                foreach (JsonElement a in m.GetProperty("actions").EnumerateArray()) map.AddAction(a.GetProperty("name").GetString());
+                foreach (JsonElement b in m.GetProperty("bindings").EnumerateArray())
+                {
+                    InputAction action = map.FindAction(b.GetProperty("action").GetString());
+                    action.AddBinding(b.GetProperty("path").GetString());
+                    action.ApplyBindingOverride(action.bindings.Count - 1, b.GetProperty("overridePath").GetString());
+                }
+            }
+        }
     }
 
     public static class InputActionRebindingExtensions

@@ -66,6 +66,7 @@ namespace Dorradex.Managers {
             eventBus.Subscribe<OnWorldUnloaded>(OnWorldUnloaded);
 
             playerInput = GetComponent<PlayerInput>();
+            if (PlayerPrefs.HasKey("rebinds")) playerInput.actions.LoadFromJson(PlayerPrefs.GetString("rebinds"));
             eventSystem = GetComponent<EventSystem>();
             vibration = GetComponent<Rumbler>();
             ui = GetComponent<InputSprites>();
