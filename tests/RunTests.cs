@@ -53,6 +53,23 @@ public class RunTests {
 		Assert.Equal("7", Shown("dnaText"));
 	}
 
+	// English has a text for the keys the code builds from ids and names: abilities, dialogs, anomalies, bosses,
+	// upgrades, skills, proficiencies and virus strains.
+	[Fact]
+	public void EnglishHasTheTextsOfTheKeysBuiltFromIds () {
+		RunManager run = StartRun();
+		CharacterData eradicator = Host.App.GetCharacterData(CharacterType.Eradicator);
+		DialogSO prisoner = (DialogSO)Host.Get(Object.FindObjectOfType<PrisionerRobot>(), "dialog");
+		var keys = new List<string> { eradicator.mainAttackTitleKey, eradicator.activeSkillDescriptionKey, prisoner.dialogTextKey + "_0", "boss_" + (int)EnemyType.Spider };
+		keys.AddRange(run.GetHandicapsLibrary().handicaps.Select(h => "anomaly_" + h.id + "_desc"));
+		keys.AddRange(Enumerable.Range(0, Host.App.GetStatsManager().GetUnlocksLibrary().upgrades.Count).Select(i => "upgrade_" + i + "_name"));
+		keys.AddRange(Resources.LoadAll<SkillSO>("Skills").Select(s => s.localizationKeyPattern + s.id + "_desc"));
+		keys.AddRange(Resources.LoadAll<ProficiencySO>(Host.ProficienciesPath).Select(p => "proficiencyUpgrade_" + p.id));
+		keys.AddRange(Resources.LoadAll<VirusStrainSO>(Host.VirusStrainsPath).Select(v => "virusStrain_" + v.id + "_name"));
+		Assert.Equal(4 + 13 + 44 + 112 + 24 + 18, keys.Count);
+		Assert.All(keys, key => Assert.NotEmpty(Localization.Locale.BaseLanguageStrings.GetValueOrDefault(key, "")));
+	}
+
 	// The player steps into an interactable's trigger and presses Interact.
 	// The run hub's selector of a world taken: the world loads, its map is laid out, the player stands in its initial room.
 	static TreeMapManager EnterWorld (World world) {
