@@ -410,11 +410,7 @@ namespace DorradexExample {
 			}
 		}
 
-		static AudioPackage Package () {
-			AudioPackage package = ScriptableObject.CreateInstance<AudioPackage>();
-			package.sounds = new List<SoundGroup>();
-			return package;
-		}
+		static AudioPackage Package () => EntitySounds();
 
 		// A bullet as the projectile prefabs hold it: trigger, mesh, deflector; enemy bullets by default.
 		public static GameObject Bullet (string name, Source source = Source.Enemy, float lifeTime = 5f, Action<GameObject> build = null) => EngineHost.Prefab(name, go => {

@@ -113,6 +113,13 @@ namespace DorradexExample {
 			Set(hub, "characterSelector", selectors);
 			Set(hub, "startRun", runStart.gameObject);
 			Set(hub, "slasherPod", selectors[Array.IndexOf(Characters, CharacterType.Slasher)]);
+			// The hunter (there once challenge 152 is done) and the collector's trigger, apart in the hub, each opening its screen
+			HunterInteractable hunter = Interactable<HunterInteractable>(root, "Hunter");
+			CollectorInteractable collectorTrigger = Interactable<CollectorInteractable>(root, "CollectorTrigger");
+			hunter.transform.localPosition = new Vector3(6, 0, 4);
+			collectorTrigger.transform.localPosition = new Vector3(-6, 0, 4);
+			Set(hub, "hunter", hunter.gameObject);
+			Set(hub, "hubCollectorTrigger", collectorTrigger.gameObject);
 			Set(hub, "hubSpecimensDialog", Dialog((int)Dialogs.Dialog9B, 2));
 			Set(hub, "proficiencyDialog", Dialog((int)Dialogs.Proficiency, 2));
 			BuildParts("Hub", root);
@@ -166,7 +173,13 @@ namespace DorradexExample {
 		static DialogController BuildDialog (GameObject canvas) {
 			DialogController dialog = Make<DialogController>(canvas, "Dialog");
 			Set(dialog, "textRevealMessage", Reveal((MoreMountains.Feedbacks.MMFeedbacks)Get(dialog, "revealTextFeedback"), (LocalizeTM)Get(dialog, "sentence")));
+			AnswerButtons(dialog);
 			return dialog;
+		}
+
+		// The dialog screen's answer buttons (as many as a block's decisions): each chooses its answer.
+		public static void AnswerButtons (DialogController dialog) {
+			for (int i = 0; i < 2; i++) UnityEditor.Events.UnityEventTools.AddIntPersistentListener(Child(dialog.gameObject, "Answer" + i).AddComponent<Button>().onClick, dialog.ChooseAnswer, i);
 		}
 
 		// A dialog asset: its key, narrative id and blocks (lines without answers).
@@ -221,6 +234,7 @@ namespace DorradexExample {
 			var meshes = new List<GameObject>();
 			for (int i = 0; i < 11; i++) meshes.Add(Child(shop.gameObject, "HubMesh" + i));
 			Set(shop, "upgradeMeshes", meshes);
+			((Image)Get(shop, "holdFill")).fillAmount = 0;
 			return shop;
 		}
 
@@ -241,15 +255,15 @@ namespace DorradexExample {
 		static readonly (int id, string[] states, int initial)[] SettingsList = {
 			(0, new[] { "1280x720", "1366x768", "1600x900", "1920x1080", "2560x1440", "3840x2160" }, 3),
 			(1, new[] { "settings_on", "settings_off" }, 0),
-			(2, new[] { "30", "60", "120", "144", "settings_unlimited" }, 1),
+			(2, new[] { "30", "60", "120", "144", "Unlimited" }, 1),
 			(3, new[] { "settings_low", "settings_medium", "settings_high" }, 2),
-			(4, new[] { "settings_off", "2x", "4x", "8x" }, 0),
+			(4, new[] { "Off", "2x", "4x", "8x" }, 0),
 			(5, new[] { "settings_off", "settings_on" }, 1),
 			(10, Numbers(11), 10), (11, Numbers(11), 10), (12, Numbers(11), 10), (13, Numbers(11), 10),
 			(21, new[] { "settings_on", "settings_off" }, 0),
 			(30, new[] { "English", "Español", "Русский", "Français", "Deutsch", "Português", "繁體中文", "简体中文", "日本語" }, 0),
 			(31, new[] { "Xbox", "PlayStation", "Switch" }, 0),
-			(32, new[] { "settings_off", "Protanopia", "Protanomaly", "Deuteranopia", "Deuteranomaly", "Tritanomaly", "Tritanopia", "Achromatomaly", "Achromatopsia" }, 0),
+			(32, new[] { "Off", "Protanopia", "Protanomaly", "Deuteranopia", "Deuteranomaly", "Tritanomaly", "Tritanopia", "Achromatomaly", "Achromatopsia" }, 0),
 		};
 
 		static string[] Numbers (int count) {
@@ -269,7 +283,7 @@ namespace DorradexExample {
 				Set(arrow, "states", new List<string>(s.states));
 				Set(arrow, "currentState", s.initial);
 				Set(arrow, "autoSave", s.id > 5);
-				Set(arrow, "localized", s.states[0].StartsWith("settings_") || s.states[1].StartsWith("settings_"));
+				Set(arrow, "localized", s.states[0].StartsWith("settings_"));
 				all.Add(arrow);
 				if (s.id <= 5) video.Add(arrow);
 			}
@@ -299,6 +313,7 @@ namespace DorradexExample {
 				if (Get(pause, screen) == null) Set(pause, screen, Make<UIScreen>(pause.gameObject, screen));
 			if (Get(pause, "dnaBoardScreen") == null) Set(pause, "dnaBoardScreen", (UIScreen)root.GetComponentInChildren<DnaBoardUIManager>(true) ?? Make<UIScreen>(pause.gameObject, "DnaBoard"));
 			if (Get(pause, "settingsScreen") == null) Set(pause, "settingsScreen", BuildSettings(pause.gameObject));
+			((UIScreen)Get(pause, "settingsScreen")).GetComponent<CanvasGroup>().alpha = 0;
 			Set(pause, "controllerIcons", new[] { Child(pause.gameObject, "LeftKey"), Child(pause.gameObject, "RightKey") });
 			Set(pause, "characterDataUI", Make<CharacterDataUI>(pause.gameObject, "CharacterData"));
 			Set(pause, "audioEntity", RunAudio(Child(pause.gameObject, "Audio")));
@@ -307,15 +322,18 @@ namespace DorradexExample {
 				((List<LocalizeTM>)Get(pause, "proficiencyTexts")).Add(Text(pause.gameObject, "ProficiencyText" + i));
 			}
 
+			// The pop-ups, the boss bar and the wave info are hidden until shown
 			PopUpsUIController popUps = ui.GetComponentInChildren<PopUpsUIController>(true);
+			foreach (string hidden in new[] { "worldEnterPopUp", "itemPopUp", "deflectorAIPopUp", "mutationInfoCanvas" }) ((CanvasGroup)Get(popUps, hidden)).alpha = 0;
 			for (int i = 0; i < 3; i++) ((List<Image>)Get(popUps, "coloringAssets")).Add(Child(popUps.gameObject, "Colored" + i).AddComponent<Image>());
 			Type anomalyType = typeof(PopUpsUIController).GetNestedType("AnomalyPopUp", BindingFlags.NonPublic);
 			foreach (string list in new[] { "anomalyPopUps", "anomalyAlerts" }) {
 				IList anomalies = (IList)Get(popUps, list);
 				for (int i = 0; i < 3; i++) {
 					GameObject go = Child(popUps.gameObject, list + i);
+					go.AddComponent<CanvasGroup>().alpha = 0;
 					object entry = Activator.CreateInstance(anomalyType);
-					anomalyType.GetField("canvasGroup").SetValue(entry, go.AddComponent<CanvasGroup>());
+					anomalyType.GetField("canvasGroup").SetValue(entry, go.GetComponent<CanvasGroup>());
 					anomalyType.GetField("title").SetValue(entry, Text(go, "Title"));
 					anomalyType.GetField("desc").SetValue(entry, Text(go, "Desc"));
 					anomalies.Add(entry);
@@ -329,6 +347,7 @@ namespace DorradexExample {
 			for (int i = 0; i < 5; i++) ((List<GameObject>)Get(treeMap, "worldCountIcons")).Add(Child(treeMap.gameObject, "WorldIcon" + i));
 
 			HudUIController hud = ui.GetComponentInChildren<HudUIController>(true);
+			foreach (string hidden in new[] { "waveInfo", "bossHealthBarCanvas" }) ((CanvasGroup)Get(hud, hidden)).alpha = 0;
 			foreach (Effect effect in new[] { Effect.Freeze, Effect.Weakness, Effect.Purify, Effect.Volatile }) {
 				AlteredStateInfo info = Child(hud.gameObject, effect + "State").AddComponent<AlteredStateInfo>();
 				info.effect = effect;

@@ -1,6 +1,7 @@
 // The host's part for the rooms beside combat: each world's shop, health shop, camp (healer; the quests of
-// World1-3 in their camps), champion nest (arena with traps), the survival chamber scene; the anomalies in the
-// run's handicaps library and the "+N" reward pop-ups; the RunHub's prisoner NPC; the challenges' pop-up.
+// World1-3 in their camps), champion nest (arena with traps), the traps of the combat rooms, the survival chamber
+// scene; the anomalies in the run's handicaps library and the "+N" reward pop-ups; the RunHub's prisoner NPC and
+// healer; the challenges' pop-up.
 using System;
 using System.Collections.Generic;
 using Dorradex.Managers;
@@ -17,6 +18,7 @@ namespace DorradexExample {
 			AddPart("Run", Anomalies);
 			AddPart("Run", RewardNums);
 			AddPart("RunHub", root => Prisoner(root, new Vector3(8, 0, 0)));
+			AddPart("RunHub", root => RunHubHealer(root, new Vector3(-8, 0, 0)));
 			AddPart("Boot", ChallengePopUp);
 			if (!Scenes.Contains((int)Scene.SurvivalChamber)) RegisterScene(Scene.SurvivalChamber, SurvivalScene);
 		}
@@ -27,6 +29,7 @@ namespace DorradexExample {
 			Set(world, "healthShopRoomPrefab", ShopRoom(scene + "HealthShop", true));
 			Set(world, "safePointRoomPrefab", scene == Scene.World1 ? W1Camp(scene + "Camp") : scene == Scene.World2 ? W2Camp(scene + "Camp") : scene == Scene.World3 ? W3Camp(scene + "Camp") : Camp(scene + "Camp"));
 			Set(world, "nestRoomPrefab", Arena(scene + "Nest"));
+			CombatTraps(world, scene);
 		}
 
 		// ---------- Shops ----------
@@ -181,15 +184,118 @@ namespace DorradexExample {
 			BoxCollider alert = spikes.AddComponent<BoxCollider>();
 			alert.size = new Vector3(3, 1, 3);
 			RunMake<SpikesTrap>(spikes, null, t => Set(t, "trigger", alert));
-			GameObject damage = Child(spikes, "SpikesDamage");
-			damage.layer = LayerMask.NameToLayer("Damage Source");
-			damage.AddComponent<SphereCollider>().radius = 1f;
-			RunMake<TrapBehaviour>(damage, null, t => {
+			TrapDamage(Child(spikes, "SpikesDamage"), Vector3.zero);
+			spikes.transform.localPosition = new Vector3(6, 0, 0);
+		});
+
+		// A trap's hurting part: an enemy damage source with its collider (a sphere unless it has one).
+		static T TrapDamage<T> (GameObject go, Vector3 position, float damage = 10f) where T : DamageSource {
+			go.layer = LayerMask.NameToLayer("Damage Source");
+			go.transform.localPosition = position;
+			if (go.GetComponent<Collider>() == null) go.AddComponent<SphereCollider>().radius = 1f;
+			return RunMake<T>(go, null, t => {
 				Set(t, "initialSource", Source.Enemy);
-				Set(t, "damage", 10f);
+				Set(t, "damage", damage);
 				Set(t, "tickTime", 1f);
 			});
-			spikes.transform.localPosition = new Vector3(6, 0, 0);
+		}
+
+		static TrapBehaviour TrapDamage (GameObject go, Vector3 position) => TrapDamage<TrapBehaviour>(go, position);
+
+		// ---------- Combat rooms' traps ----------
+		// A trap layout for each of a world's two combat rooms, by its world (beside the room's fight, x 9 to 14): World2's
+		// poison puddle and urchin, World3's lasers and rotating rays, World4's worm, and spike blocks with the cell matrix
+		// from a second world on (a room's second trap comes with difficulty 2).
+		static void CombatTraps (WorldManager world, Scene scene) {
+			GameObject[][] traps = scene == Scene.World2 ? new[] { new[] { PoisonTraps(scene + "PoisonTraps") }, new[] { UrchinTraps(scene + "UrchinTraps") } }
+				: scene == Scene.World3 ? new[] { new[] { LaserTraps(scene + "LaserTraps") }, new[] { RotatingRayTraps(scene + "RotatingRayTraps") } }
+				: scene == Scene.World4 ? new[] { new[] { WormTraps(scene + "WormTraps") }, new[] { SpikeBlockTraps(scene + "SpikeBlockTraps"), MatrixTraps(scene + "MatrixTraps") } }
+				: null;
+			List<GameObject> rooms = (List<GameObject>)Get(world, "combatRoomPrefabs");
+			for (int i = 0; traps != null && i < rooms.Count; i++) ((List<InstantiableAssets>)Get(rooms[i].GetComponent<RoomController>(), "instantiableAssets"))[0].traps = traps[i];
+		}
+
+		static GameObject PoisonTraps (string name) => EngineHost.Prefab(name, go => TrapDamage<PoisonTrap>(Child(go, "PoisonPuddle"), new Vector3(11, 0, 6), 5f));
+
+		// The urchin: it bursts (its feedback) on the player's touch or a projectile's hit, then waits its cooldown.
+		static GameObject UrchinTraps (string name) => EngineHost.Prefab(name, go => {
+			GameObject urchin = Child(go, "Urchin");
+			urchin.transform.localPosition = new Vector3(11, 0, 6);
+			urchin.AddComponent<SphereCollider>().radius = 1f;
+			RunMake<UrchinTrap>(urchin, null);
+		});
+
+		// The lasers: two rays across the room's side, off when the waves end.
+		static GameObject LaserTraps (string name) => EngineHost.Prefab(name, go => {
+			GameObject rays = Child(go, "Rays");
+			for (int i = 0; i < 2; i++) {
+				GameObject ray = Child(rays, "Ray" + i);
+				ray.AddComponent<BoxCollider>().size = new Vector3(0.5f, 1, 8);
+				TrapDamage(ray, new Vector3(10 + i * 4, 0, 6));
+			}
+			RunMake<LaserTrap>(go, null, t => Set(t, "rays", rays));
+		});
+
+		// The rotating rays: four rays around the root that CFX_AutoRotate turns, two of them lit.
+		static GameObject RotatingRayTraps (string name) => EngineHost.Prefab(name, go => {
+			GameObject root = Child(go, "RotationRoot");
+			root.transform.localPosition = new Vector3(12, 0, 6);
+			List<GameObject> rays = new List<GameObject>();
+			for (int i = 0; i < 4; i++) {
+				GameObject ray = Child(root, "Ray" + i);
+				ray.transform.localRotation = Quaternion.Euler(0, 90 * i, 0);
+				BoxCollider box = ray.AddComponent<BoxCollider>();
+				box.size = new Vector3(0.5f, 1, 3);
+				box.center = new Vector3(0, 0, 1.5f);
+				TrapDamage(ray, Vector3.zero);
+				ray.SetActive(i == 0);
+				rays.Add(ray);
+			}
+			RunMake<RotatingRayTrap>(go, null, t => {
+				Set(t, "raysList", rays);
+				Set(t, "rays", 2);
+				Set(t, "rotationRoot", root.AddComponent<CFX_AutoRotate>());
+			});
+		});
+
+		// The worm: from time to time it roars, bursts out towards its end point and crawls back.
+		static GameObject WormTraps (string name) => EngineHost.Prefab(name, go => {
+			GameObject worm = Child(go, "Worm");
+			worm.transform.localPosition = new Vector3(12, 0, 0);
+			TrapDamage(Child(worm, "WormDamage"), Vector3.zero);
+			GameObject end = Child(go, "WormEnd");
+			end.transform.localPosition = new Vector3(12, 0, 12);
+			RunMake<WormTrap>(worm, null, t => {
+				Set(t, "endPoint", end.transform);
+				Set(t, "backwardSpeed", 4f);
+				Set(t, "audioEntity", RunAudio(worm));
+			});
+		});
+
+		// The spike blocks: their animators raise and sink their spikes in turn.
+		static GameObject SpikeBlockTraps (string name) => EngineHost.Prefab(name, go => {
+			Animator[] blocks = new Animator[2];
+			for (int i = 0; i < blocks.Length; i++) {
+				GameObject block = Child(go, "SpikeBlock" + i);
+				block.transform.localPosition = new Vector3(10 + i * 3, 0, 4);
+				blocks[i] = block.AddComponent<Animator>();
+				TrapDamage(Child(block, "Spikes"), Vector3.zero);
+			}
+			RunMake<SpikeBlockTrap>(go, null, t => Set(t, "anims", blocks));
+		});
+
+		// The matrix: a grid of cells, two of which warn (first particle) then hurt (their collider, second particle) in turn.
+		static GameObject MatrixTraps (string name) => EngineHost.Prefab(name, go => {
+			List<GameObject> cells = new List<GameObject>();
+			for (int i = 0; i < 6; i++) {
+				GameObject cell = Child(go, "Cell" + i);
+				cell.AddComponent<BoxCollider>().size = new Vector3(2, 1, 2);
+				Child(cell, "Warning").AddComponent<ParticleSystem>();
+				Child(cell, "Burst").AddComponent<ParticleSystem>();
+				TrapDamage(cell, new Vector3(10 + i % 2 * 2, 0, 6 + i / 2 * 2));
+				cells.Add(cell);
+			}
+			RunMake<MatrixTrap>(go, null, t => t.trapCells = cells);
 		});
 
 		// ---------- Reward quantities ----------
@@ -244,6 +350,14 @@ namespace DorradexExample {
 				Set(h, "larveInstances", 3);
 			});
 			Add<DeathRootHandicap>(24, HandicapTier.Two, false, new[] { World.Nest }, h => Set(h, "cobwebDS", Area("Cobweb")));
+		}
+
+		// ---------- RunHub healer ----------
+		// The healing vessel: there with DNA upgrade 40, of use once a world is done; it heals by upgrades 40, 42 and 43.
+		static void RunHubHealer (GameObject root, Vector3 position) {
+			HubHealer healer = RunInteractable<HubHealer>(root, "HubHealer", position, 1.5f);
+			healer.gameObject.AddComponent<Animator>();
+			Set(healer, "audioEntity", RunAudio(healer.gameObject));
 		}
 
 		// ---------- RunHub prisoner ----------

@@ -53,6 +53,9 @@ namespace DorradexExample {
 			((Camera)Get(treeCamera, "cam")).enabled = false;
 			Set(treeCamera, "verticalLimit", new Vector2(-100, 100));
 			Set(treeCamera, "horizontalLimit", new Vector2(-100, 100));
+			Set(treeCamera, "smoothness", 5f);
+			Set(treeCamera, "controllerSpeed", 1f);
+			Set(treeCamera, "mouseSpeed", 0.02f);
 			Set(run, "levelCamera", levelCamera);
 			Set(run, "treeCamera", treeCamera);
 
@@ -89,10 +92,21 @@ namespace DorradexExample {
 			return go;
 		}
 
+		// The pause's screens (the settings are the hub's part); the header and the general tab, which the pause opens on, shown.
 		static void RunPause (PauseUIController pause) {
-			foreach (string screen in new[] { "header", "generalScreen", "dnaBoardScreen", "virusStrainScreen", "settingsScreen", "exitConfirmationScreen", "surrenderConfirmationScreen" })
+			foreach (string screen in new[] { "header", "generalScreen", "dnaBoardScreen", "virusStrainScreen", "exitConfirmationScreen", "surrenderConfirmationScreen" })
 				Set(pause, screen, RunMake<UIScreen>(RunScreenObject(pause.gameObject, screen), null));
+			foreach (string screen in new[] { "header", "generalScreen" }) ((UIScreen)Get(pause, screen)).GetComponent<CanvasGroup>().alpha = 1;
+			VirusStrains(((UIScreen)Get(pause, "virusStrainScreen")).gameObject, true);
 			Set(pause, "characterDataUI", RunMake<CharacterDataUI>(pause.gameObject, "CharacterData"));
+		}
+
+		// The panels of the virus strains a world holds (five at most): the pause's tab shows the run's, the RunHub's pop-up a world's.
+		static VirusStrainScreen VirusStrains (GameObject parent, bool pauseMenu) {
+			VirusStrainScreen screen = RunMake<VirusStrainScreen>(parent, "VirusStrains", s => Set(s, "pauseMenuDisplay", pauseMenu));
+			if (!pauseMenu) ((CanvasGroup)Get(screen, "canvasGroup")).alpha = 0;
+			for (int i = 0; i < 5; i++) ((List<VirusStrainUIRef>)Get(screen, "virusStrainPanels")).Add(Add<VirusStrainUIRef>(Child(screen.gameObject, "Strain" + i)));
+			return screen;
 		}
 
 		static void RunDialog (DialogController dialog) {
@@ -100,6 +114,7 @@ namespace DorradexExample {
 			MMFeedbackTMPTextReveal reveal = ((MMFeedbacks)Get(dialog, "revealTextFeedback")).gameObject.AddComponent<MMFeedbackTMPTextReveal>();
 			reveal.TargetTMPText = ((Localization.LocalizeTM)Get(dialog, "sentence")).GetComponent<TMPro.TMP_Text>();
 			Set(dialog, "textRevealMessage", reveal);
+			AnswerButtons(dialog);
 		}
 
 		// The DNA board with its UI and altered-state bonuses (the skills' part fills their content).
@@ -231,11 +246,15 @@ namespace DorradexExample {
 			RunWorldManager(root, null);
 			List<WorldCapsule> capsules = new List<WorldCapsule>();
 			List<GameObject> virus = new List<GameObject>();
+			VirusStrainScreen strains = VirusStrains(root, false);
 			for (int i = 0; i < 4; i++) {
 				WorldCapsule capsule = RunMake<WorldCapsule>(root, "Capsule" + (i + 1));
 				capsules.Add(capsule);
 				virus.Add(Child(root, "VirusSpread" + i));
 				WorldSelector(root, TreeWorlds[i], WorldScenes[i], capsule, new Vector3(-6 + i * 4, 0, 8));
+				// In front of the capsule, the pop-up of its world's virus strains
+				VirusStrainDisplayTrigger display = RunInteractable<VirusStrainDisplayTrigger>(capsule.gameObject, "VirusStrainDisplay", new Vector3(-6 + i * 4, 0, 5), 1f);
+				Set(Set(display, "world", TreeWorlds[i]), "popUp", strains);
 			}
 			GameObject finalWorld = Child(root, "FinalWorld");
 			WorldSelector(finalWorld, World.Final, Scene.WorldFinal, null, new Vector3(0, 0, 14));
@@ -347,10 +366,31 @@ namespace DorradexExample {
 
 		static AudioEntity RunAudio (GameObject go) {
 			AudioEntity audio = go.AddComponent<AudioEntity>();
-			AudioPackage package = ScriptableObject.CreateInstance<AudioPackage>();
-			package.sounds = new List<SoundGroup>();
-			Set(audio, "audioPackage", package);
+			Set(audio, "audioPackage", EntitySounds());
 			return audio;
+		}
+
+		// The entities' sounds: a blank clip (half a second) under each name their code plays, one package they share.
+		static readonly string[] EntitySoundNames = {
+			"ButtonPress", "Drop", "HitEnemy", "HitWall", "PickUp", "aSkillReady", "absorbCharged", "activeSkill", "appear", "bip", "block", "bulletSmash",
+			"bulletWave", "cells", "charge", "chargeTongue", "charging", "circles", "closeEye", "codeGuessed", "collide", "cornerAlert", "crystalBreak", "dash",
+			"death", "deflect", "deflectBot", "deflectBullet", "die", "dig", "droidBounce", "droidExplode", "emergeRock", "explode", "eyeStrike", "heal",
+			"healingVessel", "heavySmash", "heavySmashCharge", "hide", "highlightNode", "hit", "hitGround", "impact", "islandAppear", "islandSwallow", "jetpack",
+			"jump", "land", "laser", "laserShoot", "levelUp", "lightningStrike", "lineShoot", "mark", "maxCharge", "multiHit", "mutation", "openEye", "orbit",
+			"pause", "placeSkill", "rangedHit", "recallOrbs", "recoverBoomerang", "ring", "ringAlert", "rockBreak", "roll", "run", "secondPhase", "shield",
+			"shoot", "shootChaseBullet", "shootFist", "shootHalfWaves", "shootRing", "shootTongue", "shootWave", "sinkRock", "slash", "snakes", "spawn",
+			"spikeRise", "spikeStorm", "spikesAlert", "spikesHit", "spin", "startCharge", "strike", "strikeGround", "suck", "throwBoomerang", "throwDroid",
+			"throwEye", "throwSword", "thurst", "turnOff", "unPause", "unlockSkill", "updateAttribute", "upgradeSkill", "walk", "wall", "web", "wormRoar",
+		};
+		static AudioPackage entitySounds;
+
+		public static AudioPackage EntitySounds () {
+			if (entitySounds != null) return entitySounds;
+			entitySounds = ScriptableObject.CreateInstance<AudioPackage>();
+			entitySounds.sounds = new List<SoundGroup>();
+			foreach (string name in EntitySoundNames)
+				entitySounds.sounds.Add(new SoundGroup { name = name, sounds = new List<Sound> { new Sound { clip = AudioClip.Create(name, 22050, 1, 44100, false) } } });
+			return entitySounds;
 		}
 	}
 }

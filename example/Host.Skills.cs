@@ -172,9 +172,7 @@ namespace DorradexExample {
 
 		static AudioEntity SkillAudio (GameObject go) {
 			AudioEntity audio = go.GetComponent<AudioEntity>() ?? go.AddComponent<AudioEntity>();
-			AudioPackage package = ScriptableObject.CreateInstance<AudioPackage>();
-			package.sounds = new List<SoundGroup>();
-			Set(audio, "audioPackage", package);
+			Set(audio, "audioPackage", EntitySounds());
 			return audio;
 		}
 
@@ -306,15 +304,20 @@ namespace DorradexExample {
 			return enhancements;
 		}
 
-		// The camp's altered-state transformer screen: the mutations' slots, the picked one, the two new effects offered
+		// The camp's altered-state transformer screen: the mutations' slots, the picked one, the generate button and the two
+		// new effects offered, each button picking its effect
 		public static void TransformerScreen (AlteredStateTransformerUIController screen) {
 			Set(screen, "alteredStateLib", AlteredStateLibrary());
+			UnityEngine.UI.Button generate = Child(screen.gameObject, "GenerateButton").AddComponent<UnityEngine.UI.Button>();
+			UnityEditor.Events.UnityEventTools.AddPersistentListener(generate.onClick, screen.GeneratePossibleAlteredStatesButton);
+			Set(screen, "generateButton", generate);
 			List<SkillSlot> slots = new List<SkillSlot>();
 			for (int i = 0; i < MutationSlots + 1; i++) slots.Add(Slot(screen.gameObject, "MutationSlot" + i));
 			Set(screen, "mutationSlots", slots);
 			Set(screen, "selectedMutationSlot", Slot(screen.gameObject, "SelectedSlot"));
 			Set(screen, "options", Structs(typeof(AlteredStateTransformerUIController), "AlteredStateOption", 2, i => {
-				GameObject go = Child(screen.gameObject, "Option" + i, typeof(Animator));
+				GameObject go = Child(screen.gameObject, "Option" + i, typeof(Animator), typeof(UnityEngine.UI.Button));
+				UnityEditor.Events.UnityEventTools.AddIntPersistentListener(go.GetComponent<UnityEngine.UI.Button>().onClick, screen.PickNewAlteredState, i);
 				return new Dictionary<string, object> {
 					["icon"] = Child(go, "Icon").AddComponent<UnityEngine.UI.Image>(), ["alteredStateNameKey"] = Text(go, "Name"),
 					["colorAssets"] = new List<UnityEngine.UI.Image> { Child(go, "Frame").AddComponent<UnityEngine.UI.Image>() }, ["anim"] = go.GetComponent<Animator>(), ["button"] = go,

@@ -95,6 +95,25 @@ public class RoomTests {
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
+	[Fact]
+	public void RunHubHealerHealsByItsUpgradesOnceAWorldIsDone () {
+		StartRun();
+		ProgressionManager progression = Host.App.GetProgressionManager();
+		progression.SetNarrativeToShown(4);
+		progression.GetDataToSave().upgrades[40] = 1;
+		progression.GetDataToSave().upgrades[42] = 1;
+		RunManager.Instance.SetWorldsCompleted(1);
+		RunManager.Instance.LoadWorld(Scene.RunHub, 0.1f);
+		Host.Frames(3f);
+		Player.LoseHealth(60);
+		float hurt = Player.GetCurrentHealth();
+
+		Use(Object.FindObjectOfType<HubHealer>());
+		Host.Frames(4f);
+		Assert.Equal(hurt + Player.GetMaxHealth() * 0.4f, Player.GetCurrentHealth(), 1); // upgrades[40] 30 % + upgrades[42] 10 %
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
 	static void KillWave () {
 		foreach (EnemyBehaviour enemy in WorldManager.Instance.GetWaveManager().GetActiveEnemies().ToArray())
 			enemy.KillEnemy(RunManager.Instance.GetForcedDS(Source.Player));

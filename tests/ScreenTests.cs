@@ -108,7 +108,9 @@ public class ScreenTests {
 		UpgradeSlot slot = Object.FindObjectsOfType<UpgradeSlot>().First(s => s.GetUpgradeId() == 0);
 		slot.OnPointerEnter(null);
 		Action("Menu", "LeftClick").Trigger();
-		Host.Frames(1.2f);
+		Host.Frames(0.5f);
+		Assert.False(slot.IsUnlocked());
+		Host.Frames(0.7f);
 		Assert.True(slot.IsUnlocked());
 		slot.Activate();
 		Action("Menu", "Cancel").Trigger();
@@ -137,6 +139,9 @@ public class ScreenTests {
 		music.LeftArrowClicked();
 		ArrowSettings fps = Object.FindObjectsOfType<ArrowSettings>().First(a => a.GetId() == 2);
 		fps.RightArrowClicked();
+		ArrowSettings antialiasing = Object.FindObjectsOfType<ArrowSettings>().First(a => a.GetId() == 4);
+		antialiasing.RightArrowClicked();
+		Assert.Equal("2x", Text(antialiasing, "currentStateText"));
 		settings.ApplyVideoSettings();
 		Assert.Equal(0.9f, Host.App.GetSoundtrackManager().GetTrackVolume(MoreMountains.Tools.MMSoundManager.MMSoundManagerTracks.Music), 3);
 		Assert.Equal(120, Application.targetFrameRate);
@@ -250,6 +255,71 @@ public class ScreenTests {
 		death.GoToHubButton(false);
 		Host.Frames(2f);
 		Assert.Equal(Scene.Hub, Host.App.GetCurrentScene());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void RunPauseOpensOnGeneralHoldsTheVirusStrainsAndTheSettingsAppliedFromTheRunsStart () {
+		// A new game straight into a run (past the RunHub's first dialog) at virus strain level 1: no hub has applied the settings
+		Game.StartNew();
+		Host.Frames(4f);
+		Progression.SetNarrativeToShown(4);
+		Host.App.SetVirusStrainLvl(1);
+		Host.App.Load(Scene.Run);
+		Host.Frames(5f);
+		Assert.True((bool)Host.Get(Host.App.GetInputManager(), "vibrationEnabled"));
+		Interact(Object.FindObjectsOfType<WorldSelector>().First(s => s.name == "BloodSelector"));
+		Host.Frames(6f);
+
+		PauseUIController pause = RunManager.Instance.GetUIManager().GetPauseUI();
+		Action("Game", "Pause").Trigger();
+		Assert.Contains(MoreMountains.Tools.MMSoundManager.Instance.Sounds, s => s.Source.clip.name == "pause");
+		Host.Frames(0.5f);
+		Assert.Equal(1f, pause.GetScreen(PauseScreen.General).GetCanvasGroup().alpha);
+		Action("Menu", "PrimaryRight").Trigger();
+		Action("Menu", "PrimaryRight").Trigger();
+		Assert.Equal(PauseScreen.VirusStrain, pause.GetCurrentScreen());
+		VirusStrainUIRef strain = ((UIScreen)Host.Get(pause, "virusStrainScreen")).GetComponentInChildren<VirusStrainUIRef>();
+		Assert.Equal(1f, strain.canvasGroup.alpha);
+		Action("Menu", "PrimaryRight").Trigger();
+		Host.Frames(0.3f);
+		Assert.True(Assert.IsType<SettingsMenu>(pause.GetScreen(PauseScreen.Settings)).IsActive());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void DialogAnswerButtonChoosesItsAnswer () {
+		RunManager run = ToRun(GameStage.Two);
+		run.LoadWorld(Scene.World2, 0.1f);
+		Host.Frames(5f);
+		WorldManager.Instance.TeleportToRoom(WorldManager.Instance.GetRandomRoom(RoomType.SafePoint), RewardItemType.None);
+		Host.Frames(4f);
+		EggEater eggEater = Find<EggEater>();
+		Interact(eggEater);
+		Host.Frames(1.5f);
+		DialogController dialog = run.GetUIManager().GetDialogUI();
+		Assert.True(dialog.IsActive());
+		dialog.GetComponentsInChildren<UnityEngine.UI.Button>().First(b => b.name == "Answer0").OnPointerClick(null); // "eggEater_move"
+		Host.Frames(4f);
+		Assert.False(dialog.IsActive());
+		Assert.False(eggEater.gameObject.activeSelf);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void HubCollectorAndHunterOpenTheirScreens () {
+		ToStartMenu(GameStage.One);
+		Progression.GetDataToSave().progressionChallenges[152].completed = 1;
+		Find<StartMenu>().PlayButton();
+		Host.Frames(2f);
+		GameHubUIManager ui = HubManager.Instance.GetHubUIManager();
+		Interact(Find<CollectorInteractable>());
+		Assert.True(ui.GetCollectorUI().IsActive());
+		Action("Menu", "Cancel").Trigger();
+		Host.Frames(0.5f);
+		Assert.False(ui.GetCollectorUI().IsActive());
+		Interact(Find<HunterInteractable>());
+		Assert.True(ui.GetHunterUI().IsActive());
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -392,6 +462,7 @@ public class ScreenTests {
 	public void HudShowsHealthWavesTimerAndTheWorldBanner () {
 		RunManager run = ToRun(GameStage.Two);
 		HudUIController hud = run.GetUIManager().GetHudUI();
+		Assert.Equal(new[] { 0f, 0f }, new[] { "waveInfo", "bossHealthBarCanvas" }.Select(c => ((CanvasGroup)Host.Get(hud, c)).alpha));
 		Assert.Equal("<color=#ff0d57>100</color>/100", ((TMPro.TextMeshProUGUI)Host.Get(hud, "healthText")).text);
 		Vector3 timer = run.GetRunTimer();
 		Assert.InRange(timer.z, 2f, 6f);

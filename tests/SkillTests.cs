@@ -298,6 +298,7 @@ public class SkillTests : IDisposable {
 		ProgressionManager progression = Host.App.GetProgressionManager();
 		progression.SaveRunData();
 		progression.GetRunSaveData().virusStrains = new List<int> { 9 };
+		progression.GetRunSaveData().virusStrainLvl = 1;
 		progression.SaveGame();
 		Game.Restart();
 		Host.Frames(4f);

@@ -1,5 +1,8 @@
-// Stand-in for Unity's UnityEngine.Events (engine not available): UnityAction delegates and UnityEvents holding their runtime listeners (not copied by Instantiate).
+// Stand-in for Unity's UnityEngine.Events (engine not available): UnityAction delegates and UnityEvents holding their runtime
+// listeners (not copied by Instantiate) and their persistent ones, the calls an inspector wires (copied, their targets into the clone).
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -10,10 +13,34 @@ namespace UnityEngine.Events
     public class UnityEvent
     {
         UnityAction calls;
+        readonly List<PersistentCall> persistentCalls = new List<PersistentCall>();
         public void AddListener(UnityAction call) => calls += call;
         public void RemoveListener(UnityAction call) => calls -= call;
         public void RemoveAllListeners() => calls = null;
-        public void Invoke() => calls?.Invoke();
+        public void Invoke()
+        {
+            foreach (PersistentCall call in persistentCalls) call.Invoke();
+            calls?.Invoke();
+        }
+        internal void AddPersistent(Delegate call, object[] arguments) =>
+            persistentCalls.Add(new PersistentCall { target = (Object)call.Target, methodName = call.Method.Name, arguments = arguments });
+    }
+
+    // A call on a method of the target, by name, with its fixed arguments.
+    [Serializable]
+    class PersistentCall
+    {
+        public Object target;
+        public string methodName;
+        public object[] arguments;
+
+        public void Invoke()
+        {
+            if (target == null) return;
+            MethodInfo method = target.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            try { method.Invoke(target, arguments); }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+        }
     }
 
     [Serializable]
@@ -24,5 +51,17 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction<T0> call) => calls -= call;
         public void RemoveAllListeners() => calls = null;
         public void Invoke(T0 arg0) => calls?.Invoke(arg0);
+    }
+}
+
+// Stand-in for the editor's UnityEventTools: the host wires a button's persistent calls as the inspector does.
+namespace UnityEditor.Events
+{
+    public static class UnityEventTools
+    {
+        public static void AddPersistentListener(UnityEngine.Events.UnityEvent unityEvent, UnityEngine.Events.UnityAction call) => unityEvent.AddPersistent(call, null);
+
+        public static void AddIntPersistentListener(UnityEngine.Events.UnityEvent unityEvent, UnityEngine.Events.UnityAction<int> call, int argument) =>
+            unityEvent.AddPersistent(call, new object[] { argument });
     }
 }
