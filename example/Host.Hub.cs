@@ -114,10 +114,8 @@ namespace DorradexExample {
 			Set(hub, "startRun", runStart.gameObject);
 			Set(hub, "slasherPod", selectors[Array.IndexOf(Characters, CharacterType.Slasher)]);
 			// The hunter (there once challenge 152 is done) and the collector's trigger, apart in the hub, each opening its screen
-			HunterInteractable hunter = Interactable<HunterInteractable>(root, "Hunter");
-			CollectorInteractable collectorTrigger = Interactable<CollectorInteractable>(root, "CollectorTrigger");
-			hunter.transform.localPosition = new Vector3(6, 0, 4);
-			collectorTrigger.transform.localPosition = new Vector3(-6, 0, 4);
+			HunterInteractable hunter = Interactable<HunterInteractable>(root, "Hunter", new Vector3(6, 0, 2));
+			CollectorInteractable collectorTrigger = Interactable<CollectorInteractable>(root, "CollectorTrigger", new Vector3(-6, 0, 2));
 			Set(hub, "hunter", hunter.gameObject);
 			Set(hub, "hubCollectorTrigger", collectorTrigger.gameObject);
 			Set(hub, "hubSpecimensDialog", Dialog((int)Dialogs.Dialog9B, 2));

@@ -84,7 +84,7 @@ namespace DorradexExample {
 		});
 
 		static Pet CampBase (GameObject baseRoom) {
-			CampHealer healer = RunInteractable<CampHealer>(baseRoom, "HealingVessel", new Vector3(0, 0, 6), 1.5f);
+			CampHealer healer = RunInteractable<CampHealer>(baseRoom, "HealingVessel", new Vector3(-6, 0, 6), 1.5f);
 			healer.gameObject.AddComponent<Animation>();
 			Set(healer, "audioEntity", RunAudio(healer.gameObject));
 			return RoomPet(baseRoom);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using Dorradex.Managers;
 using DorradexExample;
 using UnityEngine;
@@ -26,11 +25,11 @@ public static class Game {
 		return heard;
 	}
 
-	// The player walks into an interactable's trigger and presses Interact.
+	// The player walks into an interactable's trigger (the start's contacts meet them) and presses Interact.
 	public static void Interact (InteractiveObject target) {
-		PlayerBehaviour player = RunManager.Instance.GetActivePlayer();
-		player.SetPosition(target.transform.position);
-		typeof(InteractiveObject).GetMethod("OnTriggerStay", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, new object[] { player.GetComponent<Collider>() });
+		if (RunManager.Instance != null) RunManager.Instance.GetActivePlayer().SetPosition(target.transform.position);
+		else HubManager.Instance.GetPlayer().transform.position = target.transform.position;
+		Host.Frames(0.1f);
 		Host.App.GetInputManager().GetInputMap("Game").FindAction("Interact").Trigger();
 	}
 }

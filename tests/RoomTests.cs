@@ -14,7 +14,6 @@ public class RoomTests {
 		Game.StartNew();
 		Host.Frames(4f);
 		Host.App.GetProgressionManager().GetDataToSave().stage = (int)stage;
-		near = null;
 		Host.App.GetInputManager().SwitchInputMap("None");
 		Host.App.SetGameMode(mode);
 		Host.App.Load(Scene.Run);
@@ -37,20 +36,11 @@ public class RoomTests {
 
 	// The player walks up to an interactable (its trigger meets the player's body, the last one's is left) and
 	// presses Interact.
-	static InteractiveObject near;
 	static void Use (InteractiveObject target) {
-		Collider body = Player.GetComponent<Collider>();
-		if (near != null && near != target) Trigger(near, "OnTriggerExit", body);
-		near = target;
-		Player.transform.position = target.transform.position;
-		Trigger(target, "OnTriggerStay", body);
-		Action("Interact").Trigger();
+		Game.Interact(target);
 		Host.Frames(0.05f);
 		Action("Interact").Release();
 	}
-
-	static void Trigger (InteractiveObject target, string callback, Collider other) =>
-		typeof(InteractiveObject).GetMethod(callback, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, new object[] { other });
 
 	static T Find<T> (System.Func<T, bool> match) where T : Object => Object.FindObjectsOfType<T>().First(match);
 

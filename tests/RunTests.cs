@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Dorradex.Managers;
 using DorradexExample;
 using UnityEngine;
@@ -174,7 +173,7 @@ public class RunTests {
 		Host.Frames(3f);
 		BossRoomController boss = (BossRoomController)WorldManager.Instance.GetActiveRoom();
 		Collider trigger = (Collider)Host.Get(boss, "cutsceneTrigger");
-		typeof(CutsceneTrigger).GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(trigger.GetComponent<CutsceneTrigger>(), new object[] { RunManager.Instance.GetActivePlayer().GetComponent<Collider>() });
+		RunManager.Instance.GetActivePlayer().SetPosition(trigger.transform.position); // the player walks in
 		Host.Frames(4f);
 		foreach (Boss b in (List<Boss>)Host.Get(boss, "bosses")) {
 			b.ForceReceiveDamage(b.GetMaxHealth());

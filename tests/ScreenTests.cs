@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Dorradex.Managers;
 using DorradexExample;
 using UnityEngine;
@@ -33,10 +32,7 @@ public class ScreenTests {
 
 	// The player steps into an interactable's trigger and presses Interact.
 	static void Interact (InteractiveObject interactable) {
-		Component player = RunManager.Instance != null ? RunManager.Instance.GetActivePlayer() : (Component)HubManager.Instance.GetPlayer();
-		player.transform.position = interactable.transform.position;
-		typeof(InteractiveObject).GetMethod("OnTriggerStay", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(interactable, new object[] { player.GetComponent<Collider>() });
-		Action("Game", "Interact").Trigger();
+		Game.Interact(interactable);
 		Host.Frames(0.5f);
 	}
 

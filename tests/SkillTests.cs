@@ -73,13 +73,6 @@ public class SkillTests : IDisposable {
 		Host.Frames(0.4f);
 	}
 
-	// The player steps into an interactable's trigger and presses Interact.
-	static void Interact (InteractiveObject target) {
-		Player.SetPosition(target.transform.position);
-		typeof(InteractiveObject).GetMethod("OnTriggerStay", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(target, new object[] { Player.GetComponent<Collider>() });
-		Action("Interact").Trigger();
-	}
-
 	static List<MutationChoice> Choices => ((List<MutationChoice>)Host.Get(Selection, "mutationChoices")).Where(c => Host.Get(c, "choice") != null).ToList();
 	static SkillObject Offered (MutationChoice choice) => ((SkillChoice)Host.Get(choice, "choice")).skillObject;
 
