@@ -153,7 +153,7 @@ namespace DorradexExample {
 			GameObject pod = Child(baseRoom, "ExitPod");
 			pod.layer = LayerMask.NameToLayer("Interactables");
 			pod.AddComponent<SphereCollider>().radius = 1.5f;
-			RunMake<RecallCapsule>(pod, null);
+			RunMake<RecallCapsule>(pod, null, capsule => Set(capsule, "hunterInteractive", Hunter(pod)));
 			pod.SetActive(false);
 			Set(room, "exitPod", pod);
 			Set(room, "bossSpawnDuration", 3f);
@@ -169,6 +169,17 @@ namespace DorradexExample {
 			build?.Invoke(room, list);
 			Fill(room);
 		});
+
+		// The hunter beside the exit pod, shown until the player has met it: its dialog 11 brings the reward orb.
+		static GameObject Hunter (GameObject pod) {
+			InteractiveDialog hunter = RunInteractable<InteractiveDialog>(pod, "Hunter", new Vector3(3, 0, 0), 1.5f);
+			DialogSO dialog = Dialog(11, "hunter");
+			dialog.interactableAfter = false;
+			dialog.SaveNarrativeShown = true;
+			Set(hunter, "dialog", dialog);
+			hunter.gameObject.SetActive(false);
+			return hunter.gameObject;
+		}
 
 		// The boss rush: the minibosses' and bosses' rooms in turn, a shop between stages, the final room last.
 		static void BossRushScene () {

@@ -357,4 +357,59 @@ public class EnemyTests {
 		Assert.Equal(RoomType.Shop, WorldManager.Instance.GetActiveRoom().GetRoomType());
 		Assert.Contains(Object.FindObjectsOfType<RewardOrb>(), o => o.gameObject.activeInHierarchy && o.transform.parent == WorldManager.Instance.GetEnemyRoot());
 	}
+
+	// A new game's first world, room by room to its boss; the hunter waits by the exit pod, its dialog brings the orb, and
+	// once the orb is taken the pod leaves for the run hub.
+	[Fact]
+	public void NewGamesFirstBossLeadsThroughTheHuntersDialogAndOrbToTheCapsuleBackToTheRunHub () {
+		Game.StartNew();
+		Host.Frames(4f);
+		Host.App.GetInputManager().SwitchInputMap("None");
+		Host.App.SetGameMode(GameMode.Standard);
+		Host.App.Load(Scene.Run);
+		Host.Frames(4f);
+		PressAnyKey();
+		Host.Frames(1f);
+		Interact(Object.FindObjectsOfType<WorldSelector>().First(s => (Scene)Host.Get(s, "scene") == Scene.World1));
+		Host.Frames(6f);
+		Interact(Object.FindObjectOfType<ExitRoomInteractiveObject>());
+		Host.Frames(3f);
+		TreeMapManager map = RunManager.Instance.GetTreeMapManager();
+		while (map.GetCurrentNode().GetConnectedNodes()[0].GetRoomType() != RoomType.Boss) {
+			Click(map.GetCurrentNode().GetConnectedNodes().First(n => n.GetRoomType() == RoomType.Cells && !n.HasAnomaly()));
+			Host.Frames(4f);
+			for (int i = 0; i < 30 && Object.FindObjectOfType<RewardOrb>() == null; i++) {
+				foreach (EnemyBehaviour enemy in WorldManager.Instance.GetWaveManager().GetActiveEnemies().ToList()) enemy.ForceReceiveDamage(100000);
+				Host.Frames(1f);
+			}
+			Interact(Object.FindObjectOfType<RewardOrb>());
+			Host.Frames(5f);
+		}
+		Click(map.GetCurrentNode().GetConnectedNodes()[0]);
+		Host.Frames(3f);
+		BossRoomController room = (BossRoomController)WorldManager.Instance.GetActiveRoom();
+		PlayerBehaviour player = RunManager.Instance.GetActivePlayer();
+		player.SetPosition(((Collider)Host.Get(room, "cutsceneTrigger")).transform.position);
+		Host.Frames(5f);
+		foreach (Boss boss in (List<Boss>)Host.Get(room, "bosses")) boss.ForceReceiveDamage(boss.GetMaxHealth());
+		Host.Frames(3f);
+		Assert.Null(Object.FindObjectOfType<RewardOrb>());
+
+		Interact(Object.FindObjectsOfType<InteractiveDialog>().Single(d => d.gameObject.activeInHierarchy));
+		Host.Frames(1f);
+		PressAnyKey();
+		Host.Frames(1f);
+		Assert.True(Host.App.GetProgressionManager().IsNarrativeShown(11));
+		RewardOrb orb = Object.FindObjectOfType<RewardOrb>();
+		Assert.Equal(RewardItemType.Nucleolus, orb.GetRewardType());
+		Interact(orb);
+		Host.Frames(2f);
+		RunManager.Instance.GetDnaBoardManager().GetDnaBoardUIManager().GetMutationSelection().DiscardChoicesButton();
+		Host.Frames(1f);
+		Interact(Object.FindObjectOfType<RecallCapsule>());
+		Host.Frames(6f);
+		Assert.Equal(Scene.RunHub, Host.App.GetCurrentAdditiveScene());
+		Assert.Equal(1, RunManager.Instance.GetWorldsCompleted());
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }
