@@ -28,6 +28,9 @@ namespace DorradexExample {
 				});
 			}
 			EnemyPrefabs[(int)EnemyType.Jellyfish] = jelly;
+			// the blood leech's tongue stops at the player's hit box or an obstacle
+			EnemyPrefabs[(int)EnemyType.BloodLeech] = Enemy(EnemyType.BloodLeech, EnemyDifficulty.Normal, go =>
+				Set(go.GetComponent<BloodLeech>(), "collisionLayer", (LayerMask)LayerMask.GetMask("Player Combat", "Obstacles")));
 			foreach (EnemyType type in Enum.GetValues(typeof(EnemyType)))
 				if ((int)type < 100 && !EnemyPrefabs.ContainsKey((int)type)) EnemyPrefabs[(int)type] = Enemy(type, EnemyDifficulty.Normal);
 			foreach (EnemyType type in BossAttackNames.Keys) EnemyPrefabs[(int)type] = BossPrefab(type);
@@ -78,7 +81,7 @@ namespace DorradexExample {
 
 				EnemyAlteredStates states = go.AddComponent<EnemyAlteredStates>();
 				foreach (string allow in new[] { "allowFreeze", "allowWeak", "allowPurify", "allowVolatile", "allowRoot", "allowKnock" }) Set(states, allow, true);
-				Set(states, "volatileDS", Area("VolatileArea"));
+				Set(states, "volatileDS", Area("VolatileArea", source: Source.Player));
 				Fill(states);
 				Set(enemy, "alteredStates", states);
 				Set(enemy, "enemyHud", Hud(go));
@@ -400,13 +403,14 @@ namespace DorradexExample {
 					else if (f.Name == "cobwebDS" || f.Name == "cobwebEggDsPrefab") value = EngineHost.Prefab(f.Name, egg => {
 						CobwebEggBehaviour e = egg.AddComponent<CobwebEggBehaviour>();
 						Set(e, "initialSource", Source.Enemy);
-						Set(e, "cobwebArea", Area("CobwebArea", egg).GetComponent<AreaBehaviour>());
+						Set(e, "cobwebArea", Area("CobwebArea", egg, effect: Effect.Slow).GetComponent<AreaBehaviour>());
 						Fill(e);
 					});
 					else if (SpawnedEnemies.TryGetValue(f.Name, out EnemyType spawned))
 						value = f.FieldType == typeof(GameObject) ? (object)EnemyPrefabs[(int)spawned] : EnemyPrefabs[(int)spawned].GetComponent(f.FieldType);
 					else if (f.FieldType == typeof(AreaBehaviour)) value = Area(f.Name, enemy.gameObject).GetComponent<AreaBehaviour>();
 					else if (f.FieldType == typeof(GameObject) && f.Name == "enemyExplosion") value = Area(f.Name);
+					else if (f.Name == "poisonPuddleDS") value = Area(f.Name, effect: Effect.Poison);
 					else if (f.FieldType == typeof(GameObject) && (f.Name.EndsWith("PS") || f.Name.EndsWith("FX") || f.Name.Contains("Ps") || f.Name == "markPrefab" || f.Name == "moleSpawnPrefab"))
 						value = Child(enemy.gameObject, f.Name, typeof(ParticleSystem));
 					else if (f.FieldType == typeof(GameObject) && (f.Name.EndsWith("DS") || f.Name.Contains("Ds") || f.Name == "autoRotateRoot" || f.Name == "corruptedCrystal")) value = Bullet(f.Name);
@@ -446,14 +450,20 @@ namespace DorradexExample {
 			build?.Invoke(go);
 		});
 
-		// An area damage source (explosions, auras); a child when the owner holds it in place.
-		public static GameObject Area (string name, GameObject owner = null, Source source = Source.Enemy) {
+		// An area damage source (explosions, auras); a child when the owner holds it in place. One with an effect (cobwebs,
+		// puddles) lasts until its owner ends it, holds its effect on whoever stands in it and is sized by its range.
+		public static GameObject Area (string name, GameObject owner = null, Source source = Source.Enemy, Effect effect = Effect.None) {
 			Action<GameObject> build = go => {
 				go.layer = LayerMask.NameToLayer("Damage Source");
 				go.AddComponent<SphereCollider>();
 				AreaBehaviour a = go.AddComponent<AreaBehaviour>();
 				Set(a, "initialSource", source);
-				Set(a, "lifeTime", 0.5f);
+				Set(a, "initialEffect", effect);
+				if (effect != Effect.None) {
+					Set(a, "effectType", EffectType.OnStay);
+					go.GetComponent<SphereCollider>().radius = 1;
+				}
+				Set(a, "lifeTime", effect == Effect.None ? 0.5f : 0f);
 				Fill(a);
 			};
 			if (owner == null) return EngineHost.Prefab(name, build);

@@ -412,4 +412,53 @@ public class EnemyTests {
 		Assert.Equal(1, RunManager.Instance.GetWorldsCompleted());
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	// Standing by each enemy that slows or poisons (it holds its ground) until its effect lands: the blood leech's tongue,
+	// the creeper's cobwebs, the puddle of the ermit hit in its shell.
+	[Fact]
+	public void TonguesCobwebsAndPuddlesSlowAndPoisonThePlayer () {
+		PlayerBehaviour player = EnterWorld();
+		PlayerAlteredStates states = player.GetAlteredStates();
+		foreach (EnemyType type in new[] { EnemyType.BloodLeech, EnemyType.Creeper, EnemyType.Ermit }) {
+			EnemyBehaviour enemy = Spawn(type, new Vector3(0, 0, 3.5f));
+			enemy.transform.position = new Vector3(0, 0, 3.5f);
+			enemy.GetRotationRoot().localRotation = Quaternion.LookRotation(-Vector3.forward);
+			enemy.SetCanMove(false);
+			enemy.SetCanRotate(false);
+			Vector3 stand = Vector3.zero;
+			bool landed = false;
+			for (int i = 0; i < 900 && !landed; i++) {
+				player.transform.position = stand;
+				Host.Frames(1 / 60f);
+				if (type == EnemyType.Ermit && (bool)Host.Get(enemy, "isHiding") && stand == Vector3.zero) {
+					stand = enemy.transform.position + Vector3.right;
+					Hit(Boomerang(player), enemy.GetHitBox());
+				}
+				landed = type == EnemyType.Ermit ? states.IsPoisoned : states.IsSlowed;
+			}
+			Assert.True(landed, type.ToString());
+			enemy.ForceReceiveDamage(100000);
+			Frames(player, 3f);
+			Assert.False(states.IsSlowed || states.IsPoisoned);
+		}
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// The player's volatile effect: when it ends, the blast hurts the enemies beside it.
+	[Fact]
+	public void VolatileEnemysBlastHurtsItsNeighbours () {
+		PlayerBehaviour player = EnterWorld();
+		EnemyBehaviour volatileOne = Spawn(EnemyType.DummyBot, new Vector3(0, 0, 8)), neighbour = Spawn(EnemyType.DummyBot, new Vector3(1.5f, 0, 8));
+		volatileOne.SetCanMove(false);
+		neighbour.SetCanMove(false);
+		volatileOne.transform.position = new Vector3(0, 0, 8);
+		neighbour.transform.position = new Vector3(1.5f, 0, 8);
+		Frames(player, 1f);
+		var blasts = Heard<OnVolatileExplode>();
+		volatileOne.GetAlteredStates().ApplyVolatile(true);
+		Frames(player, 3.5f);
+		Assert.Single(blasts);
+		Assert.True(neighbour.GetCurrentHealth() < neighbour.GetMaxHealth());
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }

@@ -476,7 +476,7 @@ public class EnemyBehaviour : Entity
 
             eventBus.Publish(new OnEnemyHit(this, ds, damageReceived));
 
-            if (damageReceived > 0)
+            if (ds.GetDamage() > 0)
             {
                 HitEnemyFeedback();
                 HitEnemy(ds, damageReceived);
