@@ -503,7 +503,7 @@ namespace DorradexExample {
 			{ "BloodLeech", new[] { ("isShooting", new[] { "ShootEvent" }), ("Shoot Tongue", new[] { "ShootTongueEvent" }) } },
 			{ "Creeper", new[] { ("isShooting", new[] { "ShootEvent" }), ("ThrowEgg", new[] { "ThrowEggEvent" }) } },
 			{ "Blob", new[] { ("isShooting", new[] { "JumpEvent" }), ("Land", new[] { "ShootEvent" }) } },
-			{ "ShootingTentacle", new[] { ("isShooting", new[] { "ShootEvent" }), ("Hide", new[] { "DisableEntityEvent" }), ("Drown", new[] { "DisableEntityEvent" }) } },
+			{ "ShootingTentacle", new[] { ("isShooting", new[] { "ShootEvent" }), ("Hide", new[] { "DisableEntityEvent" }) } },
 			{ "ObeliskTurret", new[] { ("Shoot Ring", new[] { "ShootRingEvent" }), ("Shoot Fireworks", new[] { "ShootFireworksEvent" }), ("Hide", new[] { "DisableEntityEvent" }) } },
 			{ "Bastion", new[] { ("StartCharge", new[] { "ChargeEvent" }), ("Land", new[] { "BreakGroundEvent", "ShootDiscsEvent" }), ("ShootDisc", new[] { "ShootDiscEvent" }),
 				("SnakeStart", new[] { "ShootRingsEvent" }), ("SnakeShoot", new[] { "ShootSnakesEvent" }) } },
@@ -512,7 +512,10 @@ namespace DorradexExample {
 			{ "Spider", new[] { ("Shoot Spikes", new[] { "ShootSpikesEvent" }), ("Jump", new[] { "JumpEvent" }), ("Land", new[] { "LandEvent" }), ("Shoot", new[] { "ShootLineEvent" }) } },
 			{ "Centipede", new[] { ("Appear", new[] { "PlaySpawnFXEvent", "EndSpawnEvent" }), ("WaveShoot", new[] { "ShootHalfWaveEvent" }), ("Fall", new[] { "ShootJumpEvent" }),
 				("ShootRing", new[] { "ShootRingEvent" }), ("Chase", new[] { "ShootChaseEvent" }), ("Spawn", new[] { "PlaySpawnFXEvent" }) } },
-			// "!bool": the clip the animator enters as the bool turns false
+			{ "Turret", new[] { ("+turretMode", new[] { "ShootEvent" }) } },
+			{ "Serpent", new[] { ("Shoot", new[] { "ShootCirclesEvent" }), ("Enter Island", new[] { "SplashEvent" }), ("Strike", new[] { "StrikeShootEvent" }),
+				("SecondPhase", new[] { "EndSecondPhaseEvent" }) } },
+			// "!bool"/"+bool": the clip the animator enters as the bool turns false/true
 			{ "McQueen", new[] { ("Appear", new[] { "SpawnSmashEvent" }), ("StartSpin", new[] { "StartSpinEvent" }), ("RightSlash", new[] { "RightSlashEvent", "LeftSlashEvent", "StabEvent" }),
 				("RangeHit", new[] { "RangeHitEvent" }), ("FloorJump", new[] { "LandEvent", "PixelWallEvent" }), ("!isFlying", new[] { "LandEvent", "SpawnSmashEvent" }), ("ShootBounceBall", new[] { "ShootBounceBallEvent" }) } },
 			{ "RoboBot", new[] { ("Appear", new[] { "SpawnEffectEvent", "StartMoveEvent" }), ("!canRoll", new[] { "ChooseAttackEvent" }), ("ShootWaveStart", new[] { "ShootEvent" }),
@@ -523,7 +526,7 @@ namespace DorradexExample {
 		MonoBehaviour events;
 		(string state, string[] events)[] clips;
 		int plays;
-		readonly HashSet<string> wasOn = new HashSet<string>();
+		readonly HashSet<string> wasOther = new HashSet<string>();
 		readonly List<(float time, string name)> due = new List<(float, string)>();
 
 		void Awake () {
@@ -534,15 +537,15 @@ namespace DorradexExample {
 
 		void OnDisable () => due.Clear();
 
-		bool TurnedOff (string state) {
-			if (!anim.GetBool(state.Substring(1))) return wasOn.Remove(state);
-			wasOn.Add(state);
+		bool Turned (string state) {
+			if (anim.GetBool(state.Substring(1)) == (state[0] == '+')) return wasOther.Remove(state);
+			wasOther.Add(state);
 			return false;
 		}
 
 		void LateUpdate () {
 			foreach ((string state, string[] names) in clips) {
-				bool entered = state.StartsWith("!") ? TurnedOff(state) : anim.GetBool(state) || (anim.CurrentState == state && anim.Plays != plays);
+				bool entered = state[0] == '!' || state[0] == '+' ? Turned(state) : anim.GetBool(state) || (anim.CurrentState == state && anim.Plays != plays);
 				if (!entered) continue;
 				if (anim.GetBool(state)) anim.ResetTrigger(state);
 				for (int i = 0; i < names.Length; i++) due.Add((Time.time + EventTime * (i + 1), names[i]));

@@ -10,8 +10,8 @@ using static Game;
 using Scene = Dorradex.Managers.Scene;
 
 public class EnemyTests {
-	// A standard run from the start, into World1 as its selector does; the player stands in the initial room.
-	static PlayerBehaviour EnterWorld () {
+	// A standard run from the start, into a world (World1 unless named) as its selector does; the player stands in the initial room.
+	static PlayerBehaviour EnterWorld (Scene world = Scene.World1) {
 		Game.StartNew();
 		Host.Frames(4f);
 		Host.App.GetInputManager().SwitchInputMap("None");
@@ -19,9 +19,19 @@ public class EnemyTests {
 		Host.App.Load(Scene.Run);
 		Host.Frames(4f);
 		PressAnyKey(); // past the RunHub's first dialog
-		RunManager.Instance.LoadWorld(Scene.World1, 0.1f);
+		RunManager.Instance.LoadWorld(world, 0.1f);
 		Host.Frames(2f);
 		return RunManager.Instance.GetActivePlayer();
+	}
+
+	// Into the world's boss or miniboss room; the player walks into its cutscene trigger and the battle starts.
+	static BossRoomController EnterBossRoom (PlayerBehaviour player, RoomType type) {
+		WorldManager.Instance.TeleportToRoom(WorldManager.Instance.GetRandomRoom(type), RewardItemType.None);
+		Host.Frames(2f);
+		BossRoomController room = (BossRoomController)WorldManager.Instance.GetActiveRoom();
+		player.SetPosition(((Collider)Host.Get(room, "cutsceneTrigger")).transform.position);
+		Host.Frames(5f);
+		return room;
 	}
 
 	// Frames with the player standing still at the room's centre.
@@ -459,6 +469,46 @@ public class EnemyTests {
 		Frames(player, 3.5f);
 		Assert.Single(blasts);
 		Assert.True(neighbour.GetCurrentHealth() < neighbour.GetMaxHealth());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// World2's boss: the toxic tentacles die, their shooting tentacles drowned for its bullet wave, killed and respawned
+	// on the way, and the battle finishes.
+	[Fact]
+	public void ToxicTentaclesBattleFinishes () {
+		PlayerBehaviour player = EnterWorld(Scene.World2);
+		var finished = Heard<OnBossBattleFinished>();
+		player.SetGodMode(true);
+		Boss tentacles = ((List<Boss>)Host.Get(EnterBossRoom(player, RoomType.Boss), "bosses"))[0];
+		System.Func<string> attack = () => {
+			var attacks = (System.Collections.IList)Host.Get(tentacles, "availableAttacks");
+			int current = (int)Host.Get(tentacles, "currAttack");
+			return current < attacks.Count ? attacks[current].ToString() : "";
+		};
+		for (int i = 0; i < 120 && attack() != "b2BulletWave"; i++) Frames(player, 0.5f);
+		for (int i = 0; i < 120 && tentacles.GetCurrentHealth() > 0; i++) {
+			Frames(player, 0.5f);
+			if (i % 4 == 0) foreach (EnemyBehaviour e in WorldManager.Instance.GetWaveManager().GetActiveEnemies().ToList()) if (e != tentacles && e.CanReceiveDamage()) e.ForceReceiveDamage(10000);
+			if (i % 4 == 2 && tentacles.CanReceiveDamage()) tentacles.ForceReceiveDamage(tentacles.GetMaxHealth() * 0.1f);
+		}
+		Frames(player, 2f);
+		Assert.Single(finished);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// World2's miniboss: the serpent can be hit again once its second phase has started, and dies.
+	[Fact]
+	public void SerpentsSecondPhaseEndsAndItsBattleFinishes () {
+		PlayerBehaviour player = EnterWorld(Scene.World2);
+		var finished = Heard<OnBossBattleFinished>();
+		Boss serpent = ((List<Boss>)Host.Get(EnterBossRoom(player, RoomType.Miniboss), "bosses"))[0];
+		serpent.ForceReceiveDamage(serpent.GetMaxHealth() * 0.6f);
+		for (int i = 0; i < 60 && !serpent.IsInSecondPhase(); i++) Frames(player, 0.5f); // once its attack is over
+		Frames(player, 1f);
+		Assert.True(serpent.IsInSecondPhase() && serpent.CanReceiveDamage());
+		serpent.ForceReceiveDamage(serpent.GetMaxHealth());
+		Frames(player, 2f);
+		Assert.Single(finished);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 }

@@ -18,4 +18,9 @@ public class SerpentAnimationEvents : MonoBehaviour
     {
         owner.ShootStrike();
     }
+
+    private void EndSecondPhaseEvent()
+    {
+        owner.EndSpawn();
+    }
 }
