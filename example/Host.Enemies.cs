@@ -28,6 +28,9 @@ namespace DorradexExample {
 				});
 			}
 			EnemyPrefabs[(int)EnemyType.Jellyfish] = jelly;
+			// the blood leech's tongue stops at the player's hit box or an obstacle
+			EnemyPrefabs[(int)EnemyType.BloodLeech] = Enemy(EnemyType.BloodLeech, EnemyDifficulty.Normal, go =>
+				Set(go.GetComponent<BloodLeech>(), "collisionLayer", (LayerMask)LayerMask.GetMask("Player Combat", "Obstacles")));
 			foreach (EnemyType type in Enum.GetValues(typeof(EnemyType)))
 				if ((int)type < 100 && !EnemyPrefabs.ContainsKey((int)type)) EnemyPrefabs[(int)type] = Enemy(type, EnemyDifficulty.Normal);
 			foreach (EnemyType type in BossAttackNames.Keys) EnemyPrefabs[(int)type] = BossPrefab(type);
@@ -78,7 +81,7 @@ namespace DorradexExample {
 
 				EnemyAlteredStates states = go.AddComponent<EnemyAlteredStates>();
 				foreach (string allow in new[] { "allowFreeze", "allowWeak", "allowPurify", "allowVolatile", "allowRoot", "allowKnock" }) Set(states, allow, true);
-				Set(states, "volatileDS", Area("VolatileArea"));
+				Set(states, "volatileDS", Area("VolatileArea", source: Source.Player));
 				Fill(states);
 				Set(enemy, "alteredStates", states);
 				Set(enemy, "enemyHud", Hud(go));
@@ -153,7 +156,7 @@ namespace DorradexExample {
 			GameObject pod = Child(baseRoom, "ExitPod");
 			pod.layer = LayerMask.NameToLayer("Interactables");
 			pod.AddComponent<SphereCollider>().radius = 1.5f;
-			RunMake<RecallCapsule>(pod, null);
+			RunMake<RecallCapsule>(pod, null, capsule => Set(capsule, "hunterInteractive", Hunter(pod)));
 			pod.SetActive(false);
 			Set(room, "exitPod", pod);
 			Set(room, "bossSpawnDuration", 3f);
@@ -169,6 +172,17 @@ namespace DorradexExample {
 			build?.Invoke(room, list);
 			Fill(room);
 		});
+
+		// The hunter beside the exit pod, shown until the player has met it: its dialog 11 brings the reward orb.
+		static GameObject Hunter (GameObject pod) {
+			InteractiveDialog hunter = RunInteractable<InteractiveDialog>(pod, "Hunter", new Vector3(3, 0, 0), 1.5f);
+			DialogSO dialog = Dialog(11, "hunter");
+			dialog.interactableAfter = false;
+			dialog.SaveNarrativeShown = true;
+			Set(hunter, "dialog", dialog);
+			hunter.gameObject.SetActive(false);
+			return hunter.gameObject;
+		}
 
 		// The boss rush: the minibosses' and bosses' rooms in turn, a shop between stages, the final room last.
 		static void BossRushScene () {
@@ -389,13 +403,14 @@ namespace DorradexExample {
 					else if (f.Name == "cobwebDS" || f.Name == "cobwebEggDsPrefab") value = EngineHost.Prefab(f.Name, egg => {
 						CobwebEggBehaviour e = egg.AddComponent<CobwebEggBehaviour>();
 						Set(e, "initialSource", Source.Enemy);
-						Set(e, "cobwebArea", Area("CobwebArea", egg).GetComponent<AreaBehaviour>());
+						Set(e, "cobwebArea", Area("CobwebArea", egg, effect: Effect.Slow).GetComponent<AreaBehaviour>());
 						Fill(e);
 					});
 					else if (SpawnedEnemies.TryGetValue(f.Name, out EnemyType spawned))
 						value = f.FieldType == typeof(GameObject) ? (object)EnemyPrefabs[(int)spawned] : EnemyPrefabs[(int)spawned].GetComponent(f.FieldType);
 					else if (f.FieldType == typeof(AreaBehaviour)) value = Area(f.Name, enemy.gameObject).GetComponent<AreaBehaviour>();
 					else if (f.FieldType == typeof(GameObject) && f.Name == "enemyExplosion") value = Area(f.Name);
+					else if (f.Name == "poisonPuddleDS") value = Area(f.Name, effect: Effect.Poison);
 					else if (f.FieldType == typeof(GameObject) && (f.Name.EndsWith("PS") || f.Name.EndsWith("FX") || f.Name.Contains("Ps") || f.Name == "markPrefab" || f.Name == "moleSpawnPrefab"))
 						value = Child(enemy.gameObject, f.Name, typeof(ParticleSystem));
 					else if (f.FieldType == typeof(GameObject) && (f.Name.EndsWith("DS") || f.Name.Contains("Ds") || f.Name == "autoRotateRoot" || f.Name == "corruptedCrystal")) value = Bullet(f.Name);
@@ -431,14 +446,20 @@ namespace DorradexExample {
 			build?.Invoke(go);
 		});
 
-		// An area damage source (explosions, auras); a child when the owner holds it in place.
-		public static GameObject Area (string name, GameObject owner = null, Source source = Source.Enemy) {
+		// An area damage source (explosions, auras); a child when the owner holds it in place. One with an effect (cobwebs,
+		// puddles) lasts until its owner ends it, holds its effect on whoever stands in it and is sized by its range.
+		public static GameObject Area (string name, GameObject owner = null, Source source = Source.Enemy, Effect effect = Effect.None) {
 			Action<GameObject> build = go => {
 				go.layer = LayerMask.NameToLayer("Damage Source");
 				go.AddComponent<SphereCollider>();
 				AreaBehaviour a = go.AddComponent<AreaBehaviour>();
 				Set(a, "initialSource", source);
-				Set(a, "lifeTime", 0.5f);
+				Set(a, "initialEffect", effect);
+				if (effect != Effect.None) {
+					Set(a, "effectType", EffectType.OnStay);
+					go.GetComponent<SphereCollider>().radius = 1;
+				}
+				Set(a, "lifeTime", effect == Effect.None ? 0.5f : 0f);
 				Fill(a);
 			};
 			if (owner == null) return EngineHost.Prefab(name, build);
@@ -478,7 +499,7 @@ namespace DorradexExample {
 			{ "BloodLeech", new[] { ("isShooting", new[] { "ShootEvent" }), ("Shoot Tongue", new[] { "ShootTongueEvent" }) } },
 			{ "Creeper", new[] { ("isShooting", new[] { "ShootEvent" }), ("ThrowEgg", new[] { "ThrowEggEvent" }) } },
 			{ "Blob", new[] { ("isShooting", new[] { "JumpEvent" }), ("Land", new[] { "ShootEvent" }) } },
-			{ "ShootingTentacle", new[] { ("isShooting", new[] { "ShootEvent" }), ("Hide", new[] { "DisableEntityEvent" }), ("Drown", new[] { "DisableEntityEvent" }) } },
+			{ "ShootingTentacle", new[] { ("isShooting", new[] { "ShootEvent" }), ("Hide", new[] { "DisableEntityEvent" }) } },
 			{ "ObeliskTurret", new[] { ("Shoot Ring", new[] { "ShootRingEvent" }), ("Shoot Fireworks", new[] { "ShootFireworksEvent" }), ("Hide", new[] { "DisableEntityEvent" }) } },
 			{ "Bastion", new[] { ("StartCharge", new[] { "ChargeEvent" }), ("Land", new[] { "BreakGroundEvent", "ShootDiscsEvent" }), ("ShootDisc", new[] { "ShootDiscEvent" }),
 				("SnakeStart", new[] { "ShootRingsEvent" }), ("SnakeShoot", new[] { "ShootSnakesEvent" }) } },
@@ -487,7 +508,10 @@ namespace DorradexExample {
 			{ "Spider", new[] { ("Shoot Spikes", new[] { "ShootSpikesEvent" }), ("Jump", new[] { "JumpEvent" }), ("Land", new[] { "LandEvent" }), ("Shoot", new[] { "ShootLineEvent" }) } },
 			{ "Centipede", new[] { ("Appear", new[] { "PlaySpawnFXEvent", "EndSpawnEvent" }), ("WaveShoot", new[] { "ShootHalfWaveEvent" }), ("Fall", new[] { "ShootJumpEvent" }),
 				("ShootRing", new[] { "ShootRingEvent" }), ("Chase", new[] { "ShootChaseEvent" }), ("Spawn", new[] { "PlaySpawnFXEvent" }) } },
-			// "!bool": the clip the animator enters as the bool turns false
+			{ "Turret", new[] { ("+turretMode", new[] { "ShootEvent" }) } },
+			{ "Serpent", new[] { ("Shoot", new[] { "ShootCirclesEvent" }), ("Enter Island", new[] { "SplashEvent" }), ("Strike", new[] { "StrikeShootEvent" }),
+				("SecondPhase", new[] { "EndSecondPhaseEvent" }) } },
+			// "!bool"/"+bool": the clip the animator enters as the bool turns false/true
 			{ "McQueen", new[] { ("Appear", new[] { "SpawnSmashEvent" }), ("StartSpin", new[] { "StartSpinEvent" }), ("RightSlash", new[] { "RightSlashEvent", "LeftSlashEvent", "StabEvent" }),
 				("RangeHit", new[] { "RangeHitEvent" }), ("FloorJump", new[] { "LandEvent", "PixelWallEvent" }), ("!isFlying", new[] { "LandEvent", "SpawnSmashEvent" }), ("ShootBounceBall", new[] { "ShootBounceBallEvent" }) } },
 			{ "RoboBot", new[] { ("Appear", new[] { "SpawnEffectEvent", "StartMoveEvent" }), ("!canRoll", new[] { "ChooseAttackEvent" }), ("ShootWaveStart", new[] { "ShootEvent" }),
@@ -498,7 +522,7 @@ namespace DorradexExample {
 		MonoBehaviour events;
 		(string state, string[] events)[] clips;
 		int plays;
-		readonly HashSet<string> wasOn = new HashSet<string>();
+		readonly HashSet<string> wasOther = new HashSet<string>();
 		readonly List<(float time, string name)> due = new List<(float, string)>();
 
 		void Awake () {
@@ -509,15 +533,15 @@ namespace DorradexExample {
 
 		void OnDisable () => due.Clear();
 
-		bool TurnedOff (string state) {
-			if (!anim.GetBool(state.Substring(1))) return wasOn.Remove(state);
-			wasOn.Add(state);
+		bool Turned (string state) {
+			if (anim.GetBool(state.Substring(1)) == (state[0] == '+')) return wasOther.Remove(state);
+			wasOther.Add(state);
 			return false;
 		}
 
 		void LateUpdate () {
 			foreach ((string state, string[] names) in clips) {
-				bool entered = state.StartsWith("!") ? TurnedOff(state) : anim.GetBool(state) || (anim.CurrentState == state && anim.Plays != plays);
+				bool entered = state[0] == '!' || state[0] == '+' ? Turned(state) : anim.GetBool(state) || (anim.CurrentState == state && anim.Plays != plays);
 				if (!entered) continue;
 				if (anim.GetBool(state)) anim.ResetTrigger(state);
 				for (int i = 0; i < names.Length; i++) due.Add((Time.time + EventTime * (i + 1), names[i]));

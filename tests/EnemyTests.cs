@@ -10,8 +10,8 @@ using static Game;
 using Scene = Dorradex.Managers.Scene;
 
 public class EnemyTests {
-	// A standard run from the start, into World1 as its selector does; the player stands in the initial room.
-	static PlayerBehaviour EnterWorld () {
+	// A standard run from the start, into a world (World1 unless named) as its selector does; the player stands in the initial room.
+	static PlayerBehaviour EnterWorld (Scene world = Scene.World1) {
 		Game.StartNew();
 		Host.Frames(4f);
 		Host.App.GetInputManager().SwitchInputMap("None");
@@ -19,9 +19,19 @@ public class EnemyTests {
 		Host.App.Load(Scene.Run);
 		Host.Frames(4f);
 		PressAnyKey(); // past the RunHub's first dialog
-		RunManager.Instance.LoadWorld(Scene.World1, 0.1f);
+		RunManager.Instance.LoadWorld(world, 0.1f);
 		Host.Frames(2f);
 		return RunManager.Instance.GetActivePlayer();
+	}
+
+	// Into the world's boss or miniboss room; the player walks into its cutscene trigger and the battle starts.
+	static BossRoomController EnterBossRoom (PlayerBehaviour player, RoomType type) {
+		WorldManager.Instance.TeleportToRoom(WorldManager.Instance.GetRandomRoom(type), RewardItemType.None);
+		Host.Frames(2f);
+		BossRoomController room = (BossRoomController)WorldManager.Instance.GetActiveRoom();
+		player.SetPosition(((Collider)Host.Get(room, "cutsceneTrigger")).transform.position);
+		Host.Frames(5f);
+		return room;
 	}
 
 	// Frames with the player standing still at the room's centre.
@@ -356,5 +366,149 @@ public class EnemyTests {
 		Frames(player, 3f);
 		Assert.Equal(RoomType.Shop, WorldManager.Instance.GetActiveRoom().GetRoomType());
 		Assert.Contains(Object.FindObjectsOfType<RewardOrb>(), o => o.gameObject.activeInHierarchy && o.transform.parent == WorldManager.Instance.GetEnemyRoot());
+	}
+
+	// A new game's first world, room by room to its boss; the hunter waits by the exit pod, its dialog brings the orb, and
+	// once the orb is taken the pod leaves for the run hub.
+	[Fact]
+	public void NewGamesFirstBossLeadsThroughTheHuntersDialogAndOrbToTheCapsuleBackToTheRunHub () {
+		Game.StartNew();
+		Host.Frames(4f);
+		Host.App.GetInputManager().SwitchInputMap("None");
+		Host.App.SetGameMode(GameMode.Standard);
+		Host.App.Load(Scene.Run);
+		Host.Frames(4f);
+		PressAnyKey();
+		Host.Frames(1f);
+		Interact(Object.FindObjectsOfType<WorldSelector>().First(s => (Scene)Host.Get(s, "scene") == Scene.World1));
+		Host.Frames(6f);
+		Interact(Object.FindObjectOfType<ExitRoomInteractiveObject>());
+		Host.Frames(3f);
+		TreeMapManager map = RunManager.Instance.GetTreeMapManager();
+		while (map.GetCurrentNode().GetConnectedNodes()[0].GetRoomType() != RoomType.Boss) {
+			Click(map.GetCurrentNode().GetConnectedNodes().First(n => n.GetRoomType() == RoomType.Cells && !n.HasAnomaly()));
+			Host.Frames(4f);
+			for (int i = 0; i < 30 && Object.FindObjectOfType<RewardOrb>() == null; i++) {
+				foreach (EnemyBehaviour enemy in WorldManager.Instance.GetWaveManager().GetActiveEnemies().ToList()) enemy.ForceReceiveDamage(100000);
+				Host.Frames(1f);
+			}
+			Interact(Object.FindObjectOfType<RewardOrb>());
+			Host.Frames(5f);
+		}
+		Click(map.GetCurrentNode().GetConnectedNodes()[0]);
+		Host.Frames(3f);
+		BossRoomController room = (BossRoomController)WorldManager.Instance.GetActiveRoom();
+		PlayerBehaviour player = RunManager.Instance.GetActivePlayer();
+		player.SetPosition(((Collider)Host.Get(room, "cutsceneTrigger")).transform.position);
+		Host.Frames(5f);
+		foreach (Boss boss in (List<Boss>)Host.Get(room, "bosses")) boss.ForceReceiveDamage(boss.GetMaxHealth());
+		Host.Frames(3f);
+		Assert.Null(Object.FindObjectOfType<RewardOrb>());
+
+		Interact(Object.FindObjectsOfType<InteractiveDialog>().Single(d => d.gameObject.activeInHierarchy));
+		Host.Frames(1f);
+		PressAnyKey();
+		Host.Frames(1f);
+		Assert.True(Host.App.GetProgressionManager().IsNarrativeShown(11));
+		RewardOrb orb = Object.FindObjectOfType<RewardOrb>();
+		Assert.Equal(RewardItemType.Nucleolus, orb.GetRewardType());
+		Interact(orb);
+		Host.Frames(2f);
+		RunManager.Instance.GetDnaBoardManager().GetDnaBoardUIManager().GetMutationSelection().DiscardChoicesButton();
+		Host.Frames(1f);
+		Interact(Object.FindObjectOfType<RecallCapsule>());
+		Host.Frames(6f);
+		Assert.Equal(Scene.RunHub, Host.App.GetCurrentAdditiveScene());
+		Assert.Equal(1, RunManager.Instance.GetWorldsCompleted());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// Standing by each enemy that slows or poisons (it holds its ground) until its effect lands: the blood leech's tongue,
+	// the creeper's cobwebs, the puddle of the ermit hit in its shell.
+	[Fact]
+	public void TonguesCobwebsAndPuddlesSlowAndPoisonThePlayer () {
+		PlayerBehaviour player = EnterWorld();
+		PlayerAlteredStates states = player.GetAlteredStates();
+		foreach (EnemyType type in new[] { EnemyType.BloodLeech, EnemyType.Creeper, EnemyType.Ermit }) {
+			EnemyBehaviour enemy = Spawn(type, new Vector3(0, 0, 3.5f));
+			enemy.transform.position = new Vector3(0, 0, 3.5f);
+			enemy.GetRotationRoot().localRotation = Quaternion.LookRotation(-Vector3.forward);
+			enemy.SetCanMove(false);
+			enemy.SetCanRotate(false);
+			Vector3 stand = Vector3.zero;
+			bool landed = false;
+			for (int i = 0; i < 900 && !landed; i++) {
+				player.transform.position = stand;
+				Host.Frames(1 / 60f);
+				if (type == EnemyType.Ermit && (bool)Host.Get(enemy, "isHiding") && stand == Vector3.zero) {
+					stand = enemy.transform.position + Vector3.right;
+					Hit(Boomerang(player), enemy.GetHitBox());
+				}
+				landed = type == EnemyType.Ermit ? states.IsPoisoned : states.IsSlowed;
+			}
+			Assert.True(landed, type.ToString());
+			enemy.ForceReceiveDamage(100000);
+			Frames(player, 3f);
+			Assert.False(states.IsSlowed || states.IsPoisoned);
+		}
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// The player's volatile effect: when it ends, the blast hurts the enemies beside it.
+	[Fact]
+	public void VolatileEnemysBlastHurtsItsNeighbours () {
+		PlayerBehaviour player = EnterWorld();
+		EnemyBehaviour volatileOne = Spawn(EnemyType.DummyBot, new Vector3(0, 0, 8)), neighbour = Spawn(EnemyType.DummyBot, new Vector3(1.5f, 0, 8));
+		volatileOne.SetCanMove(false);
+		neighbour.SetCanMove(false);
+		volatileOne.transform.position = new Vector3(0, 0, 8);
+		neighbour.transform.position = new Vector3(1.5f, 0, 8);
+		Frames(player, 1f);
+		var blasts = Heard<OnVolatileExplode>();
+		volatileOne.GetAlteredStates().ApplyVolatile(true);
+		Frames(player, 3.5f);
+		Assert.Single(blasts);
+		Assert.True(neighbour.GetCurrentHealth() < neighbour.GetMaxHealth());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// World2's boss: the toxic tentacles die, their shooting tentacles drowned for its bullet wave, killed and respawned
+	// on the way, and the battle finishes.
+	[Fact]
+	public void ToxicTentaclesBattleFinishes () {
+		PlayerBehaviour player = EnterWorld(Scene.World2);
+		var finished = Heard<OnBossBattleFinished>();
+		player.SetGodMode(true);
+		Boss tentacles = ((List<Boss>)Host.Get(EnterBossRoom(player, RoomType.Boss), "bosses"))[0];
+		System.Func<string> attack = () => {
+			var attacks = (System.Collections.IList)Host.Get(tentacles, "availableAttacks");
+			int current = (int)Host.Get(tentacles, "currAttack");
+			return current < attacks.Count ? attacks[current].ToString() : "";
+		};
+		for (int i = 0; i < 120 && attack() != "b2BulletWave"; i++) Frames(player, 0.5f);
+		for (int i = 0; i < 120 && tentacles.GetCurrentHealth() > 0; i++) {
+			Frames(player, 0.5f);
+			if (i % 4 == 0) foreach (EnemyBehaviour e in WorldManager.Instance.GetWaveManager().GetActiveEnemies().ToList()) if (e != tentacles && e.CanReceiveDamage()) e.ForceReceiveDamage(10000);
+			if (i % 4 == 2 && tentacles.CanReceiveDamage()) tentacles.ForceReceiveDamage(tentacles.GetMaxHealth() * 0.1f);
+		}
+		Frames(player, 2f);
+		Assert.Single(finished);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// World2's miniboss: the serpent can be hit again once its second phase has started, and dies.
+	[Fact]
+	public void SerpentsSecondPhaseEndsAndItsBattleFinishes () {
+		PlayerBehaviour player = EnterWorld(Scene.World2);
+		var finished = Heard<OnBossBattleFinished>();
+		Boss serpent = ((List<Boss>)Host.Get(EnterBossRoom(player, RoomType.Miniboss), "bosses"))[0];
+		serpent.ForceReceiveDamage(serpent.GetMaxHealth() * 0.6f);
+		for (int i = 0; i < 60 && !serpent.IsInSecondPhase(); i++) Frames(player, 0.5f); // once its attack is over
+		Frames(player, 1f);
+		Assert.True(serpent.IsInSecondPhase() && serpent.CanReceiveDamage());
+		serpent.ForceReceiveDamage(serpent.GetMaxHealth());
+		Frames(player, 2f);
+		Assert.Single(finished);
+		Assert.Empty(EngineHost.Exceptions);
 	}
 }
