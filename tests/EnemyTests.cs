@@ -29,9 +29,15 @@ public class EnemyTests {
 		WorldManager.Instance.TeleportToRoom(WorldManager.Instance.GetRandomRoom(type), RewardItemType.None);
 		Host.Frames(2f);
 		BossRoomController room = (BossRoomController)WorldManager.Instance.GetActiveRoom();
-		player.SetPosition(((Collider)Host.Get(room, "cutsceneTrigger")).transform.position);
+		WalkIn(player, room);
 		Host.Frames(5f);
 		return room;
+	}
+
+	// The player walks into the boss room's cutscene trigger (the start's contacts meet them).
+	static void WalkIn (PlayerBehaviour player, BossRoomController room) {
+		player.SetPosition(((Collider)Host.Get(room, "cutsceneTrigger")).transform.position);
+		Host.Frames(0.1f);
 	}
 
 	// Frames with the player standing still at the room's centre.
@@ -121,7 +127,7 @@ public class EnemyTests {
 		List<Boss> bosses = (List<Boss>)Host.Get(room, "bosses");
 		Assert.All(bosses, b => Assert.False(b.gameObject.activeSelf));
 
-		Host.Touch((Collider)Host.Get(room, "cutsceneTrigger"), player.GetComponent<Collider>());
+		WalkIn(player, room);
 		Frames(player, 4f);
 		Assert.Equal(new[] { "started Bastion" }, events);
 		Assert.All(bosses, b => Assert.True(b.gameObject.activeSelf && b.CanReceiveDamage()));
@@ -153,7 +159,7 @@ public class EnemyTests {
 			WorldManager.Instance.TeleportToRoom(prefab, RewardItemType.None);
 			Frames(player, 1f);
 			BossRoomController room = (BossRoomController)WorldManager.Instance.GetActiveRoom();
-			Host.Touch((Collider)Host.Get(room, "cutsceneTrigger"), player.GetComponent<Collider>());
+			WalkIn(player, room);
 			Boss boss = ((List<Boss>)Host.Get(room, "bosses"))[0];
 			System.Func<bool> attacked = () => shots.Contains(boss.GetDamageSourceId())
 				&& (type == EnemyType.McQueen || WorldManager.Instance.GetWaveManager().GetActiveEnemies().Any(e => e.GetEnemyType() == EnemyType.ExplosiveBot));
@@ -309,7 +315,7 @@ public class EnemyTests {
 		Frames(player, 1f);
 		BossRoomController room = (BossRoomController)WorldManager.Instance.GetActiveRoom();
 		Assert.IsType<FinalBossRoomController>(room);
-		Host.Touch((Collider)Host.Get(room, "cutsceneTrigger"), player.GetComponent<Collider>());
+		WalkIn(player, room);
 		Frames(player, 4f);
 		Defeat(player, () => events.Contains("finished CrystalShell"));
 		Frames(player, 2f);
@@ -352,7 +358,7 @@ public class EnemyTests {
 			Click(map.GetCurrentNode().GetConnectedNodes()[0]);
 			Frames(player, 3f);
 			BossRoomController room = (BossRoomController)WorldManager.Instance.GetActiveRoom();
-			Host.Touch((Collider)Host.Get(room, "cutsceneTrigger"), player.GetComponent<Collider>());
+			WalkIn(player, room);
 			Frames(player, 5f);
 			Defeat(player, () => events.Count == battle);
 			Frames(player, 4f);
