@@ -12,16 +12,21 @@ using Scene = Dorradex.Managers.Scene;
 public class EnemyTests {
 	// A standard run from the start, into a world (World1 unless named) as its selector does; the player stands in the initial room.
 	static PlayerBehaviour EnterWorld (Scene world = Scene.World1) {
-		Game.StartNew();
-		Host.Frames(4f);
-		Host.App.GetInputManager().SwitchInputMap("None");
-		Host.App.SetGameMode(GameMode.Standard);
-		Host.App.Load(Scene.Run);
-		Host.Frames(4f);
+		StartRun(GameMode.Standard);
 		PressAnyKey(); // past the RunHub's first dialog
 		RunManager.Instance.LoadWorld(world, 0.1f);
 		Host.Frames(2f);
 		return RunManager.Instance.GetActivePlayer();
+	}
+
+	// A new game from the start, a run of the mode launched.
+	static void StartRun (GameMode mode) {
+		Game.StartNew();
+		Host.Frames(4f);
+		Host.App.GetInputManager().SwitchInputMap("None");
+		Host.App.SetGameMode(mode);
+		Host.App.Load(Scene.Run);
+		Host.Frames(4f);
 	}
 
 	// Into the world's boss or miniboss room; the player walks into its cutscene trigger and the battle starts.
@@ -340,12 +345,8 @@ public class EnemyTests {
 
 	[Fact]
 	public void BossRushTakesItsBossRoomsInTurnAndItsSecondStageBringsTheShopReward () {
-		Game.StartNew();
-		Host.Frames(4f);
-		Host.App.GetInputManager().SwitchInputMap("None");
-		Host.App.SetGameMode(GameMode.BossRush);
-		Host.App.Load(Scene.Run);
-		Host.Frames(6f);
+		StartRun(GameMode.BossRush);
+		Host.Frames(2f);
 		PlayerBehaviour player = RunManager.Instance.GetActivePlayer();
 		var events = new List<string>();
 		Host.App.GetEventManager().Subscribe<OnBossBattleFinished>(e => events.Add(e.Boss.GetEnemyType().ToString()));
@@ -378,12 +379,7 @@ public class EnemyTests {
 	// once the orb is taken the pod leaves for the run hub.
 	[Fact]
 	public void NewGamesFirstBossLeadsThroughTheHuntersDialogAndOrbToTheCapsuleBackToTheRunHub () {
-		Game.StartNew();
-		Host.Frames(4f);
-		Host.App.GetInputManager().SwitchInputMap("None");
-		Host.App.SetGameMode(GameMode.Standard);
-		Host.App.Load(Scene.Run);
-		Host.Frames(4f);
+		StartRun(GameMode.Standard);
 		PressAnyKey();
 		Host.Frames(1f);
 		Interact(Object.FindObjectsOfType<WorldSelector>().First(s => (Scene)Host.Get(s, "scene") == Scene.World1));
@@ -405,7 +401,7 @@ public class EnemyTests {
 		Host.Frames(3f);
 		BossRoomController room = (BossRoomController)WorldManager.Instance.GetActiveRoom();
 		PlayerBehaviour player = RunManager.Instance.GetActivePlayer();
-		player.SetPosition(((Collider)Host.Get(room, "cutsceneTrigger")).transform.position);
+		WalkIn(player, room);
 		Host.Frames(5f);
 		foreach (Boss boss in (List<Boss>)Host.Get(room, "bosses")) boss.ForceReceiveDamage(boss.GetMaxHealth());
 		Host.Frames(3f);
