@@ -11,10 +11,13 @@ using Scene = Dorradex.Managers.Scene;
 public static class Game {
 	public static void StartNew () {
 		Environment.SetEnvironmentVariable("DORRADEX_DATA", Path.Combine(Path.GetTempPath(), "DorradexTests", Guid.NewGuid().ToString("N")));
-		Host.Start();
+		Restart();
 	}
 
-	public static void Restart () => Host.Start();
+	public static void Restart () {
+		Host.Start();
+		UnityEngine.Random.InitState(1); // the game seeds from the clock: each run of a test meets the same rooms and enemies
+	}
 
 	public static Scene Active => (Scene)UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex;
 

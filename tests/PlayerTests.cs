@@ -43,6 +43,13 @@ public class PlayerTests : IDisposable {
 		return RunManager.Instance.GetActivePlayer();
 	}
 
+	// A specimen in a combat room whose enemies can't kill it before its test is done (Dies takes that back).
+	PlayerBehaviour Fighter (CharacterType type) {
+		PlayerBehaviour player = StartRun(type);
+		player.SetGodMode(true);
+		return player;
+	}
+
 	static InputAction Action (string name) => Host.App.GetInputManager().GetInputMap("Game").FindAction(name);
 
 	// The right stick toward a point on the floor, through the camera's axes as PlayerControllerAim reads them.
@@ -123,6 +130,7 @@ public class PlayerTests : IDisposable {
 
 	// Healed to full, a hit takes HP; at 0 the run finishes and the death screen loads.
 	static void Dies (PlayerBehaviour player) {
+		player.SetGodMode(false);
 		player.Heal(1000);
 		Assert.Equal(player.GetMaxHealth(), player.GetCurrentHealth());
 		player.ForceReceiveDamage(30, true);
@@ -165,7 +173,7 @@ public class PlayerTests : IDisposable {
 
 	[Fact]
 	public void Eradicator () {
-		Eradicator player = (Eradicator)StartRun(CharacterType.Eradicator);
+		Eradicator player = (Eradicator)Fighter(CharacterType.Eradicator);
 		Moves(player);
 		EnemyBehaviour enemy = Target(player, new Vector3(5, 0, 0));
 		Hits(player, enemy, () => Press("Attack"));
@@ -187,7 +195,7 @@ public class PlayerTests : IDisposable {
 
 	[Fact]
 	public void Slasher () {
-		Slasher player = (Slasher)StartRun(CharacterType.Slasher);
+		Slasher player = (Slasher)Fighter(CharacterType.Slasher);
 		Moves(player);
 		EnemyBehaviour enemy = Target(player, new Vector3(2, 0, 0));
 		Hits(player, enemy, () => Press("Attack"));
@@ -205,7 +213,7 @@ public class PlayerTests : IDisposable {
 
 	[Fact]
 	public void Gunslinger () {
-		Gunslinger player = (Gunslinger)StartRun(CharacterType.Gunslinger);
+		Gunslinger player = (Gunslinger)Fighter(CharacterType.Gunslinger);
 		Moves(player);
 		EnemyBehaviour enemy = Target(player, new Vector3(5, 0, 0));
 		Hits(player, enemy, () => Press("Attack", 0.3f));
@@ -220,7 +228,7 @@ public class PlayerTests : IDisposable {
 
 	[Fact]
 	public void Spark () {
-		Spark player = (Spark)StartRun(CharacterType.Spark);
+		Spark player = (Spark)Fighter(CharacterType.Spark);
 		Moves(player);
 		EnemyBehaviour enemy = Target(player, new Vector3(3, 0, 0));
 		Hits(player, enemy, () => Press("Attack", 1f));
@@ -244,7 +252,7 @@ public class PlayerTests : IDisposable {
 
 	[Fact]
 	public void Lightfist () {
-		Lightfist player = (Lightfist)StartRun(CharacterType.Lightfist);
+		Lightfist player = (Lightfist)Fighter(CharacterType.Lightfist);
 		Moves(player);
 		EnemyBehaviour enemy = Target(player, new Vector3(4, 0, 0));
 		Hits(player, enemy, () => Press("Attack"));
@@ -258,7 +266,7 @@ public class PlayerTests : IDisposable {
 
 	[Fact]
 	public void Corrupted () {
-		Corrupted player = (Corrupted)StartRun(CharacterType.Corrupted);
+		Corrupted player = (Corrupted)Fighter(CharacterType.Corrupted);
 		Moves(player);
 		EnemyBehaviour enemy = Target(player, new Vector3(2.5f, 0, 0));
 		Hits(player, enemy, () => Press("Attack"));
