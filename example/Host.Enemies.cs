@@ -187,18 +187,11 @@ namespace DorradexExample {
 		// The boss rush: the minibosses' and bosses' rooms in turn, a shop between stages, the final room last.
 		static void BossRushScene () {
 			GameObject root = new GameObject("BossRush");
-			WaveManager waves = Child(root, "WaveManager").AddComponent<WaveManager>();
-			Set(waves, "enemiesLibrary", EnemiesLibrary());
+			BossRushWorldManager world = RunWorldManager<BossRushWorldManager>(root);
 			GameObject rewardSpawn = Child(root, "RewardSpawn");
 			BossRushManager rush = Child(root, "BossRushManager").AddComponent<BossRushManager>();
 			Set(rush, "rewardSpawn", rewardSpawn.transform);
 			Set(rush, "rewardOrbPrefab", RewardsLibrary().rewards[0].rewardPrefab.GetComponent<RewardOrb>());
-			BossRushWorldManager world = Child(root, "WorldManager").AddComponent<BossRushWorldManager>();
-			Set(world, "waveManager", waves);
-			Set(world, "worldRoot", Child(root, "WorldRoot").transform);
-			Set(world, "enemyRoot", Child(root, "EnemyRoot").transform);
-			Set(world, "combatRoomPrefabs", new List<GameObject>());
-			Set(world, "survivalRoomPrefabs", new List<GameObject>());
 			Set(world, "initialRoomPrefab", InitialRoom("BossRushInitial"));
 			Set(world, "shopRoomPrefab", ShopRoom("BossRushShop", false));
 			Set(world, "bossRoomPrefab", RushRoom(FinalRoom(), World.Final));

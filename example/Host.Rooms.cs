@@ -397,7 +397,7 @@ namespace DorradexExample {
 		// points, the score text and the nexus bar.
 		static void SurvivalScene () {
 			GameObject root = new GameObject("SurvivalChamber");
-			WorldManager world = RunWorldManager(root, "SurvivalChamber");
+			WorldManager world = RunWorldManager<WorldManager>(root);
 			Set(world, "initialRoomPrefab", Chamber("Chamber"));
 			BuildParts("SurvivalChamber", root);
 		}

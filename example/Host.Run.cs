@@ -243,7 +243,7 @@ namespace DorradexExample {
 		// ---------- RunHub ----------
 		static void RunHubScene () {
 			GameObject root = new GameObject("RunHub");
-			RunWorldManager(root, null);
+			RunWorldManager<WorldManager>(root);
 			List<WorldCapsule> capsules = new List<WorldCapsule>();
 			List<GameObject> virus = new List<GameObject>();
 			VirusStrainScreen strains = VirusStrains(root, false);
@@ -290,17 +290,17 @@ namespace DorradexExample {
 		// ---------- Worlds ----------
 		static void WorldScene (Scene scene) {
 			GameObject root = new GameObject(scene.ToString());
-			WorldManager world = RunWorldManager(root, scene.ToString());
+			WorldManager world = RunWorldManager<WorldManager>(root);
 			Set(world, "combatRoomPrefabs", new List<GameObject> { CombatRoom(scene + "Combat0"), CombatRoom(scene + "Combat1") });
 			Set(world, "survivalRoomPrefabs", new List<GameObject> { CombatRoom(scene + "Survival0") });
 			Set(world, "initialRoomPrefab", InitialRoom(scene + "Initial"));
 			BuildParts(scene.ToString(), root);
 		}
 
-		static WorldManager RunWorldManager (GameObject root, string name) {
+		static T RunWorldManager<T> (GameObject root) where T : WorldManager {
 			WaveManager waves = Child(root, "WaveManager").AddComponent<WaveManager>();
 			Set(waves, "enemiesLibrary", EnemiesLibrary());
-			WorldManager world = Child(root, "WorldManager").AddComponent<WorldManager>();
+			T world = Child(root, "WorldManager").AddComponent<T>();
 			Set(world, "waveManager", waves);
 			Set(world, "worldRoot", Child(root, "WorldRoot").transform);
 			Set(world, "enemyRoot", Child(root, "EnemyRoot").transform);
