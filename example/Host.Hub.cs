@@ -24,6 +24,18 @@ namespace DorradexExample {
 			RegisterScene(Scene.Hub, HubScene);
 			RegisterScene(Scene.Death, DeathScene);
 			AddPart("Run", RunUI);
+			foreach (SystemLanguage language in Languages) EngineHost.RegisterResource("Localization/" + language, Fonts());
+		}
+
+		// The languages the settings offer (setting 30), each with its font package in Resources/Localization.
+		static readonly SystemLanguage[] Languages = { SystemLanguage.English, SystemLanguage.Spanish, SystemLanguage.Russian, SystemLanguage.French, SystemLanguage.German,
+			SystemLanguage.Portuguese, SystemLanguage.ChineseTraditional, SystemLanguage.ChineseSimplified, SystemLanguage.Japanese };
+
+		// A font package with a blank font for each text style.
+		static FontPackage Fonts () {
+			FontPackage package = ScriptableObject.CreateInstance<FontPackage>();
+			foreach (TextStyle style in Enum.GetValues(typeof(TextStyle))) ((List<StyleFont>)Get(package, "fonts")).Add(new StyleFont { style = style, font = ScriptableObject.CreateInstance<TMP_FontAsset>() });
+			return package;
 		}
 
 		// AppController's character data: prefab from the player area, names, ability keys and colour.
@@ -52,7 +64,8 @@ namespace DorradexExample {
 			GameObject root = new GameObject("StartCanvas");
 			StartMenu menu = Make<StartMenu>(root, "StartMenu");
 			Set(menu, "credits", CreditsScreen(root, menu));
-			Set(menu, "screenButtons", new List<GameObject> { Child(menu.gameObject, "CreditsButton") });
+			OnClick(Child(menu.gameObject, "PlayButton"), menu.PlayButton);
+			Set(menu, "screenButtons", new List<GameObject> { OnClick(Child(menu.gameObject, "CreditsButton"), menu.CreditsButton).gameObject });
 			BuildParts("Start", root);
 		}
 
@@ -87,8 +100,12 @@ namespace DorradexExample {
 
 			PauseHubUI pause = Make<PauseHubUI>(canvas, "PauseHub");
 			SettingsMenu settings = BuildSettings(pause.gameObject);
-			Set(pause, "pause", Make<UIScreen>(pause.gameObject, "PausePanel"));
+			UIScreen pausePanel = Make<UIScreen>(pause.gameObject, "PausePanel");
+			Set(pause, "pause", pausePanel);
 			Set(pause, "settings", settings);
+			OnClick(Child(pausePanel.gameObject, "SettingsButton"), pause.OpenSettingsButton);
+			OnClick(Child(pausePanel.gameObject, "MainMenuButton"), ui.GoToMainMenu);
+			OnClick(Child(pausePanel.gameObject, "QuitButton"), ui.QuitGame);
 
 			HubRunStart runStart = Interactable<HubRunStart>(root, "RunStart", new Vector3(0, 0, 10));
 			Set(runStart, "virusStrains", BuildRunLauncher(canvas, runStart));
@@ -100,7 +117,7 @@ namespace DorradexExample {
 			Set(ui, "dialogController", dialog);
 			Set(ui, "characterSelection", selection);
 			Set(ui, "collector", collector);
-			Set(ui, "hunter", Make<UIScreen>(canvas, "Hunter"));
+			Set(ui, "hunter", Make<UIMainScreen>(canvas, "Hunter"));
 			Set(ui, "hubUpgrades", shop);
 			Set(ui, "pauseScreen", pause);
 			Set(ui, "settings", settings);
@@ -179,7 +196,7 @@ namespace DorradexExample {
 
 		// The dialog screen's answer buttons (as many as a block's decisions): each chooses its answer.
 		public static void AnswerButtons (DialogController dialog) {
-			for (int i = 0; i < 2; i++) UnityEditor.Events.UnityEventTools.AddIntPersistentListener(Child(dialog.gameObject, "Answer" + i).AddComponent<Button>().onClick, dialog.ChooseAnswer, i);
+			for (int i = 0; i < 2; i++) OnClick(Child(dialog.gameObject, "Answer" + i), dialog.ChooseAnswer, i);
 		}
 
 		// A dialog asset: its key, narrative id and blocks (lines without answers).
@@ -213,7 +230,10 @@ namespace DorradexExample {
 		static HubUpgradesShopUI BuildUpgradesShop (GameObject canvas, UpgradesShopInteractable interactable) {
 			HubUpgradesShopUI shop = Make<HubUpgradesShopUI>(canvas, "UpgradesShop");
 			Set(shop, "interactableObject", interactable);
-			Set(shop, "buttonsScreen", Make<UIScreen>(shop.gameObject, "Buttons"));
+			UIScreen buttons = Make<UIScreen>(shop.gameObject, "Buttons");
+			Set(shop, "buttonsScreen", buttons);
+			OnClick(Child(buttons.gameObject, "PermanentButton"), shop.OpenPermanentScreen);
+			OnClick(Child(buttons.gameObject, "ActivatedButton"), shop.OpenActivatedScreen);
 			Set(shop, "activatedScreen", Make<UIScreen>(shop.gameObject, "Activated"));
 			Set(shop, "permanentScreen", Make<UIScreen>(shop.gameObject, "Permanent"));
 			var groups = new List<ActivatedUpgradesGroup>();
@@ -241,11 +261,20 @@ namespace DorradexExample {
 		static EnterRunUIController BuildRunLauncher (GameObject canvas, HubRunStart runStart) {
 			EnterRunUIController launcher = Make<EnterRunUIController>(canvas, "EnterRun");
 			Set(launcher, "interactableObject", runStart);
-			Set(launcher, "mainScreen", Make<UIScreen>(launcher.gameObject, "Main"));
+			UIScreen main = Make<UIScreen>(launcher.gameObject, "Main");
+			Set(launcher, "mainScreen", main);
 			Set(launcher, "virusStrainScreen", Make<UIScreen>(launcher.gameObject, "VirusStrains"));
-			foreach (string bt in new[] { "surivalBt", "standardBt", "virusBt", "bossRushBt" }) Set(launcher, bt, Make<UnlockableButton>(launcher.gameObject, bt));
+			foreach ((string bt, UnityEngine.Events.UnityAction call) in new (string, UnityEngine.Events.UnityAction)[] { ("surivalBt", launcher.InitSurivialChamber), ("standardBt", launcher.InitRun), ("virusBt", launcher.OpenVirusStrainScreen), ("bossRushBt", launcher.InitBossRush) }) {
+				UnlockableButton button = Make<UnlockableButton>(main.gameObject, bt);
+				Set(launcher, bt, button);
+				OnClick(ButtonOf(button, "button"), call);
+			}
+			OnClick(Child(main.gameObject, "LeaderboardButton"), launcher.OpenLeaderboardScreen);
 			var strains = new List<UnlockableButton>();
-			for (int i = 0; i < 5; i++) strains.Add(Make<UnlockableButton>(launcher.gameObject, "Strain" + (i + 1)));
+			for (int i = 0; i < 5; i++) {
+				strains.Add(Make<UnlockableButton>(((UIScreen)Get(launcher, "virusStrainScreen")).gameObject, "Strain" + (i + 1)));
+				OnClick(ButtonOf(strains[i], "button"), launcher.SetVirusStrainLvl, i + 1);
+			}
 			Set(launcher, "strainLevelsBt", strains);
 			Set(launcher, "leaderboards", LeaderboardsScreen(launcher.gameObject));
 			return launcher;
@@ -301,6 +330,12 @@ namespace DorradexExample {
 			Slider slider = (Slider)Get(camera, "slider");
 			slider.maxValue = 20f;
 			slider.minValue = 1f;
+			OnClick(ButtonOf(menu, "videoButton"), menu.ChangeToVideo);
+			OnClick(ButtonOf(menu, "audioButton"), menu.ChangeToAudio);
+			OnClick(ButtonOf(menu, "controlsButton"), menu.ChangeToControls);
+			OnClick(ButtonOf(menu, "accessibilityButton"), menu.ChangeToAccessibility);
+			OnClick(Child(menu.gameObject, "ApplyButton"), menu.ApplyVideoSettings);
+			ControlsScreen(menu);
 			return menu;
 		}
 
@@ -317,6 +352,14 @@ namespace DorradexExample {
 			Set(pause, "controllerIcons", new[] { Child(pause.gameObject, "LeftKey"), Child(pause.gameObject, "RightKey") });
 			Set(pause, "characterDataUI", Make<CharacterDataUI>(pause.gameObject, "CharacterData"));
 			Set(pause, "audioEntity", RunAudio(Child(pause.gameObject, "Audio")));
+			foreach ((string button, PauseScreen screen) in new[] { ("generalButton", PauseScreen.General), ("dnaButton", PauseScreen.DnaBoard), ("virusButton", PauseScreen.VirusStrain), ("optionsButton", PauseScreen.Settings) })
+				OnClick(ButtonOf(pause, button), pause.ChangeScreenButton, (int)screen);
+			GameObject general = ((UIScreen)Get(pause, "generalScreen")).gameObject;
+			OnClick(Child(general, "ContinueButton"), pause.ContinueButton);
+			OnClick(Child(general, "ExitButton"), pause.OpenExitConfirmationPopUp);
+			OnClick(Child(general, "AbandonButton"), pause.OpenSurrenderConfirmationPopUp);
+			OnClick(Child(((UIScreen)Get(pause, "exitConfirmationScreen")).gameObject, "ConfirmButton"), pause.ExitButton);
+			OnClick(Child(((UIScreen)Get(pause, "surrenderConfirmationScreen")).gameObject, "ConfirmButton"), pause.AbandonButton);
 			for (int i = 0; i < 4; i++) {
 				((List<CanvasGroup>)Get(pause, "proficiencyPanels")).Add(Child(pause.gameObject, "Proficiency" + i).AddComponent<CanvasGroup>());
 				((List<LocalizeTM>)Get(pause, "proficiencyTexts")).Add(Text(pause.gameObject, "ProficiencyText" + i));
@@ -348,6 +391,7 @@ namespace DorradexExample {
 
 			HudUIController hud = ui.GetComponentInChildren<HudUIController>(true);
 			foreach (string hidden in new[] { "waveInfo", "bossHealthBarCanvas" }) ((CanvasGroup)Get(hud, hidden)).alpha = 0;
+			((Image)Get(hud, "activeSkillBar")).fillAmount = 0;
 			foreach (Effect effect in new[] { Effect.Freeze, Effect.Weakness, Effect.Purify, Effect.Volatile }) {
 				AlteredStateInfo info = Child(hud.gameObject, effect + "State").AddComponent<AlteredStateInfo>();
 				info.effect = effect;
@@ -380,6 +424,8 @@ namespace DorradexExample {
 			GameObject go = Child(root, "DeathScreen");
 			RunAudio(go);
 			DeathUIController death = Make<DeathUIController>(root, null, go);
+			OnClick(ButtonOf(death, "continueButton"), death.GoToHubButton, false);
+			OnClick(ButtonOf(death, "quickRestartButton"), death.GoToHubButton, true);
 			for (int i = 0; i < 2; i++) {
 				((List<GameObject>)Get(death, "survivalInfo")).Add(Child(go, "SurvivalInfo" + i));
 				((List<GameObject>)Get(death, "standardInfo")).Add(Child(go, "StandardInfo" + i));

@@ -35,12 +35,6 @@ namespace DorradexExample {
 				HolidayProp(root, "HalloweenPumpkins", HolidaySeason.Halloween, false);
 				HolidayProp(root, "Banner", HolidaySeason.Any, true);
 			});
-			AddPart("Hub", root => {
-				SettingsMenu settings = root.GetComponentInChildren<SettingsMenu>(true);
-				ResetAllBindings reset = Child(settings.gameObject, "ResetBindings").AddComponent<ResetAllBindings>();
-				Set(reset, "inputActions", App.GetInputManager().GetPlayerInput().actions);
-				Set(reset, "keyBinders", new List<KeyBinder>(root.GetComponentsInChildren<KeyBinder>(true)));
-			});
 			AddPart("Run", root => {
 				LevelCamera level = root.GetComponentInChildren<LevelCamera>(true);
 				Set(level, "smoothness", 5f);

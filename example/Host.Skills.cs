@@ -276,7 +276,7 @@ namespace DorradexExample {
 			for (int i = 0; i < MutationSlots + 1; i++) replaceSlots.Add(Slot(replace, "ReplaceSlot" + i));
 			Set(selection, "replaceSkillSlots", replaceSlots);
 			Fill(selection);
-			((GameObject)Get(selection, "discardButton")).SetActive(false);
+			OnClick((GameObject)Get(selection, "discardButton"), selection.DiscardChoicesButton).gameObject.SetActive(false);
 			return selection;
 		}
 
@@ -308,16 +308,15 @@ namespace DorradexExample {
 		// new effects offered, each button picking its effect
 		public static void TransformerScreen (AlteredStateTransformerUIController screen) {
 			Set(screen, "alteredStateLib", AlteredStateLibrary());
-			UnityEngine.UI.Button generate = Child(screen.gameObject, "GenerateButton").AddComponent<UnityEngine.UI.Button>();
-			UnityEditor.Events.UnityEventTools.AddPersistentListener(generate.onClick, screen.GeneratePossibleAlteredStatesButton);
-			Set(screen, "generateButton", generate);
+			Set(screen, "generateButton", OnClick(Child(screen.gameObject, "GenerateButton"), screen.GeneratePossibleAlteredStatesButton));
+			OnClick(Child(screen.gameObject, "CloseButton"), screen.CloseScreenButton);
 			List<SkillSlot> slots = new List<SkillSlot>();
 			for (int i = 0; i < MutationSlots + 1; i++) slots.Add(Slot(screen.gameObject, "MutationSlot" + i));
 			Set(screen, "mutationSlots", slots);
 			Set(screen, "selectedMutationSlot", Slot(screen.gameObject, "SelectedSlot"));
 			Set(screen, "options", Structs(typeof(AlteredStateTransformerUIController), "AlteredStateOption", 2, i => {
-				GameObject go = Child(screen.gameObject, "Option" + i, typeof(Animator), typeof(UnityEngine.UI.Button));
-				UnityEditor.Events.UnityEventTools.AddIntPersistentListener(go.GetComponent<UnityEngine.UI.Button>().onClick, screen.PickNewAlteredState, i);
+				GameObject go = Child(screen.gameObject, "Option" + i, typeof(Animator));
+				OnClick(go, screen.PickNewAlteredState, i);
 				return new Dictionary<string, object> {
 					["icon"] = Child(go, "Icon").AddComponent<UnityEngine.UI.Image>(), ["alteredStateNameKey"] = Text(go, "Name"),
 					["colorAssets"] = new List<UnityEngine.UI.Image> { Child(go, "Frame").AddComponent<UnityEngine.UI.Image>() }, ["anim"] = go.GetComponent<Animator>(), ["button"] = go,

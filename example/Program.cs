@@ -12,8 +12,8 @@ namespace DorradexExample {
 			PrintEvents();
 			Console.WriteLine($"Booted: AppController in scene {(Dorradex.Managers.Scene)UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex}");
 			Host.Frames(4f);
-			Console.WriteLine($"Start menu: {UnityEngine.Object.FindObjectOfType<StartMenu>() != null}. Pressing Play.");
-			UnityEngine.Object.FindObjectOfType<StartMenu>().PlayButton();
+			Console.WriteLine($"Start menu: {UnityEngine.Object.FindObjectOfType<StartMenu>() != null}. Clicking Play.");
+			Host.Click(UnityEngine.Object.FindObjectOfType<StartMenu>(), "PlayButton");
 			Host.Frames(21.5f);
 			PlayerBehaviour player = RunManager.Instance != null ? RunManager.Instance.GetActivePlayer() : null;
 			Console.WriteLine(player != null ? $"In a run as {player.GetCharacterType()} ({player.GetCurrentHealth()} HP)" : "No run started");

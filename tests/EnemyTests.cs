@@ -416,7 +416,7 @@ public class EnemyTests {
 		Assert.Equal(RewardItemType.Nucleolus, orb.GetRewardType());
 		Interact(orb);
 		Host.Frames(2f);
-		RunManager.Instance.GetDnaBoardManager().GetDnaBoardUIManager().GetMutationSelection().DiscardChoicesButton();
+		Host.Click(RunManager.Instance.GetDnaBoardManager().GetDnaBoardUIManager().GetMutationSelection(), "discardButton");
 		Host.Frames(1f);
 		Interact(Object.FindObjectOfType<RecallCapsule>());
 		Host.Frames(6f);

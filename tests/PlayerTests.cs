@@ -432,7 +432,7 @@ public class PlayerTests : IDisposable {
 		save.stage = (int)GameStage.One;
 		Host.App.GetProgressionManager().SaveGame();
 		Host.Frames(4f);
-		UnityEngine.Object.FindObjectOfType<StartMenu>().PlayButton();
+		Host.Click(UnityEngine.Object.FindObjectOfType<StartMenu>(), "PlayButton");
 		Host.Frames(2f);
 	}
 
@@ -490,11 +490,26 @@ public class PlayerTests : IDisposable {
 		Assert.Equal("arrowUp", PromptText(InputInteraction.MoveUp));
 		Assert.Contains("upArrow", PlayerPrefs.GetString("rebinds"));
 
-		UnityEngine.Object.FindObjectsOfType<ResetAllBindings>(true).Single().ResetBindings(); // the controls' reset button
+		Host.Click(UnityEngine.Object.FindObjectOfType<SettingsMenu>(), "ResetBindings");
 		Host.Frames(0.1f);
 		Assert.Equal("<Keyboard>/w", movement.bindings[0].effectivePath);
 		Assert.Equal("W", PromptText(InputInteraction.MoveUp));
 		Assert.DoesNotContain("upArrow", PlayerPrefs.GetString("rebinds"));
+		NoExceptions();
+	}
+
+	[Fact]
+	public void PromptsShowTheKeysReboundBeforeARestart () {
+		ToHub();
+		InputAction movement = Host.App.GetInputManager().GetInputMap("Game").FindAction("Movement");
+		movement.ApplyBindingOverride(0, "<Keyboard>/i"); // MoveUp
+		movement.ApplyBindingOverride(3, "<Keyboard>/l"); // MoveRight
+		Host.App.GetInputManager().SaveRebinds();
+		Game.Restart();
+		Host.Frames(4f);
+		Host.Click(UnityEngine.Object.FindObjectOfType<StartMenu>(), "PlayButton");
+		Host.Frames(2f);
+		Assert.Equal(("I", "L"), (PromptText(InputInteraction.MoveUp), PromptText(InputInteraction.MoveRight)));
 		NoExceptions();
 	}
 

@@ -181,7 +181,7 @@ public class RunTests {
 		}
 		Interact(Object.FindObjectOfType<RewardOrb>());
 		Host.Frames(2f);
-		RunManager.Instance.GetDnaBoardManager().GetDnaBoardUIManager().GetMutationSelection().DiscardChoicesButton();
+		Host.Click(RunManager.Instance.GetDnaBoardManager().GetDnaBoardUIManager().GetMutationSelection(), "discardButton");
 		Host.Frames(1f);
 		Interact(Object.FindObjectOfType<RecallCapsule>());
 		Host.Frames(6f);

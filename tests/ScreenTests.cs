@@ -26,7 +26,7 @@ public class ScreenTests {
 
 	static void ToHub (GameStage stage = GameStage.One, params int[] narratives) {
 		ToStartMenu(stage, narratives);
-		Find<StartMenu>().PlayButton();
+		Host.Click(Find<StartMenu>(), "PlayButton");
 		Host.Frames(2f);
 	}
 
@@ -46,7 +46,7 @@ public class ScreenTests {
 		Assert.Empty(EngineHost.Exceptions);
 
 		ToStartMenu(GameStage.Zero);
-		Find<StartMenu>().PlayButton();
+		Host.Click(Find<StartMenu>(), "PlayButton");
 		Host.Frames(2f);
 		Assert.Equal(Scene.Cutscenes, Active);
 	}
@@ -63,7 +63,7 @@ public class ScreenTests {
 		ToStartMenu(GameStage.One, (int)Dialogs.HubSpecimensDialog, (int)Dialogs.Dialog9B, (int)NarrativeData.FirstTimeInHub);
 		Progression.GetDataToSave().characters[(int)CharacterType.Gunslinger, 0] = 1;
 		Progression.GetDataToSave().characters[(int)CharacterType.Gunslinger, 1] = 1;
-		Find<StartMenu>().PlayButton();
+		Host.Click(Find<StartMenu>(), "PlayButton");
 		Host.Frames(2f);
 		HubUICharacterSelection selection = HubManager.Instance.GetHubUIManager().GetCharacterSelection();
 		Assert.True(selection.IsActive());
@@ -85,7 +85,7 @@ public class ScreenTests {
 		Assert.False(selection.IsActive());
 		Assert.True(Host.App.GetInputManager().IsInputMapEnabled("Game"));
 		Interact(Find<HubRunStart>());
-		Find<EnterRunUIController>().InitRun();
+		Host.Click(Find<EnterRunUIController>(), "standardBt");
 		Host.Frames(5f);
 		Assert.Equal(CharacterType.Gunslinger, RunManager.Instance.GetActivePlayer().GetCharacterType());
 		Assert.Empty(EngineHost.Exceptions);
@@ -95,7 +95,7 @@ public class ScreenTests {
 	public void DnaUpgradeIsBoughtByHoldingAndEquippedOnClose () {
 		ToStartMenu(GameStage.One);
 		Progression.GetDataToSave().dnaCurrency = 500;
-		Find<StartMenu>().PlayButton();
+		Host.Click(Find<StartMenu>(), "PlayButton");
 		Host.Frames(2f);
 		Interact(Find<UpgradesShopInteractable>());
 		HubUpgradesShopUI shop = HubManager.Instance.GetHubUIManager().GetHubUpgradesShopUI();
@@ -127,7 +127,7 @@ public class ScreenTests {
 		Host.Frames(0.5f);
 		PauseHubUI pause = Find<PauseHubUI>();
 		Assert.True(pause.IsActive());
-		pause.OpenSettingsButton();
+		Host.Click(pause, "SettingsButton");
 		Host.Frames(0.5f);
 		SettingsMenu settings = Find<SettingsMenu>();
 		Assert.True(settings.IsActive());
@@ -138,14 +138,14 @@ public class ScreenTests {
 		ArrowSettings antialiasing = Object.FindObjectsOfType<ArrowSettings>().First(a => a.GetId() == 4);
 		antialiasing.RightArrowClicked();
 		Assert.Equal("2x", Text(antialiasing, "currentStateText"));
-		settings.ApplyVideoSettings();
+		Host.Click(settings, "ApplyButton");
 		Assert.Equal(0.9f, Host.App.GetSoundtrackManager().GetTrackVolume(MoreMountains.Tools.MMSoundManager.MMSoundManagerTracks.Music), 3);
 		Assert.Equal(120, Application.targetFrameRate);
 
 		Application.targetFrameRate = -1;
 		Game.Restart();
 		Host.Frames(4f);
-		Find<StartMenu>().PlayButton();
+		Host.Click(Find<StartMenu>(), "PlayButton");
 		Host.Frames(2f);
 		Assert.Equal(9, Object.FindObjectsOfType<ArrowSettings>().First(a => a.GetId() == 11).GetCurrState());
 		Assert.Equal(0.9f, Host.App.GetSoundtrackManager().GetTrackVolume(MoreMountains.Tools.MMSoundManager.MMSoundManagerTracks.Music), 3);
@@ -156,7 +156,7 @@ public class ScreenTests {
 	[Fact]
 	public void SwitchingTheLanguageChangesTextsWithEnglishWhereTheLanguageLacksTheKey () {
 		ToStartMenu(GameStage.One, (int)Dialogs.HubSpecimensDialog, (int)Dialogs.Dialog9B);
-		Find<StartMenu>().PlayButton();
+		Host.Click(Find<StartMenu>(), "PlayButton");
 		Host.Frames(2f);
 		HubUICharacterSelection selection = HubManager.Instance.GetHubUIManager().GetCharacterSelection();
 		ArrowSettings fullScreen = Object.FindObjectsOfType<ArrowSettings>().First(a => a.GetId() == 1);
@@ -179,14 +179,14 @@ public class ScreenTests {
 		Assert.True(launcher.IsActive());
 		Assert.True(((UnityEngine.UI.Button)Host.Get(Host.Get(launcher, "surivalBt"), "button")).interactable);
 		Assert.False(((UnityEngine.UI.Button)Host.Get(Host.Get(launcher, "bossRushBt"), "button")).interactable);
-		launcher.InitRun();
+		Host.Click(launcher, "standardBt");
 		Host.Frames(3f);
 		Assert.Equal((Scene.Run, GameMode.Standard), (Host.App.GetCurrentScene(), Host.App.GetGameMode()));
 		Assert.Equal(CharacterType.Eradicator, RunManager.Instance.GetActivePlayer().GetCharacterType());
 
 		ToHub(GameStage.One, (int)NarrativeData.FirstTimeInHub, (int)NarrativeData.NewModes);
 		Interact(Find<HubRunStart>());
-		Find<EnterRunUIController>().InitSurivialChamber();
+		Host.Click(Find<EnterRunUIController>(), "surivalBt");
 		Host.Frames(3f);
 		Assert.Equal((Scene.Run, GameMode.Survival), (Host.App.GetCurrentScene(), Host.App.GetGameMode()));
 		Assert.Empty(EngineHost.Exceptions);
@@ -197,7 +197,7 @@ public class ScreenTests {
 		if (stage == GameStage.One) ToHub(stage, (int)NarrativeData.FirstTimeInHub);
 		else ToHub(stage, (int)Dialogs.Proficiency, (int)NarrativeData.SeeVirusMenu, 4);
 		Interact(Find<HubRunStart>());
-		Find<EnterRunUIController>().InitRun();
+		Host.Click(Find<EnterRunUIController>(), "standardBt");
 		Host.Frames(5f);
 		return RunManager.Instance;
 	}
@@ -219,14 +219,16 @@ public class ScreenTests {
 		Action("Menu", "PrimaryLeft").Trigger();
 		Assert.Equal(PauseScreen.DnaBoard, pause.GetCurrentScreen());
 
-		pause.ContinueButton();
+		Host.Click(pause, "ContinueButton");
 		Host.Frames(0.5f);
 		Assert.False(pause.IsActive());
 		Assert.True(Host.App.GetInputManager().IsInputMapEnabled("Game"));
 
 		Action("Game", "Pause").Trigger();
 		Host.Frames(0.5f);
-		pause.AbandonButton();
+		Host.Click(pause, "AbandonButton");
+		Host.Frames(0.2f);
+		Host.Click((UIScreen)Host.Get(pause, "surrenderConfirmationScreen"), "ConfirmButton");
 		Host.Frames(5f);
 		Assert.Equal(Scene.Death, Host.App.GetCurrentScene());
 		Assert.False(Progression.CheckRunSaved());
@@ -248,7 +250,7 @@ public class ScreenTests {
 		Assert.Equal($"<mspace=0.65em><color=#292B3C>00</color>:<color=#292B3C>00</color>:{(int)played:00}", ((TMPro.TextMeshProUGUI)Host.Get(death, "duration")).text);
 		Assert.True(((UnityEngine.UI.Button)Host.Get(death, "continueButton")).gameObject.activeSelf);
 
-		death.GoToHubButton(false);
+		Host.Click(death, "continueButton");
 		Host.Frames(2f);
 		Assert.Equal(Scene.Hub, Host.App.GetCurrentScene());
 		Assert.Empty(EngineHost.Exceptions);
@@ -306,7 +308,7 @@ public class ScreenTests {
 	public void HubCollectorAndHunterOpenTheirScreens () {
 		ToStartMenu(GameStage.One);
 		Progression.GetDataToSave().progressionChallenges[152].completed = 1;
-		Find<StartMenu>().PlayButton();
+		Host.Click(Find<StartMenu>(), "PlayButton");
 		Host.Frames(2f);
 		GameHubUIManager ui = HubManager.Instance.GetHubUIManager();
 		Interact(Find<CollectorInteractable>());
@@ -316,6 +318,31 @@ public class ScreenTests {
 		Assert.False(ui.GetCollectorUI().IsActive());
 		Interact(Find<HunterInteractable>());
 		Assert.True(ui.GetHunterUI().IsActive());
+		Assert.True(Host.App.GetInputManager().IsInputMapEnabled("Menu"));
+		Action("Menu", "Cancel").Trigger();
+		Host.Frames(0.5f);
+		Assert.False(ui.GetHunterUI().IsActive());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void RunPauseSettingsHoldTheControlsWithTheirReset () {
+		RunManager run = ToRun(GameStage.Two);
+		PauseUIController pause = run.GetUIManager().GetPauseUI();
+		Action("Game", "Pause").Trigger();
+		Host.Frames(0.5f);
+		Host.Click(pause, "optionsButton");
+		Host.Frames(0.3f);
+		SettingsMenu settings = Assert.IsType<SettingsMenu>(pause.GetScreen(PauseScreen.Settings));
+		Host.Click(settings, "controlsButton");
+		Host.Click(settings, "KeyMoveUp");
+		Host.Frames(0.1f);
+		UnityEngine.InputSystem.InputActionRebindingExtensions.RebindingOperation.inProgress.Press("<Keyboard>/upArrow");
+		Host.Frames(0.1f);
+		InputAction movement = Action("Game", "Movement");
+		Assert.Equal("<Keyboard>/upArrow", movement.bindings[0].effectivePath);
+		Host.Click(settings, "ResetBindings");
+		Assert.Equal("<Keyboard>/w", movement.bindings[0].effectivePath);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -327,7 +354,7 @@ public class ScreenTests {
 		SaveData save = Progression.GetDataToSave();
 		save.dnaCurrency = 50;
 		for (int id = 0; id < 4; id++) save.upgrades[id] = 1;
-		Find<StartMenu>().PlayButton();
+		Host.Click(Find<StartMenu>(), "PlayButton");
 		Host.Frames(2f);
 		Interact(Find<UpgradesShopInteractable>());
 		UpgradeSlot[] slots = Object.FindObjectsOfType<UpgradeSlot>().OrderBy(s => s.GetUpgradeId()).ToArray();
@@ -389,7 +416,7 @@ public class ScreenTests {
 		PauseHubUI pause = Find<PauseHubUI>();
 		pause.EnableScreen();
 		Host.Frames(0.3f);
-		pause.OpenSettingsButton();
+		Host.Click(pause, "SettingsButton");
 		Host.Frames(0.3f);
 		ArrowSettings resolution = Object.FindObjectsOfType<ArrowSettings>().First(a => a.GetId() == 0);
 		resolution.LeftArrowClicked();
@@ -398,10 +425,10 @@ public class ScreenTests {
 		Host.Frames(0.3f);
 		Assert.Equal(3, resolution.GetCurrState());
 
-		pause.OpenSettingsButton();
+		Host.Click(pause, "SettingsButton");
 		Host.Frames(0.3f);
 		resolution.LeftArrowClicked();
-		Find<SettingsMenu>().ApplyVideoSettings();
+		Host.Click(Find<SettingsMenu>(), "ApplyButton");
 		Assert.Equal((1600, 900), (Screen.width, Screen.height));
 		Assert.Equal(2, PlayerPrefs.GetInt("setting_0"));
 		Assert.Empty(EngineHost.Exceptions);
@@ -425,15 +452,16 @@ public class ScreenTests {
 	public void RunLauncherUnlocksVirusStrainsAtStageTwoUpToTheLevelReached () {
 		ToStartMenu(GameStage.Two, (int)Dialogs.Proficiency, (int)NarrativeData.SeeVirusMenu);
 		Progression.GetDataToSave().virusStrainLvl = 2;
-		Find<StartMenu>().PlayButton();
+		Host.Click(Find<StartMenu>(), "PlayButton");
 		Host.Frames(2f);
 		Interact(Find<HubRunStart>());
 		EnterRunUIController launcher = Find<EnterRunUIController>();
 		var strains = (System.Collections.Generic.List<UnlockableButton>)Host.Get(launcher, "strainLevelsBt");
 		Assert.Equal(new[] { true, true, false, false, false }, strains.Select(b => ((UnityEngine.UI.Button)Host.Get(b, "button")).interactable));
 		Assert.True(((UnityEngine.UI.Button)Host.Get(Host.Get(launcher, "virusBt"), "button")).interactable);
-		launcher.OpenVirusStrainScreen();
-		launcher.SetVirusStrainLvl(2);
+		Host.Click(launcher, "virusBt");
+		Host.Frames(0.2f);
+		Host.Click(launcher, "Strain2");
 		Host.Frames(3f);
 		Assert.Equal((Scene.Run, 2), (Host.App.GetCurrentScene(), Host.App.GetSelectedVirusStrainLvl()));
 	}
@@ -442,7 +470,7 @@ public class ScreenTests {
 	public void CreditsFromTheStartMenuRollAndASkipReturnsToIt () {
 		ToStartMenu(GameStage.One);
 		StartMenu menu = Find<StartMenu>();
-		menu.CreditsButton();
+		Host.Click(menu, "CreditsButton");
 		Host.Frames(8f);
 		Assert.False(menu.IsActive());
 		Input.SetKey(KeyCode.Space, true);

@@ -39,7 +39,7 @@ public class ServiceTests {
 
 	static void ToHub (GameStage stage = GameStage.Two) {
 		ToStartMenu(stage);
-		Object.FindObjectOfType<StartMenu>().PlayButton();
+		Host.Click(Object.FindObjectOfType<StartMenu>(), "PlayButton");
 		Host.Frames(2f);
 	}
 
@@ -58,7 +58,7 @@ public class ServiceTests {
 
 		// The run launcher's leaderboards button
 		EnterRunUIController launcher = Object.FindObjectOfType<EnterRunUIController>();
-		launcher.OpenLeaderboardScreen();
+		Host.Click(launcher, "LeaderboardButton");
 		Host.Frames(0.5f);
 
 		var leaderboards = (LeaderboardsUIScreen)Host.Get(launcher, "leaderboards");
@@ -167,7 +167,7 @@ public class ServiceTests {
 
 		Game.Restart();
 		Host.Frames(4.5f);
-		Object.FindObjectOfType<StartMenu>().PlayButton();
+		Host.Click(Object.FindObjectOfType<StartMenu>(), "PlayButton");
 		Host.Frames(2f);
 		Assert.Equal(56.667f, Mixer().redOutRedIn.value);
 		Assert.Empty(EngineHost.Exceptions);
@@ -187,7 +187,7 @@ public class ServiceTests {
 		Host.Frames(4.5f);
 		var loads = new List<Scene>();
 		Host.App.GetEventManager().Subscribe<OnSceneLoaded>(e => loads.Add(e.SceneLoaded));
-		Object.FindObjectOfType<StartMenu>().PlayButton();
+		Host.Click(Object.FindObjectOfType<StartMenu>(), "PlayButton");
 		Host.Frames(1.5f);
 		Assert.Equal(Scene.Cutscenes, Active);
 
@@ -227,7 +227,7 @@ public class ServiceTests {
 		Game.StartNew();
 		Host.Frames(4.5f);
 		StartMenu menu = Object.FindObjectOfType<StartMenu>();
-		menu.CreditsButton();
+		Host.Click(menu, "CreditsButton");
 		Host.Frames(8f);
 		Assert.False(menu.IsActive());
 		Press(KeyCode.Return);
@@ -253,7 +253,7 @@ public class ServiceTests {
 
 	// From the hub's run launcher into World1 and out of its initial room: the tree map shows.
 	static TreeMapManager ToWorldMap () {
-		Object.FindObjectOfType<EnterRunUIController>().InitRun();
+		Host.Click(Object.FindObjectOfType<EnterRunUIController>(), "standardBt");
 		Host.Frames(5f);
 		Interact(Object.FindObjectsOfType<WorldSelector>().First(s => s.name == "BloodSelector"));
 		Host.Frames(6f);

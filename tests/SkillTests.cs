@@ -235,7 +235,7 @@ public class SkillTests : IDisposable {
 		PickOrb(RewardItemType.Evolution);
 		Assert.Equal(2, Choices.Count);
 		Assert.All(Choices, c => Assert.Equal((SkillType.Specimen, CharacterType.Eradicator), (Offered(c).skillSO.type, Offered(c).skillSO.character)));
-		Board.GetDnaBoardUIManager().GetMutationSelection().DiscardChoicesButton();
+		Host.Click(Board.GetDnaBoardUIManager().GetMutationSelection(), "discardButton");
 		Host.Frames(0.5f);
 		Equip(2, type: SkillType.Specimen);
 		AimAt(Target(6).transform.position);

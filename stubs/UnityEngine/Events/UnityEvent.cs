@@ -63,5 +63,8 @@ namespace UnityEditor.Events
 
         public static void AddIntPersistentListener(UnityEngine.Events.UnityEvent unityEvent, UnityEngine.Events.UnityAction<int> call, int argument) =>
             unityEvent.AddPersistent(call, new object[] { argument });
+
+        public static void AddBoolPersistentListener(UnityEngine.Events.UnityEvent unityEvent, UnityEngine.Events.UnityAction<bool> call, bool argument) =>
+            unityEvent.AddPersistent(call, new object[] { argument });
     }
 }

@@ -22,6 +22,11 @@ public class KeyBinder : MonoBehaviour
         button.onClick.AddListener(StartRebind);
     }
 
+    private void Start()
+    {
+        InitRebindKey();
+    }
+
     public Button GetButton()
     {
         return button;
