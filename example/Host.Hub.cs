@@ -126,6 +126,7 @@ namespace DorradexExample {
 		static GameCamera HubCamera (GameObject root) {
 			GameCamera cam = Add<GameCamera>(Child(root, "GameCamera"));
 			cam.cam.gameObject.tag = "MainCamera";
+			cam.cam.transform.rotation = Quaternion.Euler(55, 0, 0);
 			return cam;
 		}
 

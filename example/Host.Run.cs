@@ -49,7 +49,7 @@ namespace DorradexExample {
 				Set(c, "cam", RunCamera(c.gameObject, "LevelCam", new Vector3(0, 15, -10), Quaternion.Euler(55, 0, 0)));
 				Set(c, "cameraReference", true);
 			});
-			TreeCamera treeCamera = RunMake<TreeCamera>(root, "TreeCamera", c => Set(c, "cam", RunCamera(c.gameObject, "TreeCam", new Vector3(0, 30, 0), Quaternion.Euler(90, 0, 0))));
+			TreeCamera treeCamera = RunMake<TreeCamera>(root, "TreeCamera", c => Set(c, "cam", RunCamera(c.gameObject, "TreeCam", new Vector3(0, 30, -20), Quaternion.Euler(55, 0, 0))));
 			((Camera)Get(treeCamera, "cam")).enabled = false;
 			Set(treeCamera, "verticalLimit", new Vector2(-100, 100));
 			Set(treeCamera, "horizontalLimit", new Vector2(-100, 100));

@@ -51,6 +51,18 @@ public class ScreenTests {
 		Assert.Equal(Scene.Cutscenes, Active);
 	}
 
+	// The stick up walks the hub's player forward, away from the tilted camera.
+	[Fact]
+	public void HubPlayerWalksForwardWithTheStickUp () {
+		ToHub(GameStage.One, (int)NarrativeData.FirstTimeInHub);
+		HubPlayer player = HubManager.Instance.GetPlayer();
+		float z = player.transform.position.z;
+		Action("Game", "Movement").SetValue(new Vector2(0, 1));
+		Host.Frames(0.5f);
+		Assert.True(player.transform.position.z > z + 1);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
 	static void Step (InputAction action, Vector2 value) {
 		action.SetValue(value);
 		EngineHost.Step();
