@@ -215,7 +215,8 @@ namespace DorradexExample {
 			for (int i = 0; traps != null && i < rooms.Count; i++) ((List<InstantiableAssets>)Get(rooms[i].GetComponent<RoomController>(), "instantiableAssets"))[0].traps = traps[i];
 		}
 
-		static GameObject PoisonTraps (string name) => EngineHost.Prefab(name, go => TrapDamage<PoisonTrap>(Child(go, "PoisonPuddle"), new Vector3(11, 0, 6), 5f));
+		static GameObject PoisonTraps (string name) => EngineHost.Prefab(name, go =>
+			Set(Set(TrapDamage<PoisonTrap>(Child(go, "PoisonPuddle"), new Vector3(11, 0, 6), 5f), "initialEffect", Effect.Poison), "effectType", EffectType.OnStay));
 
 		// The urchin: it bursts (its feedback) on the player's touch or a projectile's hit, then waits its cooldown.
 		static GameObject UrchinTraps (string name) => EngineHost.Prefab(name, go => {

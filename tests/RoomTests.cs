@@ -153,6 +153,16 @@ public class RoomTests {
 	}
 
 	[Fact]
+	public void PoisonTrapPoisonsThePlayer () {
+		StartRun();
+		EnterRoom<RoomController>(Scene.World2, RoomType.Cells);
+		Player.transform.position = Object.FindObjectOfType<PoisonTrap>().transform.position;
+		for (int i = 0; i < 30 && !Player.GetAlteredStates().IsPoisoned; i++) Host.Frames(0.1f); // 3 s: poisoned between the puddle's hits
+		Assert.True(Player.GetAlteredStates().IsPoisoned);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
 	public void SurvivalChamberCountsScoreAndEndsWithTheScoreSavedAndSent () {
 		StartRun(GameMode.Survival);
 		SurvivalChamber chamber = Object.FindObjectOfType<SurvivalChamber>();
