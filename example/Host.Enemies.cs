@@ -195,8 +195,8 @@ namespace DorradexExample {
 			Set(world, "initialRoomPrefab", InitialRoom("BossRushInitial"));
 			Set(world, "shopRoomPrefab", ShopRoom("BossRushShop", false));
 			Set(world, "bossRoomPrefab", RushRoom(FinalRoom(), World.Final));
-			Set(world, "miniBossRoomPrefabs", new List<GameObject> { RushRoom(BastionRoom(), World.Blood), RushRoom(SpiderRoom(), World.Nest) });
-			Set(world, "bossRoomPrefabs", new List<GameObject> { RushRoom(TentaclesRoom(), World.Poison), RushRoom(CentipedeRoom(), World.Nest) });
+			Set(world, "miniBossRoomPrefabs", new List<GameObject> { RushRoom(BastionRoom(), World.Blood), RushRoom(Room(EnemyType.Serpent), World.Poison), RushRoom(Room(EnemyType.Obelisk), World.Laser), RushRoom(SpiderRoom(), World.Nest) });
+			Set(world, "bossRoomPrefabs", new List<GameObject> { RushRoom(Room(EnemyType.HornedGiant), World.Blood), RushRoom(TentaclesRoom(), World.Poison), RushRoom(Room(EnemyType.McQueen), World.Laser), RushRoom(CentipedeRoom(), World.Nest) });
 			GameObject poison = Child(root, "Poison");
 			poison.SetActive(false);
 			Set(world, "poison", poison);
@@ -204,15 +204,17 @@ namespace DorradexExample {
 			BuildParts("BossRush", root);
 		}
 
-		// The boss rush's tree: initial, miniboss, boss, shop, miniboss, boss — one node after the other.
+		// The boss rush's tree: initial, four stages of miniboss, boss and shop, then the final boss — one node after the other.
 		static void BossRushTree (GameObject runRoot) {
 			TreeMapManager manager = runRoot.GetComponentInChildren<TreeMapManager>(true);
 			GameObject tree = Child(((GameObject)Get(manager, "treeMapRoot")), "BossRushTree");
 			tree.SetActive(false);
 			GameObject line = EngineHost.Prefab("Line", l => l.AddComponent<LineRenderer>());
-			RoomType[] types = { RoomType.Initial, RoomType.Miniboss, RoomType.Boss, RoomType.Shop, RoomType.Miniboss, RoomType.Boss };
+			List<RoomType> types = new List<RoomType> { RoomType.Initial };
+			for (int stage = 0; stage < 4; stage++) types.AddRange(new[] { RoomType.Miniboss, RoomType.Boss, RoomType.Shop });
+			types.Add(RoomType.Boss);
 			List<TreeMapNode> nodes = new List<TreeMapNode>();
-			for (int i = 0; i < types.Length; i++) {
+			for (int i = 0; i < types.Count; i++) {
 				nodes.Add(TreeNode(tree, i, new Vector3(0, 0, i * 6), line));
 				Set(nodes[i], "roomType", types[i]);
 				if (i == 0) continue;

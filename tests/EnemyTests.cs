@@ -375,6 +375,26 @@ public class EnemyTests {
 		Assert.Contains(Object.FindObjectsOfType<RewardOrb>(), o => o.gameObject.activeInHierarchy && o.transform.parent == WorldManager.Instance.GetEnemyRoot());
 	}
 
+	// The rush's tree node by node, each room's battle counted by the manager: four stages of miniboss, boss and shop lead
+	// to the final room, each stage with rooms of its own.
+	[Fact]
+	public void BossRushTreeLeadsThroughFourStagesToTheFinalRoom () {
+		StartRun(GameMode.BossRush);
+		Host.Frames(2f);
+		TreeMapNode node = RunManager.Instance.GetTreeMapManager().GetCurrentNode();
+		var rooms = new List<RoomController>();
+		while (node.GetConnectedNodes().Count > 0) {
+			node = node.GetConnectedNodes()[0];
+			rooms.Add(WorldManager.Instance.GetRandomRoom(node.GetRoomType()));
+			if (rooms.Last() is BossRoomController room) Host.App.GetEventManager().Publish(new OnBossBattleFinished(((List<Boss>)Host.Get(room, "bosses"))[0]));
+			Host.Frames(0.1f);
+		}
+		Assert.Equal(BossRushStage.Stage5, Object.FindObjectOfType<BossRushManager>().Stage);
+		Assert.IsType<FinalBossRoomController>(rooms.Last());
+		Assert.Equal(9, rooms.OfType<BossRoomController>().Distinct().Count());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
 	// A new game's first world, room by room to its boss; the hunter waits by the exit pod, its dialog brings the orb, and
 	// once the orb is taken the pod leaves for the run hub.
 	[Fact]
