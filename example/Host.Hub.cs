@@ -264,7 +264,8 @@ namespace DorradexExample {
 			Set(launcher, "interactableObject", runStart);
 			UIScreen main = Make<UIScreen>(launcher.gameObject, "Main");
 			Set(launcher, "mainScreen", main);
-			Set(launcher, "virusStrainScreen", Make<UIScreen>(launcher.gameObject, "VirusStrains"));
+			UIScreen strainsScreen = Make<UIScreen>(launcher.gameObject, "VirusStrains");
+			Set(launcher, "virusStrainScreen", strainsScreen);
 			foreach ((string bt, UnityEngine.Events.UnityAction call) in new (string, UnityEngine.Events.UnityAction)[] { ("surivalBt", launcher.InitSurivialChamber), ("standardBt", launcher.InitRun), ("virusBt", launcher.OpenVirusStrainScreen), ("bossRushBt", launcher.InitBossRush) }) {
 				UnlockableButton button = Make<UnlockableButton>(main.gameObject, bt);
 				Set(launcher, bt, button);
@@ -273,7 +274,7 @@ namespace DorradexExample {
 			OnClick(Child(main.gameObject, "LeaderboardButton"), launcher.OpenLeaderboardScreen);
 			var strains = new List<UnlockableButton>();
 			for (int i = 0; i < 5; i++) {
-				strains.Add(Make<UnlockableButton>(((UIScreen)Get(launcher, "virusStrainScreen")).gameObject, "Strain" + (i + 1)));
+				strains.Add(Make<UnlockableButton>(strainsScreen.gameObject, "Strain" + (i + 1)));
 				OnClick(ButtonOf(strains[i], "button"), launcher.SetVirusStrainLvl, i + 1);
 			}
 			Set(launcher, "strainLevelsBt", strains);
