@@ -72,14 +72,18 @@ namespace DorradexExample {
 		// ---------- Hub ----------
 		static void HubScene () {
 			GameObject root = new GameObject("Hub");
-			GameCamera cam = HubCamera(root);
 			HubPlayer player = BuildHubPlayer(root);
+			GameCamera cam = HubCamera(root, player);
 			GameObject canvas = Child(root, "HubCanvas", typeof(RectTransform));
 			GameHubUIManager ui = Make<GameHubUIManager>(canvas, "HubUI");
 			DialogController dialog = BuildDialog(canvas);
 
 			var selectors = new List<HubCharacterSelector>();
-			foreach (CharacterType type in Characters) selectors.Add(Set(Make<HubCharacterSelector>(root, type + "Pod"), "character", type));
+			foreach (CharacterType type in Characters) {
+				HubCharacterSelector pod = Set(Make<HubCharacterSelector>(root, type + "Pod"), "character", type);
+				pod.GetWaypoint().rotation = Quaternion.Euler(55, 0, 0); // the camera's tilt, which the camera takes at the waypoint
+				selectors.Add(pod);
+			}
 			HubCharacterSelectorInteractable selectorInteractable = Interactable<HubCharacterSelectorInteractable>(root, "CharacterSelector", new Vector3(-6, 0, 6));
 
 			HubUICharacterSelection selection = Make<HubUICharacterSelection>(canvas, "CharacterSelection");
@@ -87,6 +91,7 @@ namespace DorradexExample {
 			Set(selection, "characterSelectorInteractable", selectorInteractable);
 			Set(selection, "characterData", Make<CharacterDataUI>(selection.gameObject, "CharacterData"));
 			Set(selection, "proficencyUpgrades", ProficiencyUpgrades(selection.gameObject));
+			OnClick(Child((GameObject)Get(selection, "buttons"), "SelectButton"), selection.SelectCharacter);
 
 			UpgradesShopInteractable shopInteractable = Interactable<UpgradesShopInteractable>(root, "UpgradesShop", new Vector3(6, 0, 6));
 			HubUpgradesShopUI shop = BuildUpgradesShop(canvas, shopInteractable);
@@ -140,11 +145,14 @@ namespace DorradexExample {
 			BuildParts("Hub", root);
 		}
 
-		static GameCamera HubCamera (GameObject root) {
+		// The hub's camera follows the player, its view above and behind, tilted as the run's level camera.
+		static GameCamera HubCamera (GameObject root, HubPlayer player) {
 			GameCamera cam = Add<GameCamera>(Child(root, "GameCamera"));
 			cam.cam.gameObject.tag = "MainCamera";
+			cam.cam.transform.localPosition = new Vector3(0, 15, -10);
 			cam.cam.transform.rotation = Quaternion.Euler(55, 0, 0);
-			return cam;
+			Set(cam, "cameraTarget", player.transform);
+			return Set(cam, "smoothness", 5f);
 		}
 
 		// The hub's character: one root per character type (skins under it), the hidden silhouette for locked ones.
@@ -235,16 +243,19 @@ namespace DorradexExample {
 			Set(shop, "buttonsScreen", buttons);
 			OnClick(Child(buttons.gameObject, "PermanentButton"), shop.OpenPermanentScreen);
 			OnClick(Child(buttons.gameObject, "ActivatedButton"), shop.OpenActivatedScreen);
-			Set(shop, "activatedScreen", Make<UIScreen>(shop.gameObject, "Activated"));
-			Set(shop, "permanentScreen", Make<UIScreen>(shop.gameObject, "Permanent"));
+			UIScreen activated = Make<UIScreen>(shop.gameObject, "Activated");
+			UIScreen permanent = Make<UIScreen>(shop.gameObject, "Permanent");
+			Set(shop, "activatedScreen", activated);
+			Set(shop, "permanentScreen", permanent);
 			var groups = new List<ActivatedUpgradesGroup>();
 			for (int g = 0; g < 3; g++) groups.Add(new ActivatedUpgradesGroup { type = g, counter = Child(shop.gameObject, "Counter" + g).AddComponent<TextMeshProUGUI>() });
 			Set(shop, "activatedUpgradesGroups", groups);
 			var slots = new List<UpgradeSlot>();
 			for (int id = 0; id < 44; id++) {
-				GameObject go = Child(shop.gameObject, "Upgrade" + id);
+				GameObject go = Child((id < 30 ? activated : permanent).gameObject, "Upgrade" + id);
 				go.AddComponent<Button>();
 				UpgradeSlot slot = Make<UpgradeSlot>(shop.gameObject, null, go);
+				OnClick(go, slot.Activate);
 				Set(slot, "id", id);
 				Set(slot, "isPermanent", id >= 30);
 				if (id < 30) Set(slot, "type", id / 10);
@@ -315,6 +326,8 @@ namespace DorradexExample {
 				Set(arrow, "currentState", s.initial);
 				Set(arrow, "autoSave", s.id > 5);
 				Set(arrow, "localized", s.states[0].StartsWith("settings_"));
+				OnClick(Child(arrow.gameObject, "LeftArrow"), arrow.LeftArrowClicked);
+				OnClick(Child(arrow.gameObject, "RightArrow"), arrow.RightArrowClicked);
 				all.Add(arrow);
 				if (s.id <= 5) video.Add(arrow);
 			}
@@ -332,6 +345,7 @@ namespace DorradexExample {
 			Slider slider = (Slider)Get(camera, "slider");
 			slider.maxValue = 20f;
 			slider.minValue = 1f;
+			UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(slider.onValueChanged, camera.ChangeValue);
 			OnClick(ButtonOf(menu, "videoButton"), menu.ChangeToVideo);
 			OnClick(ButtonOf(menu, "audioButton"), menu.ChangeToAudio);
 			OnClick(ButtonOf(menu, "controlsButton"), menu.ChangeToControls);

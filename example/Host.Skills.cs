@@ -192,7 +192,7 @@ namespace DorradexExample {
 				Inventory(ui.gameObject, SkillType.Specimen, SpecimenSkillsPath, 3),
 			});
 
-			Set(ui, "mutationSelection", MutationSelection(ui.gameObject));
+			Set(ui, "mutationSelection", MutationSelection(board.gameObject)); // beside the board's screen, which it leaves uninteractable under it
 			Set(ui, "enhancementsUIManager", Enhancements(ui.gameObject));
 			Set(ui, "attackAttribute", Add<AttributeCounter>(Child(ui.gameObject, "AttackAttribute", typeof(Animator))));
 			Set(ui, "deflectAttribute", Add<AttributeCounter>(Child(ui.gameObject, "DeflectAttribute", typeof(Animator))));

@@ -51,15 +51,22 @@ public class ScreenTests {
 		Assert.Equal(Scene.Cutscenes, Active);
 	}
 
-	// The stick up walks the hub's player forward, away from the tilted camera.
+	// At the pods the hub's camera keeps its tilt; past the specimen's Select, the stick up walks the hub's player forward,
+	// away from the tilted camera, which follows it.
 	[Fact]
-	public void HubPlayerWalksForwardWithTheStickUp () {
-		ToHub(GameStage.One, (int)NarrativeData.FirstTimeInHub);
+	public void HubPlayerWalksForwardWithTheStickUpAfterTheSelection () {
+		ToHub(GameStage.One, (int)Dialogs.HubSpecimensDialog, (int)Dialogs.Dialog9B, (int)NarrativeData.FirstTimeInHub);
+		GameCamera camera = HubManager.Instance.GetCamera();
+		Assert.Equal(55f, camera.cam.transform.rotation.eulerAngles.x, 1);
+		Host.Click(HubManager.Instance.GetHubUIManager().GetCharacterSelection(), "SelectButton");
+		Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2);
+		Host.Frames(0.5f);
 		HubPlayer player = HubManager.Instance.GetPlayer();
 		float z = player.transform.position.z;
 		Action("Game", "Movement").SetValue(new Vector2(0, 1));
 		Host.Frames(0.5f);
 		Assert.True(player.transform.position.z > z + 1);
+		Assert.True(Vector3.Distance(camera.transform.position, player.transform.position) < 1);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -91,7 +98,7 @@ public class ScreenTests {
 		HubPlayer player = HubManager.Instance.GetPlayer();
 		Assert.Equal((CharacterType.Gunslinger, 1), (player.GetCharacterType(), player.GetSkin()));
 
-		selection.SelectCharacter();
+		Host.Click(selection, "SelectButton");
 		Host.Frames(0.5f);
 		Assert.Equal((CharacterType.Gunslinger, 1), (Host.App.GetSceneCharacter(), Host.App.GetSceneCharacterSkin()));
 		Assert.False(selection.IsActive());
@@ -113,6 +120,8 @@ public class ScreenTests {
 		HubUpgradesShopUI shop = HubManager.Instance.GetHubUIManager().GetHubUpgradesShopUI();
 		Assert.True(shop.IsActive());
 
+		Host.Click(shop, "ActivatedButton");
+		Host.Frames(0.2f);
 		UpgradeSlot slot = Object.FindObjectsOfType<UpgradeSlot>().First(s => s.GetUpgradeId() == 0);
 		slot.OnPointerEnter(null);
 		Action("Menu", "LeftClick").Trigger();
@@ -120,7 +129,9 @@ public class ScreenTests {
 		Assert.False(slot.IsUnlocked());
 		Host.Frames(0.7f);
 		Assert.True(slot.IsUnlocked());
-		slot.Activate();
+		Host.Click(shop, "Upgrade0");
+		Action("Menu", "Cancel").Trigger(); // back from the activated upgrades, then out of the shop
+		Host.Frames(0.5f);
 		Action("Menu", "Cancel").Trigger();
 		Host.Frames(0.5f);
 
@@ -143,12 +154,10 @@ public class ScreenTests {
 		Host.Frames(0.5f);
 		SettingsMenu settings = Find<SettingsMenu>();
 		Assert.True(settings.IsActive());
-		ArrowSettings music = Object.FindObjectsOfType<ArrowSettings>().First(a => a.GetId() == 11);
-		music.LeftArrowClicked();
-		ArrowSettings fps = Object.FindObjectsOfType<ArrowSettings>().First(a => a.GetId() == 2);
-		fps.RightArrowClicked();
+		Host.Click(Object.FindObjectsOfType<ArrowSettings>().First(a => a.GetId() == 11), "LeftArrow");
+		Host.Click(Object.FindObjectsOfType<ArrowSettings>().First(a => a.GetId() == 2), "RightArrow");
 		ArrowSettings antialiasing = Object.FindObjectsOfType<ArrowSettings>().First(a => a.GetId() == 4);
-		antialiasing.RightArrowClicked();
+		Host.Click(antialiasing, "RightArrow");
 		Assert.Equal("2x", Text(antialiasing, "currentStateText"));
 		Host.Click(settings, "ApplyButton");
 		Assert.Equal(0.9f, Host.App.GetSoundtrackManager().GetTrackVolume(MoreMountains.Tools.MMSoundManager.MMSoundManagerTracks.Music), 3);
@@ -174,7 +183,7 @@ public class ScreenTests {
 		ArrowSettings fullScreen = Object.FindObjectsOfType<ArrowSettings>().First(a => a.GetId() == 1);
 		Assert.Equal("On", Text(fullScreen, "currentStateText"));
 		try {
-			Object.FindObjectsOfType<ArrowSettings>().First(a => a.GetId() == 30).RightArrowClicked();
+			Host.Click(Object.FindObjectsOfType<ArrowSettings>().First(a => a.GetId() == 30), "RightArrow");
 			Assert.Equal("Sí", Text(fullScreen, "currentStateText"));
 			Assert.Equal("Eradicator", Text(selection, "nameText"));
 		} finally {
@@ -197,6 +206,12 @@ public class ScreenTests {
 		Assert.Equal(CharacterType.Eradicator, RunManager.Instance.GetActivePlayer().GetCharacterType());
 
 		ToHub(GameStage.One, (int)NarrativeData.FirstTimeInHub, (int)NarrativeData.NewModes);
+		Interact(Find<HubRunStart>());
+		Action("Menu", "Cancel").Trigger();
+		Host.Frames(0.5f);
+		Host.Click(Find<EnterRunUIController>(), "surivalBt"); // the closed launcher's button is not taken
+		Host.Frames(1f);
+		Assert.Equal(Scene.Hub, Host.App.GetCurrentScene());
 		Interact(Find<HubRunStart>());
 		Host.Click(Find<EnterRunUIController>(), "surivalBt");
 		Host.Frames(3f);
@@ -369,10 +384,13 @@ public class ScreenTests {
 		Host.Click(Find<StartMenu>(), "PlayButton");
 		Host.Frames(2f);
 		Interact(Find<UpgradesShopInteractable>());
+		HubUpgradesShopUI shop = HubManager.Instance.GetHubUIManager().GetHubUpgradesShopUI();
+		Host.Click(shop, "ActivatedButton");
+		Host.Frames(0.2f);
 		UpgradeSlot[] slots = Object.FindObjectsOfType<UpgradeSlot>().OrderBy(s => s.GetUpgradeId()).ToArray();
 		for (int id = 0; id < 3; id++) {
 			slots[id].OnPointerEnter(null);
-			slots[id].Activate();
+			Host.Click(shop, "Upgrade" + id);
 		}
 		Assert.Equal(new[] { true, true, false }, slots.Take(3).Select(s => s.IsActivated()));
 
@@ -383,9 +401,9 @@ public class ScreenTests {
 		Assert.Equal(50, Progression.GetTotalDNA());
 
 		save.upgrades[38] = 1;
-		HubManager.Instance.GetHubUIManager().GetHubUpgradesShopUI().UpdateGroupMaxSlots();
+		shop.UpdateGroupMaxSlots();
 		slots[2].OnPointerEnter(null);
-		slots[2].Activate();
+		Host.Click(shop, "Upgrade2");
 		Assert.True(slots[2].IsActivated());
 		Assert.Empty(EngineHost.Exceptions);
 	}
@@ -395,7 +413,7 @@ public class ScreenTests {
 		ToHub(GameStage.One, (int)Dialogs.HubSpecimensDialog, (int)Dialogs.Dialog9B);
 		HubUICharacterSelection selection = HubManager.Instance.GetHubUIManager().GetCharacterSelection();
 		selection.ChangeCharacter((int)CharacterType.Spark);
-		selection.SelectCharacter();
+		Host.Click(selection, "SelectButton");
 		Host.Frames(0.5f);
 		Assert.True(selection.IsActive());
 		Assert.Equal(CharacterType.Eradicator, Host.App.GetSceneCharacter());
@@ -408,7 +426,7 @@ public class ScreenTests {
 		Host.Frames(0.5f);
 		Assert.False(Find<PauseHubUI>().IsActive());
 		selection.ChangeCharacter((int)CharacterType.Eradicator);
-		selection.SelectCharacter();
+		Host.Click(selection, "SelectButton");
 		Host.Frames(0.5f);
 		Action("Game", "Pause").Trigger();
 		Host.Frames(0.5f);
@@ -431,7 +449,7 @@ public class ScreenTests {
 		Host.Click(pause, "SettingsButton");
 		Host.Frames(0.3f);
 		ArrowSettings resolution = Object.FindObjectsOfType<ArrowSettings>().First(a => a.GetId() == 0);
-		resolution.LeftArrowClicked();
+		Host.Click(resolution, "LeftArrow");
 		Assert.Equal(1920, Screen.width);
 		pause.CloseSettingsButton();
 		Host.Frames(0.3f);
@@ -439,7 +457,7 @@ public class ScreenTests {
 
 		Host.Click(pause, "SettingsButton");
 		Host.Frames(0.3f);
-		resolution.LeftArrowClicked();
+		Host.Click(resolution, "LeftArrow");
 		Host.Click(Find<SettingsMenu>(), "ApplyButton");
 		Assert.Equal((1600, 900), (Screen.width, Screen.height));
 		Assert.Equal(2, PlayerPrefs.GetInt("setting_0"));
@@ -453,7 +471,6 @@ public class ScreenTests {
 		UnityEngine.UI.Slider slider = (UnityEngine.UI.Slider)Host.Get(camera, "slider");
 		Assert.Equal(10f, slider.value);
 		slider.value = 20f;
-		camera.ChangeValue();
 		Host.Frames(0.1f);
 		Assert.Equal(20, PlayerPrefs.GetInt("setting_22"));
 		Assert.Equal(2f, (float)Host.Get(HubManager.Instance.GetCamera(), "intensity"), 3);

@@ -161,7 +161,7 @@ public class ServiceTests {
 		Assert.Equal(new[] { 100f, 0f, 0f, 0f, 100f, 0f, 0f, 0f, 100f }, Mix(mixer));
 
 		// The settings' colour-blind arrow, one step right: Protanopia
-		Object.FindObjectsOfType<ArrowSettings>(true).Single(a => a.GetId() == 32).RightArrowClicked();
+		Host.Click(Object.FindObjectsOfType<ArrowSettings>(true).Single(a => a.GetId() == 32), "RightArrow");
 		Assert.Equal(new[] { 56.667f, 43.333f, 0f, 55.833f, 44.167f, 0f, 0f, 24.167f, 75.833f }, Mix(mixer));
 		Assert.True(mixer.redOutGreenIn.overrideState);
 

@@ -9,21 +9,31 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
+    // The calls an inspector wires, kept by every UnityEvent.
     [Serializable]
-    public class UnityEvent
+    public abstract class UnityEventBase
+    {
+        readonly List<PersistentCall> persistentCalls = new List<PersistentCall>();
+        protected void InvokePersistent()
+        {
+            foreach (PersistentCall call in persistentCalls) call.Invoke();
+        }
+        internal void AddPersistent(Delegate call, object[] arguments) =>
+            persistentCalls.Add(new PersistentCall { target = (Object)call.Target, methodName = call.Method.Name, arguments = arguments });
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
     {
         UnityAction calls;
-        readonly List<PersistentCall> persistentCalls = new List<PersistentCall>();
         public void AddListener(UnityAction call) => calls += call;
         public void RemoveListener(UnityAction call) => calls -= call;
         public void RemoveAllListeners() => calls = null;
         public void Invoke()
         {
-            foreach (PersistentCall call in persistentCalls) call.Invoke();
+            InvokePersistent();
             calls?.Invoke();
         }
-        internal void AddPersistent(Delegate call, object[] arguments) =>
-            persistentCalls.Add(new PersistentCall { target = (Object)call.Target, methodName = call.Method.Name, arguments = arguments });
     }
 
     // A call on a method of the target, by name, with its fixed arguments.
@@ -44,13 +54,17 @@ namespace UnityEngine.Events
     }
 
     [Serializable]
-    public class UnityEvent<T0>
+    public class UnityEvent<T0> : UnityEventBase
     {
         UnityAction<T0> calls;
         public void AddListener(UnityAction<T0> call) => calls += call;
         public void RemoveListener(UnityAction<T0> call) => calls -= call;
         public void RemoveAllListeners() => calls = null;
-        public void Invoke(T0 arg0) => calls?.Invoke(arg0);
+        public void Invoke(T0 arg0)
+        {
+            InvokePersistent();
+            calls?.Invoke(arg0);
+        }
     }
 }
 
@@ -63,6 +77,8 @@ namespace UnityEditor.Events
 
         public static void AddIntPersistentListener(UnityEngine.Events.UnityEvent unityEvent, UnityEngine.Events.UnityAction<int> call, int argument) =>
             unityEvent.AddPersistent(call, new object[] { argument });
+
+        public static void AddVoidPersistentListener(UnityEngine.Events.UnityEventBase unityEvent, UnityEngine.Events.UnityAction call) => unityEvent.AddPersistent(call, null);
 
         public static void AddBoolPersistentListener(UnityEngine.Events.UnityEvent unityEvent, UnityEngine.Events.UnityAction<bool> call, bool argument) =>
             unityEvent.AddPersistent(call, new object[] { argument });

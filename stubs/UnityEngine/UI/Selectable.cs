@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.UI selectables (no input module): Selectable, Button (onClick, raised by a pointer click or submit) and Slider keep their state.
+// Stand-in for Unity's UnityEngine.UI selectables (no input module): Selectable (interactable while it and the CanvasGroups above it are),
+// Button (onClick, raised by a pointer click or submit) and Slider (onValueChanged, raised when its value changes) keep their state.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -7,7 +8,13 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour
     {
         public bool interactable { get; set; } = true;
-        public bool IsInteractable() => interactable && isActiveAndEnabled;
+        public bool IsInteractable()
+        {
+            for (Transform t = transform; t != null; t = t.parent)
+                foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
+                    if (group.enabled && !group.interactable) return false;
+            return interactable && isActiveAndEnabled;
+        }
     }
 
     public class Button : Selectable, IPointerClickHandler, ISubmitHandler
@@ -24,10 +31,23 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
+        [System.Serializable]
+        public class SliderEvent : UnityEvent<float> { }
+
         float min, max = 1f, val;
+        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
 
         public float minValue { get => min; set { min = value; this.value = val; } }
         public float maxValue { get => max; set { max = value; this.value = val; } }
-        public float value { get => val; set => val = Mathf.Clamp(value, min, max); }
+        public float value
+        {
+            get => val;
+            set
+            {
+                float old = val;
+                val = Mathf.Clamp(value, min, max);
+                if (val != old) onValueChanged.Invoke(val);
+            }
+        }
     }
 }
