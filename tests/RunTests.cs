@@ -247,8 +247,17 @@ public class RunTests {
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
+	// A new game (the opening cutscene, then the run) opens the RunHub's world capsules, the training closed; the tutorial
+	// (stage One) run starts in the training world.
 	[Fact]
-	public void TheTutorialRunGoesToTheTrainingWorldWhoseMapKeepsItsLaidOutRooms () {
+	public void ANewGameOpensTheWorldCapsulesAndTheTutorialRunGoesToTheTrainingWorldWhoseMapKeepsItsLaidOutRooms () {
+		Game.StartNew();
+		Host.Frames(4f);
+		Host.Click(Object.FindObjectOfType<StartMenu>(), "PlayButton");
+		Host.Frames(12f);
+		Assert.Equal(Scene.RunHub, Host.App.GetCurrentAdditiveScene());
+		Assert.Equal(new[] { "BloodSelector", "LaserSelector", "NestSelector", "PoisonSelector" }, Object.FindObjectsOfType<WorldSelector>().Select(s => s.name).OrderBy(n => n));
+
 		Game.StartNew();
 		Host.Frames(4f);
 		Host.App.GetProgressionManager().GetDataToSave().stage = (int)GameStage.Tutorial;

@@ -4,6 +4,6 @@ public enum GameStage
     One,
     Two,
     MainMenu = Zero,
-    Prologue = Zero,
+    Prologue = One,
     Tutorial = One
 }
