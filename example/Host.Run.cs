@@ -251,7 +251,10 @@ namespace DorradexExample {
 				WorldCapsule capsule = RunMake<WorldCapsule>(root, "Capsule" + (i + 1));
 				capsules.Add(capsule);
 				virus.Add(Child(root, "VirusSpread" + i));
-				WorldSelector(root, TreeWorlds[i], WorldScenes[i], capsule, new Vector3(-6 + i * 4, 0, 8));
+				// The selector stands on the capsule's bridge, which is off (the door on) until the capsule opens
+				GameObject bridge = (GameObject)Get(capsule, "bridge");
+				bridge.SetActive(false);
+				WorldSelector(bridge, TreeWorlds[i], WorldScenes[i], capsule, new Vector3(-6 + i * 4, 0, 8));
 				// In front of the capsule, the pop-up of its world's virus strains
 				VirusStrainDisplayTrigger display = RunInteractable<VirusStrainDisplayTrigger>(capsule.gameObject, "VirusStrainDisplay", new Vector3(-6 + i * 4, 0, 5), 1f);
 				Set(Set(display, "world", TreeWorlds[i]), "popUp", strains);

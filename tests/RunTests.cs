@@ -204,6 +204,19 @@ public class RunTests {
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
+	// A completed world's capsule is closed (a saved run that finished Blood): its selector can't be taken again, an open one's can.
+	[Fact]
+	public void ACompletedWorldsSelectorCantBeEnteredAgain () {
+		StartRun(() => Host.App.GetProgressionManager().GetDataToSave().runSaveData = new RunSaveData { currentWorld = Scene.RunHub, worldsCompleted = 1,
+			listWorldCompleted = new List<World> { World.Blood }, currentHealth = 100, skills = new List<SkillSaveData>(), virusStrains = new List<int>(), treeMap = new List<TreeNodeSaveData>() });
+		Interact(Object.FindObjectsOfType<WorldSelector>(true).First(s => s.name == "BloodSelector"));
+		Host.Frames(6f);
+		Assert.Equal(Scene.RunHub, Host.App.GetCurrentAdditiveScene());
+		EnterWorld(World.Poison);
+		Assert.Equal(Scene.World2, Host.App.GetCurrentAdditiveScene());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
 	static RewardItemType Reward (RoomType room) => room switch {
 		RoomType.Cells => RewardItemType.Cells, RoomType.Mutation => RewardItemType.Mutation, RoomType.Attribute => RewardItemType.Attribute,
 		RoomType.Survival => RewardItemType.MutationUpgrade, RoomType.Boss => RewardItemType.Nucleolus, _ => RewardItemType.None,
