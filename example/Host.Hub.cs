@@ -135,11 +135,15 @@ namespace DorradexExample {
 			Set(hub, "characterSelector", selectors);
 			Set(hub, "startRun", runStart.gameObject);
 			Set(hub, "slasherPod", selectors[Array.IndexOf(Characters, CharacterType.Slasher)]);
-			// The hunter (there once challenge 152 is done) and the collector's trigger, apart in the hub, each opening its screen
+			// The hunter (there once challenge 152 is done) and the collector, apart in the hub, each opening its screen
 			HunterInteractable hunter = Interactable<HunterInteractable>(root, "Hunter", new Vector3(6, 0, 2));
-			CollectorInteractable collectorTrigger = Interactable<CollectorInteractable>(root, "CollectorTrigger", new Vector3(-6, 0, 2));
+			Interactable<CollectorInteractable>(root, "CollectorTrigger", new Vector3(-6, 0, 2));
 			Set(hub, "hunter", hunter.gameObject);
-			Set(hub, "hubCollectorTrigger", collectorTrigger.gameObject);
+			// The talks after a run, off until HubManager turns them on in turn: the first one's (upgrades) leads to the
+			// upgrades' (collector), that to the collector's (specimens), which opens the run start again
+			Set(hub, "hubFirstDeathTrigger", HubTalk(root, "FirstDeathTalk", Dialogs.HubUpgrades, new Vector3(0, 0, 5)));
+			Set(hub, "hubUpgradesTrigger", HubTalk(root, "UpgradesTalk", Dialogs.HubCollector, new Vector3(6, 0, 9)));
+			Set(hub, "hubCollectorTrigger", HubTalk(root, "CollectorTalk", Dialogs.HubSpecimensDialog2, new Vector3(-6, 0, -2)));
 			Set(hub, "hubSpecimensDialog", Dialog((int)Dialogs.Dialog9B, 2));
 			Set(hub, "proficiencyDialog", Dialog((int)Dialogs.Proficiency, 2));
 			BuildParts("Hub", root);
@@ -194,6 +198,13 @@ namespace DorradexExample {
 			T interactable = Make<T>(go.transform.parent.gameObject, null, go);
 			Set(interactable, "trigger", trigger);
 			return interactable;
+		}
+
+		static GameObject HubTalk (GameObject root, string name, Dialogs dialog, Vector3 position) {
+			InteractiveDialog talk = Interactable<InteractiveDialog>(root, name, position);
+			Set(talk, "dialog", Dialog((int)dialog, 2));
+			talk.gameObject.SetActive(false);
+			return talk.gameObject;
 		}
 
 		static DialogController BuildDialog (GameObject canvas) {

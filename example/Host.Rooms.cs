@@ -334,7 +334,11 @@ namespace DorradexExample {
 				Set(h, "electroballPrefab", EngineHost.Prefab("Electroball"));
 				Set(h, "laserDS", EngineHost.Prefab("ElectroLaser", go => {
 					go.AddComponent<LineRenderer>();
-					RunMake<LaserBehaviour>(go, null, l => Set(l, "initialSource", Source.Enemy));
+					RunMake<LaserBehaviour>(go, null, l => {
+						Set(l, "initialSource", Source.Enemy);
+						Set(l, "laserShootPrefab", Ps("ElectroLaserShoot"));
+						Set(l, "laserHitPrefab", Ps("ElectroLaserHit"));
+					});
 				}));
 			});
 			Add<EnemiesExplodeHandicap>(14, HandicapTier.One, true, any, h => {

@@ -544,6 +544,28 @@ public class ScreenTests {
 		Host.Frames(1.2f);
 	}
 
+	// After a run the hub's run start is off until the player has heard the three talks, each turned on by the one before.
+	[Fact]
+	public void AfterARunTheHubsTalksLeadInTurnBackToTheRunStart () {
+		ToStartMenu(GameStage.One, (int)NarrativeData.FirstTimeInHub);
+		Progression.GetDataToSave().gameStats.runs = 1;
+		Host.Click(Find<StartMenu>(), "PlayButton");
+		Host.Frames(2f);
+		Assert.Null(Find<HubRunStart>());
+		foreach (string talk in new[] { "FirstDeathTalk", "UpgradesTalk", "CollectorTalk" }) {
+			Interact(Object.FindObjectsOfType<InteractiveDialog>().Single(d => d.name == talk));
+			Host.Frames(1f);
+			PressAnyKey();
+			PressAnyKey();
+			Host.Frames(1f);
+		}
+		Interact(Find<HubRunStart>());
+		Host.Click(Find<EnterRunUIController>(), "standardBt");
+		Host.Frames(3f);
+		Assert.Equal(Scene.Run, Host.App.GetCurrentScene());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
 	[Fact]
 	public void HubDialogShowsItsLinesOnKeyPressesThenOpensCharacterSelect () {
 		ToHub(GameStage.Two);
