@@ -453,6 +453,13 @@ namespace DorradexExample {
 			DeathUIController death = Make<DeathUIController>(root, null, go);
 			OnClick(ButtonOf(death, "continueButton"), death.GoToHubButton, false);
 			OnClick(ButtonOf(death, "quickRestartButton"), death.GoToHubButton, true);
+			// The summary, proficiency and unlock panels are hidden until the screen's flow shows them, the unlock button on its panel
+			foreach (string panel in new[] { "summaryScreen", "proficiencyScreen", "researchUnlockScreen" }) {
+				CanvasGroup group = (CanvasGroup)Get(death, panel);
+				group.alpha = 0;
+				group.interactable = false;
+			}
+			((Button)Get(death, "researchUnlockButton")).transform.SetParent(((CanvasGroup)Get(death, "researchUnlockScreen")).transform);
 			for (int i = 0; i < 2; i++) {
 				((List<GameObject>)Get(death, "survivalInfo")).Add(Child(go, "SurvivalInfo" + i));
 				((List<GameObject>)Get(death, "standardInfo")).Add(Child(go, "StandardInfo" + i));

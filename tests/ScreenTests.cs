@@ -267,9 +267,11 @@ public class ScreenTests {
 		RunManager run = ToRun();
 		Host.Frames(3f);
 		run.GetActivePlayer().ForceKillPlayer();
+		for (int i = 0; i < 60 && Find<DeathUIController>() == null; i++) Host.Frames(0.1f);
+		DeathUIController death = Find<DeathUIController>();
+		Host.Click(death, "researchUnlockButton"); // on its panel, hidden until an unlock shows it: not taken
 		Host.Frames(6f);
 		Assert.Equal(Scene.Death, Host.App.GetCurrentScene());
-		DeathUIController death = Find<DeathUIController>();
 		Assert.Equal("Eradicator", Text(death, "charName"));
 		Assert.Equal("<mspace=0.65em>00000<color=#FFFFFF>1</color>", ((TMPro.TextMeshProUGUI)Host.Get(death, "runs")).text);
 		float played = Progression.GetRunStats().timePlayed;
