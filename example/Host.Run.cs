@@ -55,7 +55,7 @@ namespace DorradexExample {
 			Set(treeCamera, "horizontalLimit", new Vector2(-100, 100));
 			Set(treeCamera, "smoothness", 5f);
 			Set(treeCamera, "controllerSpeed", 1f);
-			Set(treeCamera, "mouseSpeed", 0.02f);
+			Set(treeCamera, "mouseSpeed", 0.6f);
 			Set(run, "levelCamera", levelCamera);
 			Set(run, "treeCamera", treeCamera);
 

@@ -335,14 +335,6 @@ public class EnemyTests {
 		Assert.Equal(new[] { "finished CrystalShell", "finished Corrupted", "run completed" }, events);
 	}
 
-	// The player steps into an interactable and presses Interact; a click on a node of the map.
-	static void Click (TreeMapNode node) {
-		UnityEngine.Input.mousePosition = Camera.main.WorldToScreenPoint(node.transform.position);
-		UnityEngine.Input.SetKey(KeyCode.Mouse0, true);
-		EngineHost.Step();
-		UnityEngine.Input.SetKey(KeyCode.Mouse0, false);
-	}
-
 	[Fact]
 	public void BossRushTakesItsBossRoomsInTurnAndItsSecondStageBringsTheShopReward () {
 		StartRun(GameMode.BossRush);

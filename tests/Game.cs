@@ -35,4 +35,13 @@ public static class Game {
 		Host.Frames(0.1f);
 		Host.App.GetInputManager().GetInputMap("Game").FindAction("Interact").Trigger();
 	}
+
+	// A click on a node of the map, through the tree camera: the mouse moves over it, then its button goes down for a frame.
+	public static void Click (TreeMapNode node) {
+		Input.mousePosition = Camera.main.WorldToScreenPoint(node.transform.position);
+		EngineHost.Step();
+		Input.SetKey(KeyCode.Mouse0, true);
+		EngineHost.Step();
+		Input.SetKey(KeyCode.Mouse0, false);
+	}
 }

@@ -194,18 +194,24 @@ public class RoomTests {
 		Assert.Empty(EngineHost.Exceptions.Where(e => !e.ToString().Contains("AnimationEvents"))); // the enemies' own attacks are the enemies' part
 	}
 
-	[Fact]
-	public void AnomalyRoomAppliesItsAnomaly () {
+	// Into a world's mutation room with only that anomaly enabled (a tier Two one after two worlds), until the player has control there.
+	static RoomHandicap EnterAnomalyRoom (int id, Scene world, int worldsCompleted = 0) {
 		StartRun();
-		foreach (HandicapData handicap in RunManager.Instance.GetHandicapsLibrary().handicaps) handicap.enabled = handicap.id == 18;
-		RunManager.Instance.LoadWorld(Scene.World1, 0.1f);
+		RunManager.Instance.SetWorldsCompleted(worldsCompleted);
+		foreach (HandicapData handicap in RunManager.Instance.GetHandicapsLibrary().handicaps) handicap.enabled = handicap.id == id;
+		RunManager.Instance.LoadWorld(world, 0.1f);
 		Host.Frames(5f);
 		RoomController room = WorldManager.Instance.GetRandomRoom(RoomType.Mutation);
 		room.SetAnomaly(true);
 		WorldManager.Instance.TeleportToRoom(room, RewardItemType.Mutation);
 		for (int i = 0; i < 60 && Object.FindObjectOfType<RoomHandicap>() == null; i++) Host.Frames(0.1f);
 		Host.Frames(0.1f); // the teleport ends: the player has control
-		Assert.IsType<DashDoesDamageHandicap>(Object.FindObjectOfType<RoomHandicap>());
+		return Object.FindObjectOfType<RoomHandicap>();
+	}
+
+	[Fact]
+	public void AnomalyRoomAppliesItsAnomaly () {
+		Assert.IsType<DashDoesDamageHandicap>(EnterAnomalyRoom(18, Scene.World1));
 		float health = Player.GetCurrentHealth();
 
 		for (int i = 0; i < 2; i++) {
@@ -216,6 +222,18 @@ public class RoomTests {
 		}
 		Assert.Equal(health - 10, Player.GetCurrentHealth(), 1); // challengeRooms[18]: the last dash charge costs 10
 		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// Anomaly 11: a laser runs from the player to each ball in range; the sweep starts inside the player's own body.
+	[Fact]
+	public void ElectroballsLaserHurtsThePlayerStandingByItsBall () {
+		Assert.IsType<ElectroballsHandicap>(EnterAnomalyRoom(11, Scene.World3, 2));
+		List<GameObject> balls = (List<GameObject>)Host.Get(Object.FindObjectOfType<ElectroballsHandicap>(), "balls");
+		var hurt = new List<float>();
+		Host.App.GetEventManager().Subscribe<OnPlayerDamageReceived>(e => { if (e.DamageSource is LaserBehaviour) hurt.Add(e.DamageReceived); });
+		Player.SetPosition(balls[0].transform.position - Vector3.up + Vector3.right);
+		Host.Frames(1f);
+		Assert.NotEmpty(hurt);
 	}
 
 	[Fact]
@@ -233,11 +251,12 @@ public class RoomTests {
 
 		Use(robot);
 		Host.Frames(1.5f);
-		dialogs.ChooseAnswer(0);
+		Host.Click(dialogs, "Answer0"); // "prisoner_pay"
 		Host.Frames(1.5f);
 		Assert.Equal(200, progression.GetCells()); // TryBuyFreedom: 800 cells
-		Assert.Equal(21, ((DialogSO)Host.Get(dialogs, "currentDialog")).id); // its follow-up dialog
-		dialogs.ChooseAnswer(0);
+		Assert.Equal(21, ((DialogSO)Host.Get(dialogs, "currentDialog")).id); // its follow-up dialog, on a shown screen
+		Assert.True(dialogs.IsActiveAndInteractable());
+		Host.Click(dialogs, "Answer0"); // "prisoner_free"
 		Host.Frames(3f);
 		Assert.False(robot.gameObject.activeSelf); // FreeRobot
 		Assert.Empty(EngineHost.Exceptions);

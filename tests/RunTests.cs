@@ -88,14 +88,6 @@ public class RunTests {
 		return map;
 	}
 
-	// A click on a node of the map, through the tree camera.
-	static void Click (TreeMapNode node) {
-		Input.mousePosition = Camera.main.WorldToScreenPoint(node.transform.position);
-		Input.SetKey(KeyCode.Mouse0, true);
-		EngineHost.Step();
-		Input.SetKey(KeyCode.Mouse0, false);
-	}
-
 	[Fact]
 	public void SelectingACombatNodeTeleportsToItsRoom () {
 		TreeMapManager map = ToWorldMap();

@@ -529,10 +529,7 @@ public class ScreenTests {
 		Interact(Find<ExitRoomInteractiveObject>());
 		Host.Frames(3f);
 		TreeMapNode node = run.GetTreeMapManager().GetCurrentNode().GetConnectedNodes().First(n => n.GetRoomType() == RoomType.Cells && !n.HasAnomaly());
-		Input.mousePosition = Camera.main.WorldToScreenPoint(node.transform.position);
-		Input.SetKey(KeyCode.Mouse0, true);
-		EngineHost.Step();
-		Input.SetKey(KeyCode.Mouse0, false);
+		Click(node);
 		Host.Frames(4f);
 		Assert.Equal(1f, ((CanvasGroup)Host.Get(hud, "waveInfo")).alpha);
 		Assert.Equal($"<color=#3F455C>1</color> / {WorldManager.Instance.GetWaveManager().maxWaves}", ((TMPro.TextMeshProUGUI)Host.Get(hud, "waveInfoText")).text);

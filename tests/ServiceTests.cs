@@ -243,14 +243,6 @@ public class ServiceTests {
 		.Select(s => (s.Source.clip.name, (float)System.Math.Round(s.Source.volume, 2))).OrderBy(m => m.name).ToArray();
 
 	// The player steps into an interactable's trigger and presses Interact.
-	// A click on a node of the map, through the tree camera.
-	static void Click (TreeMapNode node) {
-		Input.mousePosition = Camera.main.WorldToScreenPoint(node.transform.position);
-		Input.SetKey(KeyCode.Mouse0, true);
-		EngineHost.Step();
-		Input.SetKey(KeyCode.Mouse0, false);
-	}
-
 	// From the hub's run launcher into World1 and out of its initial room: the tree map shows.
 	static TreeMapManager ToWorldMap () {
 		Host.Click(Object.FindObjectOfType<EnterRunUIController>(), "standardBt");
@@ -377,6 +369,18 @@ public class ServiceTests {
 		RunManager run = RunManager.Instance;
 		Assert.True(run.GetTreeCamera().GetComponentInChildren<Camera>().enabled);
 		Assert.False(run.GetLevelCamera().cam.enabled);
+
+		// A 180-pixel drag across the map's top, over a second, pans it about as far as a second of the D-pad
+		Transform tree = run.GetTreeCamera().transform;
+		float x = tree.position.x;
+		for (int i = 0; i <= 60; i++) {
+			Input.mousePosition = new Vector3(Screen.width / 2 - 3 * i, Screen.height - 10, 0);
+			Input.SetKey(KeyCode.Mouse0, i > 0);
+			EngineHost.Step();
+		}
+		Input.SetKey(KeyCode.Mouse0, false);
+		Host.Frames(1f);
+		Assert.InRange(tree.position.x - x, 5f, 15f);
 
 		Click(CombatNode(map));
 		Host.Frames(3f);

@@ -1,6 +1,6 @@
 // Stand-in for Unity's Physics queries, Ray and RaycastHit (engine not available): no physics engine; rays,
 // sphere casts and overlap spheres are tested against the shapes of the active, enabled colliders, filtered by
-// layer mask (1 << gameObject.layer) and ordered by distance.
+// layer mask (1 << gameObject.layer) and ordered by distance; SphereCastAll also returns the colliders it starts in.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,13 +32,16 @@ namespace UnityEngine
         static IEnumerable<Collider> Candidates(int layerMask) =>
             Object.FindObjectsOfType<Collider>().Where(c => c.Live && (layerMask & (1 << c.gameObject.layer)) != 0);
 
-        static List<RaycastHit> Cast(Vector3 origin, float radius, Vector3 direction, float maxDistance, int layerMask)
+        // overlapsAtStart: colliders the sphere overlaps where the sweep starts count, at distance 0 with the normal opposite to it.
+        static List<RaycastHit> Cast(Vector3 origin, float radius, Vector3 direction, float maxDistance, int layerMask, bool overlapsAtStart = false)
         {
             var hits = new List<RaycastHit>();
             Vector3 d = direction.normalized;
             if (d == Vector3.zero) return hits;
             foreach (Collider c in Candidates(layerMask))
-                if (c.Cast(origin, d, radius, out float t, out Vector3 n) && t <= maxDistance)
+                if (overlapsAtStart && c.Overlaps(origin, radius))
+                    hits.Add(new RaycastHit { point = Vector3.zero, normal = -d, distance = 0f, collider = c });
+                else if (c.Cast(origin, d, radius, out float t, out Vector3 n) && t <= maxDistance)
                     hits.Add(new RaycastHit { point = origin + d * t - n * radius, normal = n, distance = t, collider = c });
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits;
@@ -66,7 +69,7 @@ namespace UnityEngine
             First(Cast(origin, radius, direction, maxDistance, layerMask), out hitInfo);
 
         public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
-            Cast(origin, radius, direction, maxDistance, layerMask).ToArray();
+            Cast(origin, radius, direction, maxDistance, layerMask, true).ToArray();
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = ~0) =>
             Candidates(layerMask).Where(c => c.Overlaps(position, radius)).ToArray();

@@ -20,6 +20,7 @@ public class DialogController : UIMainScreen
     private DialogBlock currentBlock;
     private int currentBlockId;
     private bool interactableAfterDialog;
+    private List<Answer> chosenAnswers = new List<Answer>();
 
     [Header("DIALOG ELEMENTS")]
     [SerializeField]
@@ -112,6 +113,11 @@ public class DialogController : UIMainScreen
 
         if (dialog.SaveNarrativeShown) AppController.Instance.GetProgressionManager().SetNarrativeToShown(dialog.id);
 
+        // The chosen answers reach their listeners once the screen has closed, so a follow-up dialog opens on a shown screen
+        yield return new WaitWhile(() => fading);
+        foreach (Answer answer in chosenAnswers) eventBus.Publish(new OnAnswerChosen(answer, dialog));
+        chosenAnswers.Clear();
+
         yield return new WaitForSeconds(0.5f);
 
         eventBus.Publish(new OnDialogFinished(dialog, interactableAfterDialog));
@@ -119,7 +125,7 @@ public class DialogController : UIMainScreen
 
     public void ChooseAnswer(int answerId)
     {
-        eventBus.Publish(new OnAnswerChosen(currentBlock.decisions[answerId], currentDialog));
+        chosenAnswers.Add(currentBlock.decisions[answerId]);
         currentBlockId++;
         keyPressed = true;
     }
