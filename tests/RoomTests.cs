@@ -227,8 +227,8 @@ public class RoomTests {
 	// Anomaly 11: a laser runs from the player to each ball in range; the sweep starts inside the player's own body.
 	[Fact]
 	public void ElectroballsLaserHurtsThePlayerStandingByItsBall () {
-		Assert.IsType<ElectroballsHandicap>(EnterAnomalyRoom(11, Scene.World3, 2));
-		List<GameObject> balls = (List<GameObject>)Host.Get(Object.FindObjectOfType<ElectroballsHandicap>(), "balls");
+		ElectroballsHandicap anomaly = Assert.IsType<ElectroballsHandicap>(EnterAnomalyRoom(11, Scene.World3, 2));
+		List<GameObject> balls = (List<GameObject>)Host.Get(anomaly, "balls");
 		var hurt = new List<float>();
 		Host.App.GetEventManager().Subscribe<OnPlayerDamageReceived>(e => { if (e.DamageSource is LaserBehaviour) hurt.Add(e.DamageReceived); });
 		Player.SetPosition(balls[0].transform.position - Vector3.up + Vector3.right);
