@@ -73,6 +73,8 @@ public class DnaUpgrades : MonoBehaviour
     {
         conditions = new bool[100];
         roomsWithAnomaliesCount = 0;
+        prevDamageRed = 0;
+        prevDamageInc = 0;
         
         player = RunManager.Instance.GetActivePlayer();
 
