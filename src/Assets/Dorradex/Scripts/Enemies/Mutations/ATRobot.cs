@@ -42,24 +42,24 @@ public class ATRobot : EnemyBehaviour {
 		var minAngle = angle * -0.5f;
 		for (var i = 0; i < numAreas; i++) {
 			var min = minAngle + angle2 * i;
-			direction = Quaternion.AngleAxis(Random.Range(min, min + angle2), Vector3.up) * direction;
+			var shotDirection = Quaternion.AngleAxis(Random.Range(min, min + angle2), Vector3.up) * direction;
 
 			var area = (ProjectileBehaviour)poolManager.GetDamageSource(areaId);
 			area.gameObject.SetActive(true);
 			area.SetTickTime(tickTime);
 			area.SetSize(range);
-			area.Shoot(firePoint.position, direction, areaSpeed, GetCurrentDamage());
+			area.Shoot(firePoint.position, shotDirection, areaSpeed, GetCurrentDamage());
 		}
 
 		angle2 = angle / numProj;
 		minAngle = angle * -0.5f;
 		for (var i = 0; i < numProj; i++) {
 			var min = minAngle + angle2 * i;
-			direction = Quaternion.AngleAxis(Random.Range(min, min + angle2), Vector3.up) * direction;
+			var shotDirection = Quaternion.AngleAxis(Random.Range(min, min + angle2), Vector3.up) * direction;
 
 			var bullet = (ProjectileBehaviour)poolManager.GetDamageSource(damageSourceId);
 			bullet.gameObject.SetActive(true);
-			bullet.Shoot(firePoint.position, direction, GetCurrentBulletSpeed(), GetCurrentDamage());
+			bullet.Shoot(firePoint.position, shotDirection, GetCurrentBulletSpeed(), GetCurrentDamage());
 		}
 
 		EndAttack();
