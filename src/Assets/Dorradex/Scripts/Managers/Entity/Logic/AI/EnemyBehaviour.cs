@@ -154,7 +154,10 @@ public class EnemyBehaviour : Entity
     {
         ResetAllAnimTriggers();
 
-        enemyHud.EnableHud(false);
+        if (enemyHud != null)
+        {
+            enemyHud.EnableHud(false);
+        }
 
         delayTimer = 0;
         awareTimer = 0;
@@ -638,11 +641,17 @@ public class EnemyBehaviour : Entity
     }
     protected virtual void UpdateHud(float damageReceived, MutationFamily family = MutationFamily.None)
     {
-        enemyHud.UpdateHud(damageReceived, family);
+        if (enemyHud != null)
+        {
+            enemyHud.UpdateHud(damageReceived, family);
+        }
     }
     public void SetHudAlteredIcon(Effect effect, bool state)
     {
-        enemyHud.SetAlteredState(effect, state);
+        if (enemyHud != null)
+        {
+            enemyHud.SetAlteredState(effect, state);
+        }
     }
     public int GetDamageSourceId()
     {
