@@ -49,7 +49,10 @@ public class BoomerangBehaviour : DamageSource
     {
         if(state == BoomerangState.Floating)
         {
-            Invoke("ChangeToComing", stats.timeFloating);
+            if (!IsInvoking("ChangeToComing"))
+            {
+                Invoke("ChangeToComing", stats.timeFloating);
+            }
             trigger.enabled = true;
         }
         else if(state == BoomerangState.Going)
@@ -98,6 +101,7 @@ public class BoomerangBehaviour : DamageSource
             currCombo++;
         }
 
+        CancelInvoke("ChangeToComing");
         state = BoomerangState.Going;
         transform.position = newPosition;
         direction = new Vector3(newDirection.x, 0f, newDirection.z).normalized;
