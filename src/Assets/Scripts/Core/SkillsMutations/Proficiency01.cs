@@ -24,13 +24,14 @@ public class Proficiency01 : Proficiency
     {
         if (eventData.DamageSource.GetDamageType() == DamageType.Boomerang && totalRed < maxRed)
         {
+            int previousRed = totalRed;
             totalRed += damageTakenRedPerc;
             if (totalRed > maxRed)
             {
                 totalRed = maxRed;
             }
 
-            player.ReduceDamageTaken(damageTakenRedPerc);
+            player.ReduceDamageTaken(totalRed - previousRed);
         }
     }
 
