@@ -26,4 +26,13 @@ public class Proficiency02 : Proficiency
             applied = false;
         }
     }
+
+    private void OnDestroy()
+    {
+        if (applied)
+        {
+            eradicator.IncreaseDeflectDamage(-deflectIncPerc);
+            applied = false;
+        }
+    }
 }
