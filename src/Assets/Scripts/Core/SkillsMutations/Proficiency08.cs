@@ -19,4 +19,12 @@ public class Proficiency08 : Proficiency
         slasher.ReduceDamageTaken(newValue);
         prevPerc = newValue;
     }
+    private void OnDestroy()
+    {
+        if (slasher != null)
+        {
+            slasher.ReduceDamageTaken(-prevPerc);
+        }
+        prevPerc = 0;
+    }
 }
