@@ -22,14 +22,14 @@ public class CombatRoomController : RoomController
 
         if (difficulty >= 2 && instantiableAssets[randomVar].traps.Length > 1)
         {
-            Instantiate(instantiableAssets[randomVar].traps[1], WorldManager.Instance.GetWorldRoot());
-            trap1.transform.SetPositionAndRotation(transform.position, instantiableAssets[randomVar].assets.transform.rotation);
+            GameObject trap2 = Instantiate(instantiableAssets[randomVar].traps[1], WorldManager.Instance.GetWorldRoot());
+            trap2.transform.SetPositionAndRotation(transform.position, instantiableAssets[randomVar].assets.transform.rotation);
         }
 
         if (difficulty >= 3 && instantiableAssets[randomVar].traps.Length > 2)
         {
-            Instantiate(instantiableAssets[randomVar].traps[2], WorldManager.Instance.GetWorldRoot());
-            trap1.transform.SetPositionAndRotation(transform.position, instantiableAssets[randomVar].assets.transform.rotation);
+            GameObject trap3 = Instantiate(instantiableAssets[randomVar].traps[2], WorldManager.Instance.GetWorldRoot());
+            trap3.transform.SetPositionAndRotation(transform.position, instantiableAssets[randomVar].assets.transform.rotation);
         }
 
         trap1.SetActive(true);
