@@ -29,7 +29,7 @@ public class NeutralSkill43 : Skill
 
     private void OnPlayerParry(OnPlayerParry eventData)
     {
-        if (eventData.DamageSource.GetDamageType() == DamageType.Projectile)
+        if (eventData.DamageSource.GetDamageType() == DamageType.Projectile && totalReduct + currReductPerc <= maxReductPerc)
         {
             if (totalReduct == 0)
             {
