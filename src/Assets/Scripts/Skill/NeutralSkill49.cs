@@ -12,6 +12,7 @@ public class NeutralSkill49 : Skill
     [SerializeField] private GameObject spikesArmorDS;
 
     private int currDamagePerc;
+    private float dashDistanceInc;
 
     private void Start()
     {
@@ -26,7 +27,8 @@ public class NeutralSkill49 : Skill
 
         player.ReduceContactDamage(100);
         float ogDistance = player.GetDashStats().distance;
-        player.SetDashDistance(ogDistance + (ogDistance * dashIncPerc * .01f));
+        dashDistanceInc = ogDistance * dashIncPerc * .01f;
+        player.SetDashDistance(ogDistance + dashDistanceInc);
 
         eventManager.Subscribe<OnPlayerDash>(OnPlayerDash);
         eventManager.Subscribe<OnPlayerDashFinished>(OnPlayerDashFinished);
@@ -61,6 +63,7 @@ public class NeutralSkill49 : Skill
         base.RemoveAnyActiveRef();
         Destroy(spikes.gameObject);
         player.ReduceContactDamage(-100);
+        player.SetDashDistance(player.GetDashStats().distance - dashDistanceInc);
     }
 
     protected override void OnDestroy()
