@@ -37,7 +37,7 @@ public class NeutralSkill51 : Skill
     {
         if (!player.GetMainWeapons().Contains(eventData.DamageSource) || !canSpawnArea) return;
 
-        if (eventData.Enemy.GetClosestDistanceToEnemy(player.GetPosition()) <= maxDist && Random.Range(0, 100) >= currChance)
+        if (eventData.Enemy.GetClosestDistanceToEnemy(player.GetPosition()) <= maxDist && Random.Range(0, 100) < currChance)
         {
             canSpawnArea = false;
             StartCoroutine(ResetCanSpawnArea());
