@@ -32,7 +32,7 @@ public class NeutralSkill53 : Skill
     private void OnEnemyDeath(OnEnemyDeath eventData)
     {
         if (eventData.Enemy.IsMinion()) return;
-        if (currChance < UnityEngine.Random.Range(0, 100))
+        if (UnityEngine.Random.Range(0, 100) < currChance)
         {
             DamageSource wave = poolManager.GetDamageSource(waveId);
             wave.gameObject.SetActive(true);
