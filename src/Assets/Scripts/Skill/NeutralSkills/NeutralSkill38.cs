@@ -63,7 +63,12 @@ public class NeutralSkill38 : Skill
 
     public override void UpdateSkillStackValues()
     {
-        currDamageReduct = damageReduct + (skillObject.tier - 1) * damageReductInc;
+        int newDamageReduct = damageReduct + (skillObject.tier - 1) * damageReductInc;
+        if (reductApplied)
+        {
+            player.ReduceDamageTaken(newDamageReduct - currDamageReduct);
+        }
+        currDamageReduct = newDamageReduct;
     }
 
     protected override void RemoveAnyActiveRef()
