@@ -81,9 +81,10 @@ public class NeutralSkill12 : Skill
         activableMarks[id].gameObject.SetActive(true);
         activableMarks[id].Play();
 
+        int markId = System.Array.IndexOf(marksFX, activableMarks[id]);
         activableMarks.Remove(activableMarks[id]);
 
-        StartCoroutine(DisableMarkDelay(id, markDuration));
+        StartCoroutine(DisableMarkDelay(markId, markDuration));
     }
 
     //Use Specific Mark
