@@ -208,6 +208,16 @@ public class SkillTests : IDisposable {
 		Player.SetPosition(orb.transform.position);
 		Host.Frames(0.3f);
 		Assert.True(Player.GetCurrentHealth() > hp, $"{hp} {Player.GetCurrentHealth()} {orb.gameObject.activeSelf}");
+
+		Equip(13); // its hit goes on into the next wave
+		foreach (EnemyBehaviour e in WorldManager.Instance.GetWaveManager().GetActiveEnemies().ToArray()) e.ForceReceiveDamage(e.GetCurrentHealth() + 1, MutationFamily.Damage);
+		Host.Frames(3f);
+		hits.Clear();
+		AimAt(Target(4).transform.position);
+		Press("Attack");
+		Host.Frames(0.3f);
+		Assert.Contains(hits, h => h.DamageSource.name.StartsWith("PlayerForcedDS"));
+		Assert.DoesNotContain(hits, h => h.DamageSource == null); // none hits from a destroyed source
 		NoExceptions();
 	}
 

@@ -67,6 +67,7 @@ public class NeutralSkill13 : Skill
     {
         enemyList.Clear();
         Destroy(forcedDS.gameObject);
+        forcedDS = Instantiate(RunManager.Instance.GetForcedDS(Source.Player), playerRoot);
     }
 
     protected override void RemoveAnyActiveRef()
