@@ -81,7 +81,6 @@ public class NeutralSkill14 : Skill
             if (eventData.Enemy == boomerang.GetFollowEntity())
             {
                 SetNewTarget(boomerang.GetPosition(), boomerang);
-                break;
             }
         }
     }
