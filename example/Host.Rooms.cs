@@ -183,7 +183,7 @@ namespace DorradexExample {
 			RunAudio(spikes);
 			BoxCollider alert = spikes.AddComponent<BoxCollider>();
 			alert.size = new Vector3(3, 1, 3);
-			RunMake<SpikesTrap>(spikes, null, t => Set(t, "trigger", alert));
+			((Animator)Get(RunMake<SpikesTrap>(spikes, null, t => Set(t, "trigger", alert)), "anim")).ClipLengths["SpikesAppear"] = 1f;
 			TrapDamage(Child(spikes, "SpikesDamage"), Vector3.zero);
 			spikes.transform.localPosition = new Vector3(6, 0, 0);
 		});

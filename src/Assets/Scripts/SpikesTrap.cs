@@ -36,7 +36,8 @@ public class SpikesTrap : MonoBehaviour
     void SpawnSpikes()
     {
         anim.Play("SpikesAppear",-1,0);
-        Invoke("SpikesFinished", anim.GetCurrentAnimatorClipInfo(0).Length);
+        anim.Update(0f);
+        Invoke("SpikesFinished", anim.GetCurrentAnimatorStateInfo(0).length);
     }
 
     void SpikesFinished()

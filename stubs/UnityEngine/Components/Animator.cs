@@ -12,7 +12,10 @@ namespace UnityEngine
         public AnimatorControllerParameterType type;
     }
 
-    public struct AnimatorClipInfo { }
+    public struct AnimatorStateInfo
+    {
+        public float length;
+    }
 
     public class Animator : Behaviour
     {
@@ -36,8 +39,14 @@ namespace UnityEngine
         public string CurrentState => state;
         public int Plays { get; private set; }
 
-        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) =>
-            state == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo() };
+        // Host view: the length of each state's clip, as the controller holds it (a state without one lasts no time).
+        public readonly Dictionary<string, float> ClipLengths = new Dictionary<string, float>();
+
+        // Play enters its state at once, so an update has nothing left to apply.
+        public void Update(float deltaTime) { }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
+            new AnimatorStateInfo { length = state != null && ClipLengths.TryGetValue(state, out float length) ? length : 0f };
     }
 
     public class Animation : Behaviour
