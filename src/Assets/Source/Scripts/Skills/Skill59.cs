@@ -40,7 +40,7 @@ public class NeutralSkill59 : Skill
     {
         Vector3 position = player.GetParticlesRoot().position;
 
-        Collider[] enemies = Physics.OverlapSphere(position, size, 1 << LayerMask.NameToLayer("Damage Source"));
+        Collider[] enemies = Physics.OverlapSphere(position, currSize, 1 << LayerMask.NameToLayer("Damage Source"));
 
         foreach (var enemy in enemies)
         {
