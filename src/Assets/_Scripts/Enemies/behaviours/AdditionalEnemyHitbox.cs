@@ -16,6 +16,14 @@ public class AdditionalEnemyHitbox : MonoBehaviour
         hitBox = GetComponent<Collider>();
     }
 
+    private void OnDestroy()
+    {
+        if (eventBus != null)
+        {
+            eventBus.Unsubscribe<OnDamageSourceEnemyCollide>(OnDamageSourceEnemyCollide);
+        }
+    }
+
     protected virtual void OnDamageSourceEnemyCollide(OnDamageSourceEnemyCollide eventData)
     {
         DamageSource ds = eventData.DamageSource;
