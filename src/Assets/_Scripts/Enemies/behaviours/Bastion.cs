@@ -56,6 +56,7 @@ public class Bastion : Boss
     private float chargeDistance;
 
     private List<EnemyBehaviour> cells;
+    private Coroutine spawnCellRoutine;
 
     protected override void GetStatsData()
     {
@@ -113,6 +114,8 @@ public class Bastion : Boss
         chargePS.SetActive(false);
         chargeImage.enabled = false;
 
+        if (spawnCellRoutine != null) StopCoroutine(spawnCellRoutine);
+        spawnCellRoutine = null;
         StartCoroutine(ShootChargeBullets());
     }
 
@@ -202,8 +205,8 @@ public class Bastion : Boss
 
     private void OnEnemyDeath(OnEnemyDeath eventData)
     {
-        if (eventData.Enemy.GetEnemyType() == EnemyType.Bastion)
-            StartCoroutine(SpawnCell());
+        if (eventData.Enemy.GetEnemyType() == EnemyType.Bastion && spawnCellRoutine == null)
+            spawnCellRoutine = StartCoroutine(SpawnCell());
     }
 
     #region Charge
