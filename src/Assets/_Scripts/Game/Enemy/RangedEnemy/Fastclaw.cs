@@ -158,6 +158,8 @@ public class Fastclaw : EnemyBehaviour
             ShootDashBullets();
         }
 
+        rb.velocity = Vector3.zero;
+        rb.isKinematic = true;
         agent.enabled = true;
         ResetPath();
 
