@@ -5,6 +5,7 @@ public class TrapBehaviour : DamageSource
 {
     ProgressionManager progressionManager;
     float initDamage;
+    bool initDamageSet;
 
     protected override void Awake()
     {
@@ -16,7 +17,7 @@ public class TrapBehaviour : DamageSource
     {
         base.OnEnable();
         type = DamageType.Trap;
-        ChangeInitDamage(damage);
+        ChangeInitDamage(initDamageSet ? initDamage : damage);
         eventBus.Publish(new OnTrapInitialized(this));
     }
 
@@ -37,6 +38,7 @@ public class TrapBehaviour : DamageSource
     public void ChangeInitDamage(float newDamage)
     {
         initDamage = newDamage;
+        initDamageSet = true;
         SetDamage(initDamage);
     }
 
