@@ -340,6 +340,7 @@ public class RoomTests {
 		Assert.Equal(new[] { 5 }, Chosen(World.Blood, HandicapTier.Two, false));
 		Assert.Equal(new[] { 1, 4, 5 }, library.GetRandomHandicap(World.Blood, HandicapTier.One, false, 3).Select(h => h.id).OrderBy(i => i)); // several: any tier
 		Assert.Equal(new[] { 4, 4 }, library.GetRandomHandicap(World.Blood, HandicapTier.One, true, 2).Select(h => h.id)); // too few: the first again
+		Assert.Empty(library.GetRandomHandicap(World.Blood, HandicapTier.Two, true, 1)); // none fits: none
 	}
 
 	// Kills are counted (challenge 119: 100 kills) once the story is past its first stage; below the threshold

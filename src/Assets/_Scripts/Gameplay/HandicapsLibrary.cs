@@ -40,7 +40,7 @@ public class HandicapsLibrary : ScriptableObject
         handicapsByTier.Shuffle();
 
         var handicapsToReturn = new List<HandicapData>();
-        for (int i = 0; i < amount; i++)
+        for (int i = 0; i < amount && handicapsByTier.Count > 0; i++)
         {
             if(handicapsByTier.Count <= i)
             {

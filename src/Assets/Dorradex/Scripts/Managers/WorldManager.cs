@@ -341,7 +341,7 @@ namespace Dorradex.Managers
             bool isBossFight = activeRoom.GetRoomType() == RoomType.Boss || activeRoom.GetRoomType() == RoomType.Miniboss;
             List<HandicapData> rndAnomaly = RunManager.Instance.GetHandicapsLibrary().GetRandomHandicap(RunManager.Instance.GetCurrentWorld(), tier, isBossFight, anomaliesPerRoom);
 
-            for (int i = 0; i < anomaliesPerRoom; i++)
+            for (int i = 0; i < rndAnomaly.Count; i++)
                 Instantiate(rndAnomaly[i].prefab.gameObject, enemyRoot).GetComponent<RoomHandicap>().SetId(rndAnomaly[i].id);
 
             RunManager.Instance.GetUIManager().GetPopUpsUI().ActivateAnomalyPopUp(rndAnomaly);
