@@ -374,7 +374,7 @@ public class McQueen : Boss
     {
         LookAtPosition(target);
         
-        float offset = arrowWidth / arrowNumBullets;
+        float offset = (float)arrowWidth / arrowNumBullets;
         Vector3 initialPosition = firePoint.position;
 
         ShootArrowBullet(initialPosition);
