@@ -325,7 +325,7 @@ public class Centipede : Boss
     private void ShootCircle()
     {
         bool isRight = Random.value < 0.5;
-        float angle = 360 / circlesBullets;
+        float angle = 360f / circlesBullets;
         audioEntity.Play("shootWave");
 
         for (int i = 0; i < circlesBullets; i++)
@@ -416,7 +416,7 @@ public class Centipede : Boss
     public void ShootRing()
     {
         bool isRight = Random.value < 0.5;
-        float angle = 360 / ringBullets;
+        float angle = 360f / ringBullets;
         audioEntity.Play("shootRing");
 
         for (int i = 0; i < ringBullets; i++)
