@@ -471,7 +471,7 @@ public class Slasher : PlayerBehaviour
             Vector3 knockDir = eventData.Enemy.GetPosition() - transform.position;
             eventData.Enemy.GetAlteredStates().ApplyKnock(knockDir.normalized, 2);
 
-            this.Invoke(nameof(ResetRage), DashInvTime);
+            if (!IsInvoking(nameof(ResetRage))) this.Invoke(nameof(ResetRage), DashInvTime);
         }
 
         if(eventData.DamageSource == sword)
