@@ -152,6 +152,7 @@ public class TreeCamera : MonoBehaviour
         float z = RunManager.Instance.GetTreeMapManager().GetPlayerCursorPosition().z;
         Vector3 position = new Vector3(transform.position.x, transform.position.y,z);
         transform.position = position;
+        targetPos = position;
     }
     #endregion
 }
