@@ -116,6 +116,7 @@ public class EnemyAlteredStates : MonoBehaviour
         EndFreeze();
         EndKnock();
         EndStun();
+        EndRoot();
     }
 
     private void OnDestroy()
@@ -556,7 +557,7 @@ public class EnemyAlteredStates : MonoBehaviour
             if (boss != null && !boss.GetHitBoxes().Contains(hitbox))
                 return;
 
-            if (hitbox != enemy.GetHitBox())
+            if (boss == null && hitbox != enemy.GetHitBox())
                 return;
 
             if (damageSource.GetSource() == Source.Player)
