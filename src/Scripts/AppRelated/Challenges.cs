@@ -681,6 +681,7 @@ public class Challenges : MonoBehaviour
     {
         minibossKillNoHit = false;
         bossKillNoHit = false;
+        survivalNoHitNoDash = false;
 
         ResetProgress(183);
     }
