@@ -56,7 +56,7 @@ public class EssenceSkill16 : Skill
             {
                 if (!enemies[i].IsBoss() && !enemies[i].IsMiniboss() && enemies[i].CanMove())
                 {
-                    if((enemies[i].GetPosition() - spinningSword.GetPosition()).magnitude <= sizeSuck)
+                    if((enemies[i].GetPosition() - spinningSword.GetPosition()).magnitude <= currSuckSize)
                     {
                         enemies[i].transform.position = Vector3.Lerp(enemies[i].transform.position, spinningSword.GetPosition(), Time.deltaTime*force); 
                     }
