@@ -160,6 +160,7 @@ public class ScreenTests {
 		Host.Click(antialiasing, "RightArrow");
 		Assert.Equal("2x", Text(antialiasing, "currentStateText"));
 		Host.Click(settings, "ApplyButton");
+		Assert.Equal(2, QualitySettings.antiAliasing); // 2x: two samples
 		Assert.Equal(0.9f, Host.App.GetSoundtrackManager().GetTrackVolume(MoreMountains.Tools.MMSoundManager.MMSoundManagerTracks.Music), 3);
 		Assert.Equal(120, Application.targetFrameRate);
 

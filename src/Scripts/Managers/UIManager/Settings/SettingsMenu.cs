@@ -377,8 +377,8 @@ public class SettingsMenu : UIScreen
 
     private void ChangeAntialiasing(int newState)
     {
-        if (newState > 0 && newState < 4)
-            QualitySettings.antiAliasing = newState;
+        if (newState >= 0 && newState < 4)
+            QualitySettings.antiAliasing = newState == 0 ? 0 : 1 << newState;
     }
 
     private void ChangeVSync(int newState)
