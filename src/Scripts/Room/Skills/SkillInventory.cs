@@ -115,7 +115,10 @@ public class SkillInventory : MonoBehaviour
 
             SkillChoice possibleChoice = GenerateMutation(remainingAvailableSkills, (MutationFamily)anyEnum);
 
-            choices.Add(possibleChoice);
+            if (possibleChoice != null)
+            {
+                choices.Add(possibleChoice);
+            }
         }
 
         return choices;
@@ -239,6 +242,11 @@ public class SkillInventory : MonoBehaviour
                 possibleChoice = GenerateMutation(remainingAvailableSkills, familyOption);
             }
 
+            if (possibleChoice == null)
+            {
+                return choices;
+            }
+
             choices.Add(possibleChoice);
             remainingAvailableSkills.Remove(possibleChoice.skillObject.skillSO.id);
             possibleEvenFamilyList.Remove(possibleChoice.skillObject.skillSO.mutationFamily);
@@ -254,6 +262,11 @@ public class SkillInventory : MonoBehaviour
         List<int> possibleAvailableIds = availableIds.Copy();
 
         possibleAvailableIds = GetPossibleIdsBasedOnFamily(possibleAvailableIds, family);
+
+        if (possibleAvailableIds.Count == 0)
+        {
+            return null;
+        }
 
         choice.placementOption = SkillPlacementOption.Add;
 
@@ -368,6 +381,12 @@ public class SkillInventory : MonoBehaviour
         for (int i = 0; i < 2; i++)
         {
             List<int> possibleAvailableIds = GetPossibleIdsBasedOnCharacter(remainingAvailableSkills, character);
+
+            if (possibleAvailableIds.Count == 0)
+            {
+                return choices; //empty
+            }
+
             possibleAvailableIds.Shuffle();
 
             int id = possibleAvailableIds[0];
