@@ -89,7 +89,11 @@ public class SpecimenSkill20 : Skill
     private IEnumerator Deactivate(ParticleSystem ps, float duration)
     {
         yield return new WaitForSeconds(duration);
-        RemoveAreas();
+        if (ps != null && areas.Remove(ps))
+        {
+            ps.Stop();
+            ps.Clear();
+        }
     }
     private void RemoveAreas()
     {
