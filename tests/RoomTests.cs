@@ -256,6 +256,7 @@ public class RoomTests {
 		Assert.Equal(200, progression.GetCells()); // TryBuyFreedom: 800 cells
 		Assert.Equal(21, ((DialogSO)Host.Get(dialogs, "currentDialog")).id); // its follow-up dialog, on a shown screen
 		Assert.True(dialogs.IsActiveAndInteractable());
+		Assert.False(RunManager.Instance.GetUIManager().CanPause()); // no end of the first dialog while its follow-up shows
 		Host.Click(dialogs, "Answer0"); // "prisoner_free"
 		Host.Frames(3f);
 		Assert.False(robot.gameObject.activeSelf); // FreeRobot

@@ -120,7 +120,7 @@ public class DialogController : UIMainScreen
 
         yield return new WaitForSeconds(0.5f);
 
-        eventBus.Publish(new OnDialogFinished(dialog, interactableAfterDialog));
+        if (!displayingDialog) eventBus.Publish(new OnDialogFinished(dialog, dialog.interactableAfter));
     }
 
     public void ChooseAnswer(int answerId)
