@@ -20,7 +20,7 @@ public class InteractiveDialog : InteractiveObject
     {
         base.Start();
         
-        if (AppController.Instance.GetProgressionManager().IsNarrativeShown(dialog.id) && disableIfShown)
+        if (dialog != null && AppController.Instance.GetProgressionManager().IsNarrativeShown(dialog.id) && disableIfShown)
         {
             DisableInteractiveObject();
         }
