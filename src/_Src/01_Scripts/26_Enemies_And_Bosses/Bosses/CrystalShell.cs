@@ -709,7 +709,7 @@ public class CrystalShell : Boss
         ChangeState(State.Exposed, () =>
         {
             StopAllAttacks();
-            this.StartCoroutine(AbsorbBulletsCoroutine());
+            this.attackCoroutines.Add(this.StartCoroutine(AbsorbBulletsCoroutine()));
         });
     }
 }
