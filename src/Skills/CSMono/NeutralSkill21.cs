@@ -43,7 +43,7 @@ public class NeutralSkill21 : Skill
 
 	private void SetDiscsPosition()
 	{
-		float num = 360 / cap;
+		float num = 360f / cap;
 		for (int i = 0; i < discs.Count; i++)
 		{
 			Vector3 localPosition = Quaternion.AngleAxis(num * i, Vector3.up) * rotationRoot.transform.forward * rotateRadius;

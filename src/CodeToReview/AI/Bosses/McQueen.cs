@@ -315,7 +315,7 @@ public class McQueen : Boss
     private IEnumerator ShootWaves()
     {
         float timeBtwWaves = spinDuration / spinNumWaves;
-        float angle = 360 / spinWavesBullets;
+        float angle = 360f / spinWavesBullets;
 
         for(int i = 0; i < spinNumWaves; i++)
         {

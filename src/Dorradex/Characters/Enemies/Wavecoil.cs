@@ -122,7 +122,7 @@ public class Wavecoil : EnemyBehaviour
     {
         Shoot();
 
-        float angle = 360 / numDiscBullets;
+        float angle = 360f / numDiscBullets;
         bool isRight = Random.value < 0.5;
 
         for (int i = 0; i < numDiscBullets; i++)

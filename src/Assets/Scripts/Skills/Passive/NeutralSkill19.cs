@@ -58,7 +58,7 @@ public class NeutralSkill19 : Skill
     //Set all bombs position
     private void SetBombsPosition()
     {
-        float angle = 360 / currMaxBombs;
+        float angle = 360f / currMaxBombs;
 
         //Set every damage source position to a slot
         for (int i = 0; i < bombs.Count; i++)

@@ -381,7 +381,7 @@ public class Bastion : Boss
 
     public void ShootWave()
     {
-        float angle = 360 / numBulletsPerWave;
+        float angle = 360f / numBulletsPerWave;
         int halfWaveDoorBullets = (int)(numBulletsPerWave * 0.5f);
         int doorBulletStart1 = Random.Range(0, wavesDoorBullets);
         int doorBulletStart2 = Random.Range(halfWaveDoorBullets, halfWaveDoorBullets + wavesDoorBullets);
@@ -461,7 +461,7 @@ public class Bastion : Boss
 
     public void ShootSnakes()
     {
-        float angle = 360 / numSkanesPerRing;
+        float angle = 360f / numSkanesPerRing;
         Vector3 direction = rotationRoot.forward;
         direction.y = 0;
 

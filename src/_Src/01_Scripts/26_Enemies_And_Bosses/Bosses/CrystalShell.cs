@@ -395,7 +395,7 @@ public class CrystalShell : Boss
         audioEntity.Play("crystalBreak", cristalPs.transform.position);
         yield return new WaitForSeconds(0.5f);
 
-        float angle = 360 / this.circleNumBullets;
+        float angle = 360f / this.circleNumBullets;
         for (int i = 0; i < this.circleNumBullets; i++)
         {
             DamageSource bullet = this.poolManager.GetDamageSource(damageSourceId);
@@ -505,7 +505,7 @@ public class CrystalShell : Boss
     private List<ProjectileBehaviour> CreateRing()
     {
         var bullets = new List<ProjectileBehaviour>();
-        var angle = 360 / this.ringNumBullets;
+        var angle = 360f / this.ringNumBullets;
         float randomAngle = UnityEngine.Random.Range(0, 360);
         for (int i = 0; i < this.ringNumBullets; i++)
         {

@@ -203,7 +203,7 @@ public class Spider : Boss
     public void ShootSpikes()
     {
         PlayLandPS();
-        float angle = 360 / numSpikes;
+        float angle = 360f / numSpikes;
         audioEntity.Play("shoot");
         for (int i  =0; i < numSpikes; i++)
         {
@@ -221,7 +221,7 @@ public class Spider : Boss
     {
         if (eventData.Projectile.GetId() == spikeBigId)
         {
-            float angle = 360 / numSpikesExplosion;
+            float angle = 360f / numSpikesExplosion;
             for (int i = 0; i < numSpikesExplosion; i++)
             {
                 Component dmgSource = poolManager.GetDamageSource(spikeId);

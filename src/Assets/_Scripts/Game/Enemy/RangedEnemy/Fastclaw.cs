@@ -181,7 +181,7 @@ public class Fastclaw : EnemyBehaviour
     private void ShootDashBullets()
     {
         base.Shoot();
-        float angle = 360 / numDashBullets;
+        float angle = 360f / numDashBullets;
         Vector3 pos = transform.position;
         pos.y = firePoint.position.y;
 

@@ -93,7 +93,7 @@ public class Flipbug : EnemyBehaviour
 		base.Shoot();
         bool dir = Random.value < .5f ? true : false;
 
-        float angle = 360 / numBullets;
+        float angle = 360f / numBullets;
 
         ProjectileBehaviour autoRotateRoot = (ProjectileBehaviour)poolManager.GetDamageSource(rotateRootId);
         autoRotateRoot.gameObject.SetActive(true);

@@ -74,7 +74,7 @@ public class SpecimenSkill05 : Skill
         if (activeBoomerangs > boomerangs.Count)
             return;
 
-        var angle = 360 / activeBoomerangs;
+        var angle = 360f / activeBoomerangs;
 
         for (int i = 0; i < activeBoomerangs; ++i)
         {

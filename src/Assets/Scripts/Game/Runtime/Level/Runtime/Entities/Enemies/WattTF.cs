@@ -17,7 +17,7 @@ public class WattTF : EnemyBehaviour
     public override void Shoot()
     {
         base.Shoot();
-        float offset = 360 / numBullets;
+        float offset = 360f / numBullets;
         for (int i = 0; i < numBullets; i++)
         {
             //Shoot circular formation

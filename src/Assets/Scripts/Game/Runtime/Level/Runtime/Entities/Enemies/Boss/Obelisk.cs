@@ -268,7 +268,7 @@ public class Obelisk : Boss
 
     public void ShootRing()
     {
-        float offset = 360 / ringNumBullets;
+        float offset = 360f / ringNumBullets;
         audioEntity.Play("shoot");
         for (int i = 0; i < ringNumBullets; i++)
         {
