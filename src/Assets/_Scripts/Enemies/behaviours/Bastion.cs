@@ -56,6 +56,7 @@ public class Bastion : Boss
     private float chargeDistance;
 
     private List<EnemyBehaviour> cells;
+    private Coroutine spawnCellRoutine;
 
     protected override void GetStatsData()
     {
@@ -113,6 +114,8 @@ public class Bastion : Boss
         chargePS.SetActive(false);
         chargeImage.enabled = false;
 
+        if (spawnCellRoutine != null) StopCoroutine(spawnCellRoutine);
+        spawnCellRoutine = null;
         StartCoroutine(ShootChargeBullets());
     }
 
@@ -202,8 +205,8 @@ public class Bastion : Boss
 
     private void OnEnemyDeath(OnEnemyDeath eventData)
     {
-        if (eventData.Enemy.GetEnemyType() == EnemyType.Bastion)
-            StartCoroutine(SpawnCell());
+        if (eventData.Enemy.GetEnemyType() == EnemyType.Bastion && spawnCellRoutine == null)
+            spawnCellRoutine = StartCoroutine(SpawnCell());
     }
 
     #region Charge
@@ -378,7 +381,7 @@ public class Bastion : Boss
 
     public void ShootWave()
     {
-        float angle = 360 / numBulletsPerWave;
+        float angle = 360f / numBulletsPerWave;
         int halfWaveDoorBullets = (int)(numBulletsPerWave * 0.5f);
         int doorBulletStart1 = Random.Range(0, wavesDoorBullets);
         int doorBulletStart2 = Random.Range(halfWaveDoorBullets, halfWaveDoorBullets + wavesDoorBullets);
@@ -458,7 +461,7 @@ public class Bastion : Boss
 
     public void ShootSnakes()
     {
-        float angle = 360 / numSkanesPerRing;
+        float angle = 360f / numSkanesPerRing;
         Vector3 direction = rotationRoot.forward;
         direction.y = 0;
 

@@ -158,6 +158,8 @@ public class Fastclaw : EnemyBehaviour
             ShootDashBullets();
         }
 
+        rb.velocity = Vector3.zero;
+        rb.isKinematic = true;
         agent.enabled = true;
         ResetPath();
 
@@ -179,7 +181,7 @@ public class Fastclaw : EnemyBehaviour
     private void ShootDashBullets()
     {
         base.Shoot();
-        float angle = 360 / numDashBullets;
+        float angle = 360f / numDashBullets;
         Vector3 pos = transform.position;
         pos.y = firePoint.position.y;
 
