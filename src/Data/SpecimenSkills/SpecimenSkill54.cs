@@ -42,20 +42,20 @@ public class SpecimenSkill54 : Skill
             return;
         }
 
-        Vector3 lightFistPosition = corrupted.transform.position;
-        lightFistPosition.y = 1;
+        Vector3 playerPosition = corrupted.transform.position;
+        playerPosition.y = 1;
         Vector3 eyePosition = corrupted.GetCorruptedEye().transform.position;
         eyePosition.y = 1;
         Vector3 target = corrupted.GetTarget();
         target.y = 1;
 
 
-        Vector3 distance1 = target - lightFistPosition;
+        Vector3 distance1 = target - playerPosition;
         Vector3 distance2 = target - eyePosition;
 
-        if (LineLineIntersection(out Vector3 intersection, lightFistPosition, distance1, eyePosition, distance2))
+        if (LineLineIntersection(out Vector3 intersection, playerPosition, distance1, eyePosition, distance2))
         {
-            float dist = Vector3.Distance(lightFistPosition, intersection);
+            float dist = Vector3.Distance(playerPosition, intersection);
             if (dist <= corrupted.GetCrystalDistance())
             {
                 StartCoroutine(ReleaseCrystal(0.02f * dist,intersection));

@@ -48,11 +48,11 @@ public class SpecimenSkill55 : Skill
 
             crystalShard.gameObject.SetActive(true);
             Vector3 direction = Quaternion.AngleAxis(angle, Vector3.up) * refDirection;
-            ProjectileBehaviour fistPS = ((ProjectileBehaviour)crystalShard);
+            ProjectileBehaviour shard = ((ProjectileBehaviour)crystalShard);
 
             Vector3 position = player.GetFirePoint().position;
             position.y = 0;
-            fistPS.Shoot(position, direction, speed, player.GetBaseAttackDamage() * damagePerc * 0.01f, MutationFamily.Damage, true);
+            shard.Shoot(position, direction, speed, player.GetBaseAttackDamage() * damagePerc * 0.01f, MutationFamily.Damage, true);
         }
 
 

@@ -79,7 +79,7 @@ public class CampHealer : InteractiveObject
     }
 
     //Event Methods
-    void OnRoomUnloaded(OnRoomUnloaded eventBus)
+    void OnRoomUnloaded(OnRoomUnloaded eventData)
     {
         EnableInteraction();
     }

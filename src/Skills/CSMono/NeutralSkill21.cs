@@ -34,19 +34,19 @@ public class NeutralSkill21 : Skill
 		numDiscsPerDeath = (int)skillData.variables[6];
 		numDiscsPerDeathInc = (int)skillData.variables[7];
 		rotationRoot = Object.Instantiate(autoRotationRoot, playerRoot).transform;
-		DamageSource component = Object.Instantiate(attackDiscDS, rotationRoot).GetComponent<DamageSource>();
-		component.SetSize(size);
-		discId = poolManager.AddDamageSource(component.gameObject, cap, ignoreParent: true);
+		DamageSource disc = Object.Instantiate(attackDiscDS, rotationRoot).GetComponent<DamageSource>();
+		disc.SetSize(size);
+		discId = poolManager.AddDamageSource(disc.gameObject, cap, ignoreParent: true);
 		eventManager.Subscribe<OnEnemyDeath>(OnEnemyDeath);
 		eventManager.Subscribe<OnEnemyHit>(OnEnemyHit);
 	}
 
 	private void SetDiscsPosition()
 	{
-		float num = 360f / cap;
+		float angleStep = 360f / cap;
 		for (int i = 0; i < discs.Count; i++)
 		{
-			Vector3 localPosition = Quaternion.AngleAxis(num * i, Vector3.up) * rotationRoot.transform.forward * rotateRadius;
+			Vector3 localPosition = Quaternion.AngleAxis(angleStep * i, Vector3.up) * rotationRoot.transform.forward * rotateRadius;
 			localPosition.y = 1.5f;
 			discs[i].transform.localPosition = localPosition;
 		}

@@ -26,14 +26,14 @@ public class NeutralSkill22 : Skill
 		numMaxTurrets = (int)skillData.variables[3];
 		numDeflects = (int)skillData.variables[4];
 		numDeflectsReduct = (int)skillData.variables[5];
-		DamageSource component = Object.Instantiate(deflectiveTurretDS, playerRoot).GetComponent<DamageSource>();
-		component.SetLifeTime(duration);
-		component.SetSize(size);
-		turretId = poolManager.AddDamageSource(component.gameObject, numMaxTurrets, ignoreParent: true);
+		DamageSource turret = Object.Instantiate(deflectiveTurretDS, playerRoot).GetComponent<DamageSource>();
+		turret.SetLifeTime(duration);
+		turret.SetSize(size);
+		turretId = poolManager.AddDamageSource(turret.gameObject, numMaxTurrets, ignoreParent: true);
 		deflectors = new List<Collider>();
-		foreach (DamageSource allDamageSource in poolManager.GetAllDamageSources(turretId))
+		foreach (DamageSource pooledTurret in poolManager.GetAllDamageSources(turretId))
 		{
-			deflectors.Add(allDamageSource.GetDeflectorTrigger());
+			deflectors.Add(pooledTurret.GetDeflectorTrigger());
 		}
 		eventManager.Subscribe<OnPlayerDeflect>(OnPlayerDeflect);
 		eventManager.Subscribe<OnPlayerParry>(OnPlayerParry);

@@ -35,9 +35,9 @@ public class NeutralSkill29 : Skill
 		bulletsToDeflect = (int)skillData.variables[5];
 		durationInc = skillData.variables[6];
 		capInc = (int)skillData.variables[7];
-		DamageSource component = Object.Instantiate(lightningLaserDS, playerRoot).GetComponent<DamageSource>();
-		component.SetTickTime(tickTime);
-		laserId = poolManager.AddDamageSource(component.gameObject, cap + capInc * 2, ignoreParent: true);
+		DamageSource laser = Object.Instantiate(lightningLaserDS, playerRoot).GetComponent<DamageSource>();
+		laser.SetTickTime(tickTime);
+		laserId = poolManager.AddDamageSource(laser.gameObject, cap + capInc * 2, ignoreParent: true);
 		aura = Object.Instantiate(lightningAuraFX, player.GetParticlesRoot());
 		eventManager.Subscribe<OnPlayerDeflect>(OnPlayerDeflect);
 		eventManager.Subscribe<OnPlayerParry>(OnPlayerParry);
@@ -60,13 +60,13 @@ public class NeutralSkill29 : Skill
 
 	private void RemoveEnemiesOutOfRange(List<EnemyBehaviour> targets)
 	{
-		for (int num = enemiesOnRange.Count - 1; num >= 0; num--)
+		for (int i = enemiesOnRange.Count - 1; i >= 0; i--)
 		{
-			if (targets == null || (targets != null && !targets.Contains(enemiesOnRange[num])))
+			if (targets == null || (targets != null && !targets.Contains(enemiesOnRange[i])))
 			{
-				enemiesOnRange.Remove(enemiesOnRange[num]);
-				activeLasers[num].Disable();
-				activeLasers.Remove(activeLasers[num]);
+				enemiesOnRange.Remove(enemiesOnRange[i]);
+				activeLasers[i].Disable();
+				activeLasers.Remove(activeLasers[i]);
 			}
 		}
 	}

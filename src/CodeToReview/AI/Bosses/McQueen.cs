@@ -155,8 +155,8 @@ public class McQueen : Boss
         if(!isAttacking)
         {
             //Second phase
-            float healthPercentage = basicStats.health * (secondPhasePercentage / 100f);
-            if(!secondPhase && (basicStats.currentHealth <= healthPercentage)) {
+            float healthLimit = basicStats.health * (secondPhasePercentage / 100f);
+            if(!secondPhase && (basicStats.currentHealth <= healthLimit)) {
                StartSecondPhase();
             }  
             else if ((attackTimer -= Time.deltaTime) <= 0)
@@ -512,13 +512,13 @@ public class McQueen : Boss
     //Called by the animations
     public void Land()
     {
-        Vector3 distance = isFlying ? pixelWallPos.position : Vector3.zero;
+        Vector3 landPosition = isFlying ? pixelWallPos.position : Vector3.zero;
         Vector3 lookAt = isFlying ? Vector3.zero : RunManager.Instance.GetActivePlayer().GetPosition();
 
         canReceiveDamage = !isFlying;
         agent.enabled = !isFlying;
 
-        transform.position = distance;
+        transform.position = landPosition;
         LookAtPosition(lookAt);
 
         if(!isAttacking)

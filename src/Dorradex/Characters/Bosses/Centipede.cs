@@ -341,9 +341,9 @@ public class Centipede : Boss
                 pb.Shoot(rotationRoot.position - rotationRoot.forward * 2 + Vector3.up, aux,
                     GetCurrentBulletSpeed(), GetCurrentDamage(), MutationFamily.None, false);
 
-                float aux2 = angle * i;
-                if ((isRight && (aux2 < 90 || (aux2 >= 180 && aux2 < 270))) ||
-                    (!isRight && ((aux2 >= 90 && aux2 < 180) || aux2 >= 270)))
+                float bulletAngle = angle * i;
+                if ((isRight && (bulletAngle < 90 || (bulletAngle >= 180 && bulletAngle < 270))) ||
+                    (!isRight && ((bulletAngle >= 90 && bulletAngle < 180) || bulletAngle >= 270)))
                 {
                     pb.ChangeDeflectable(false);
                 }

@@ -446,8 +446,8 @@ public class Slasher : PlayerBehaviour
 
     private void UpdateRageUI()
     {
-        float index = 180 - (currRage / 100) * 180;
-        rageMarker.transform.localEulerAngles = new Vector3(0, 0, -index);
+        float angle = 180 - (currRage / 100) * 180;
+        rageMarker.transform.localEulerAngles = new Vector3(0, 0, -angle);
     }
     #endregion
 

@@ -85,7 +85,7 @@ public class ArrowSettings : MonoBehaviour
             currentStateText.OverrideText(states[currentState]);
     }
 
-    private void OnVideoSettingsClosed(OnVideoSettingsClosed eventBus)
+    private void OnVideoSettingsClosed(OnVideoSettingsClosed eventData)
     {
         if(!autoSave)
         {

@@ -500,14 +500,14 @@ public class SkillInventory : MonoBehaviour
     #region Statistics
     private float GetTierAverage()
     {
-        float avgSkillograde = 0;
+        float tierSum = 0;
 
         foreach (SkillObject skill in skillObjects)
         {
-            avgSkillograde += skill.tier;
+            tierSum += skill.tier;
         }
 
-        return avgSkillograde / skillSlots.Count;
+        return tierSum / skillSlots.Count;
     }
 
     public int FindAlteredStateAmount(Effect alteredState)

@@ -222,7 +222,7 @@ namespace Dorradex.Managers
         public virtual RoomController GetRandomRoom(RoomType roomType)
         {
             RoomController randomRoom = previousRoom;
-            int maxRetries = 0;
+            int retries = 0;
 
             while (randomRoom == previousRoom)
             {
@@ -262,9 +262,9 @@ namespace Dorradex.Managers
                         return null;
                 }
 
-                maxRetries++;
+                retries++;
 
-                if (maxRetries > 10)
+                if (retries > 10)
                     break;
             }
 

@@ -218,10 +218,10 @@ public class Lightfist : PlayerBehaviour
             isAttacking = true;
             
             // Make the player look around
-            Vector3 direction1 = target - transform.position;
-            direction1.y = 0f;
+            Vector3 direction = target - transform.position;
+            direction.y = 0f;
             
-            rotationRoot.transform.rotation = Quaternion.LookRotation(direction1);
+            rotationRoot.transform.rotation = Quaternion.LookRotation(direction);
 
             // Disable look at rotation
             SetCanRotate(false);

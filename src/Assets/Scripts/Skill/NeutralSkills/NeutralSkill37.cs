@@ -28,8 +28,8 @@ public class NeutralSkill37 : Skill
         numLines = (int)skillData.variables[3];
         numLinesInc = (int)skillData.variables[4];
 
-        DamageSource lastParry = Instantiate(boneClawDS, playerRoot).GetComponent<DamageSource>();
-        boneId = poolManager.AddDamageSource(lastParry.gameObject, 5, true);
+        DamageSource boneClaw = Instantiate(boneClawDS, playerRoot).GetComponent<DamageSource>();
+        boneId = poolManager.AddDamageSource(boneClaw.gameObject, 5, true);
 
         eventManager.Subscribe<OnPlayerDeflect>(OnPlayerDeflect);
         eventManager.Subscribe<OnPlayerParry>(OnPlayerParry);

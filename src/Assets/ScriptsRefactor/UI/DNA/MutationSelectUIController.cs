@@ -102,9 +102,9 @@ public class MutationSelectUIController : UIScreen
             }
         }
 
-        int x = (forceOneOption && !allUpgrades) ? 1 : choices.Count;
+        int choicesToShow = (forceOneOption && !allUpgrades) ? 1 : choices.Count;
 
-        for (int i = 0; i < x; i++)
+        for (int i = 0; i < choicesToShow; i++)
         {
             mutationChoices[i].InitializeMutationChoice(this, choices[i]);
 

@@ -40,13 +40,13 @@ public class NeutralSkill59 : Skill
     {
         Vector3 position = player.GetParticlesRoot().position;
 
-        Collider[] enemies = Physics.OverlapSphere(position, currSize, 1 << LayerMask.NameToLayer("Damage Source"));
+        Collider[] hits = Physics.OverlapSphere(position, currSize, 1 << LayerMask.NameToLayer("Damage Source"));
 
-        foreach (var enemy in enemies)
+        foreach (var hit in hits)
         {
             ProjectileBehaviour projectile;
 
-            if (enemy.TryGetComponent(out projectile) && projectile.GetDamageType() == DamageType.Projectile && projectile.IsDeflectable() && projectile.CanBeAbsorbed() && projectile.GetSource() == Source.Enemy)
+            if (hit.TryGetComponent(out projectile) && projectile.GetDamageType() == DamageType.Projectile && projectile.IsDeflectable() && projectile.CanBeAbsorbed() && projectile.GetSource() == Source.Enemy)
             {
                 projectile.Disable();
                 bulletsAbsorbed++;

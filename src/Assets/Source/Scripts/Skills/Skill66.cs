@@ -53,14 +53,14 @@ public class NeutralSkill66 : Skill
 
             for (int i = 0; i < closeEnemies.Count && i < currNumProjectiles; i++)
             {
-                ProjectileBehaviour dsov = (ProjectileBehaviour)poolManager.GetDamageSource(projId);
-                dsov.gameObject.SetActive(true);
-                dsov.SetEnemyBounces(bounces);
+                ProjectileBehaviour shuriken = (ProjectileBehaviour)poolManager.GetDamageSource(projId);
+                shuriken.gameObject.SetActive(true);
+                shuriken.SetEnemyBounces(bounces);
 
                 Vector3 direction = closeEnemies[i].GetPosition() - player.GetFirePoint().position;
 
-                dsov.Shoot(player.GetFirePoint().position, direction, player.GetCurrentDeflectBulletSpeed() * 0.5f, player.GetBaseAttackDamage() * damagePerc * 0.01f, MutationFamily.Damage, true);
-                dsov.ChangeEffect(skillObject.alteredState);
+                shuriken.Shoot(player.GetFirePoint().position, direction, player.GetCurrentDeflectBulletSpeed() * 0.5f, player.GetBaseAttackDamage() * damagePerc * 0.01f, MutationFamily.Damage, true);
+                shuriken.ChangeEffect(skillObject.alteredState);
             }
 
             CancelShootProjectile();

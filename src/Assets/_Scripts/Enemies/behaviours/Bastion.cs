@@ -382,9 +382,9 @@ public class Bastion : Boss
     public void ShootWave()
     {
         float angle = 360f / numBulletsPerWave;
-        int halfWaveDoorBullets = (int)(numBulletsPerWave * 0.5f);
+        int halfWaveBullets = (int)(numBulletsPerWave * 0.5f);
         int doorBulletStart1 = Random.Range(0, wavesDoorBullets);
-        int doorBulletStart2 = Random.Range(halfWaveDoorBullets, halfWaveDoorBullets + wavesDoorBullets);
+        int doorBulletStart2 = Random.Range(halfWaveBullets, halfWaveBullets + wavesDoorBullets);
 
         hitGroundPS.Play();
         audioEntity.Play("hitGround");

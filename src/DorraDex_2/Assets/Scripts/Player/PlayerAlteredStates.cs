@@ -224,10 +224,10 @@ public class PlayerAlteredStates : MonoBehaviour
 
     private void UpdateForceField()
     {
-        bool wasSlowed = HasForceField;
+        bool hadForceField = HasForceField;
         HasForceField = forceFields.Count > 0;
 
-        if(wasSlowed != HasForceField)
+        if(hadForceField != HasForceField)
         {
             if(HasForceField)
             {

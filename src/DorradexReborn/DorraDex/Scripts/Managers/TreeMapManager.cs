@@ -69,7 +69,7 @@ namespace Dorradex.Managers
 
         private IEventBus eventBus;
 
-        private RoomType campOrNode;
+        private RoomType campOrShop;
 
         // Rivers of Anomaly related stuff
         bool anomaliesInBoss = false;
@@ -151,7 +151,7 @@ namespace Dorradex.Managers
             nodes = new List<TreeMapNode>();
             ProgressionManager progressionManager = AppController.Instance.GetProgressionManager();
 
-            campOrNode = (RoomType)(UnityEngine.Random.Range(0f, 1f) >= 0.5f ? (int)RoomType.Shop : (int)RoomType.Golden);
+            campOrShop = (RoomType)(UnityEngine.Random.Range(0f, 1f) >= 0.5f ? (int)RoomType.Shop : (int)RoomType.Golden);
 
             currentNode = currentWorld.firstNode;
             availableNodes = currentWorld.firstNode.GetConnectedNodes();
@@ -195,10 +195,10 @@ namespace Dorradex.Managers
 
                     if(i != 0 && i % 2 != 0)
                     {
-                        campOrNode = campOrNode == RoomType.Shop ? RoomType.Golden : RoomType.Shop;
+                        campOrShop = campOrShop == RoomType.Shop ? RoomType.Golden : RoomType.Shop;
                     }
 
-                    PickFreeNodeFromCluster(currentWorld.nodeClusters[i], true).SetNodeType(campOrNode);
+                    PickFreeNodeFromCluster(currentWorld.nodeClusters[i], true).SetNodeType(campOrShop);
 
                 }
               
@@ -782,7 +782,7 @@ namespace Dorradex.Managers
             }
         }
 
-        private void OnTreeMapActivated(OnTreeMapActivated eventBus)
+        private void OnTreeMapActivated(OnTreeMapActivated eventData)
         {
             UpdateTreeMapUI();
         }

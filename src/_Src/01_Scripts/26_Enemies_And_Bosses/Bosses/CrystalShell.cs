@@ -577,8 +577,8 @@ public class CrystalShell : Boss
 
     private Vector3 RandomPointOnCircleEdge(float radius)
     {
-        var vector2 = UnityEngine.Random.insideUnitCircle.normalized * radius;
-        return new Vector3(vector2.x, 0f, vector2.y);
+        var point = UnityEngine.Random.insideUnitCircle.normalized * radius;
+        return new Vector3(point.x, 0f, point.y);
     }
 
     private void OnDamageSourceDeflectorCollide(OnDamageSourceDeflectorCollide eventData)

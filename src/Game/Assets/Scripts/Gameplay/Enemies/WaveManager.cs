@@ -237,8 +237,8 @@ public class WaveManager : MonoBehaviour
         
         if (CanSpawnChampions() && currentWave == 0 && worldChampionEnemies.Count > 0)
         {
-            var world = RunManager.Instance.GetWorldsCompleted();
-            for (int i = 0; i < world; i++)
+            var worldsCompleted = RunManager.Instance.GetWorldsCompleted();
+            for (int i = 0; i < worldsCompleted; i++)
             {
                 var randomIndex = UnityEngine.Random.Range(0, worldChampionEnemies.Count);
                 roomPoints -= worldChampionEnemies[randomIndex].points;
@@ -249,11 +249,11 @@ public class WaveManager : MonoBehaviour
 
         int maxEnemiesInWave = 3;
         List<WaveEnemyInfo> possibleEnemies = new List<WaveEnemyInfo>();
-        int neutralEnemyTriesLeft = UnityEngine.Random.Range(0, maxEnemiesInWave); // random number between 0 and 3 , 3 is excluded
+        int neutralEnemySlot = UnityEngine.Random.Range(0, maxEnemiesInWave); // random number between 0 and 3 , 3 is excluded
 
         for (int i = 0; i < maxEnemiesInWave; i++)
         {
-            List<WaveEnemyInfo> possibleList = i == neutralEnemyTriesLeft ? neutralEnemiesInfo.Copy() : worldNormalEnemies.Copy();
+            List<WaveEnemyInfo> possibleList = i == neutralEnemySlot ? neutralEnemiesInfo.Copy() : worldNormalEnemies.Copy();
             var random = UnityEngine.Random.Range(0, possibleList.Count);
             possibleEnemies.Add(possibleList[random]);
             possibleList.RemoveAt(random);

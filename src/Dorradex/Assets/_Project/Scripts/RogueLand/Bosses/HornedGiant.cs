@@ -406,7 +406,7 @@ public class HornedGiant : Boss
 	/// </summary>
 	private void ShootRing(float loopDuration)
 	{
-		float heightPosition = 12.0f;
+		float ringRadius = 12.0f;
 		int doorCounter = 0;
 		float angle = 360.0f / ringNumBullets;
 		float doorAngle = 360.0f / ringNumDoors;
@@ -421,7 +421,7 @@ public class HornedGiant : Boss
 				Vector3 firePointCenter = transform.position;
 				firePointCenter.y = firePoint.position.y;
 				Vector3 dir = Quaternion.AngleAxis(angle * i, Vector3.up) * firePoint.forward;
-				pb.Shoot(firePointCenter + dir * heightPosition, dir, GetCurrentBulletSpeed() * ringSpeedMult, GetCurrentDamage(), MutationFamily.None, false);
+				pb.Shoot(firePointCenter + dir * ringRadius, dir, GetCurrentBulletSpeed() * ringSpeedMult, GetCurrentDamage(), MutationFamily.None, false);
 				pb.SetAdditionalMovementCenter(firePointCenter);
 				pb.SetAdditionalMovementDuration(loopDuration);
 				if (angle * i >= doorAngle * doorCounter)

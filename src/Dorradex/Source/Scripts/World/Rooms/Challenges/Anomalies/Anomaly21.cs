@@ -54,12 +54,12 @@ public class Anomaly21 : RoomHandicap
             ProjectileBehaviour projectile = poolManager.GetDamageSource(rocketId) as ProjectileBehaviour;
             projectile.gameObject.SetActive(true);
 
-            Vector3 spawnPos = Random.insideUnitCircle.normalized;
-            Vector3 spawnPosAss = player.transform.position + new Vector3(spawnPos.x, 0, spawnPos.y) * 20;
-            spawnPosAss.y = 1;
-            Vector3 spawnDir = (player.transform.position - spawnPosAss).normalized;
+            Vector3 circleDir = Random.insideUnitCircle.normalized;
+            Vector3 spawnPos = player.transform.position + new Vector3(circleDir.x, 0, circleDir.y) * 20;
+            spawnPos.y = 1;
+            Vector3 spawnDir = (player.transform.position - spawnPos).normalized;
 
-            projectile.Shoot(spawnPosAss, spawnDir, speed, damage, MutationFamily.None);
+            projectile.Shoot(spawnPos, spawnDir, speed, damage, MutationFamily.None);
             projectile.SetInitialPierce(true);
             projectile.Follow(player,player.transform,false);
 

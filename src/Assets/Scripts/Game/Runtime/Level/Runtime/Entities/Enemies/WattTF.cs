@@ -22,7 +22,7 @@ public class WattTF : EnemyBehaviour
         {
             //Shoot circular formation
             Vector3 forwardDir = Quaternion.AngleAxis(offset * i, Vector3.up) * firePoint.forward;
-            Vector3 finalDir = firePoint.position + forwardDir.normalized * circleRadius;
+            Vector3 finalPos = firePoint.position + forwardDir.normalized * circleRadius;
             DamageSource ds = poolManager.GetDamageSource(damageSourceId);
             if (!ds) continue;
             ds.gameObject.SetActive(true);
@@ -31,7 +31,7 @@ public class WattTF : EnemyBehaviour
             projectileBehaviour.SetLifeTime(attackDuration);
             projectileBehaviour.SetAdditionalMovementDuration(attackDuration);
             projectileBehaviour.SetAdditionalMovementCenter(transform.position);
-            projectileBehaviour.Shoot(firePoint.position, finalDir - firePoint.position, 
+            projectileBehaviour.Shoot(firePoint.position, finalPos - firePoint.position, 
                 GetCurrentBulletSpeed(), GetCurrentDamage(), MutationFamily.None, false);
             if(IsElite())
                 projectileBehaviour.ChangeDeflectable(i < numBullets * 0.5f);
