@@ -100,8 +100,7 @@ public class EnemyTests {
 		Assert.Contains(bomb, deaths);
 		Assert.False(bomb.gameObject.activeSelf);
 
-		BoomerangBehaviour boomerang = Boomerang(player);
-		Hit(boomerang, hive.GetHitBox());
+		Hit(Boomerang(player), hive.GetHitBox());
 		Host.Frames(0.5f);
 		float damage = hive.GetMaxHealth() - hive.GetCurrentHealth();
 		Assert.True(damage > 0);

@@ -63,9 +63,7 @@ public class SpikeBlockTrap : MonoBehaviour
 
             hide = !hide;
 
-            float wait = Random.Range(changeMinTime, changeMaxTime);
-
-            yield return new WaitForSeconds(wait);
+            yield return new WaitForSeconds(Random.Range(changeMinTime, changeMaxTime));
         }
     }
 

@@ -86,8 +86,7 @@ namespace UnityEngine
             if (mi == null) return;
             try
             {
-                var r = Caller(mi)(c);
-                if (r is System.Collections.IEnumerator e && c is MonoBehaviour mb && !mb.destroyed) mb.StartCoroutine(e);
+                if (Caller(mi)(c) is System.Collections.IEnumerator e && c is MonoBehaviour mb && !mb.destroyed) mb.StartCoroutine(e);
             }
             catch (Exception ex) { Debug.LogException(ex is TargetInvocationException t && t.InnerException != null ? t.InnerException : ex); }
         }

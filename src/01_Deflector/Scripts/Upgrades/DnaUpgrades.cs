@@ -182,13 +182,13 @@ public class DnaUpgrades : MonoBehaviour
     private void CheckInitConditions()
     {
         // Room -  Left Ventricle (Low HP): 20% of HP or less than 40HP 
-        if ((float)player.GetCurrentHealth() <= player.GetMaxHealth() * GetValue(3, 1) * 0.01f)
+        if (player.GetCurrentHealth() <= player.GetMaxHealth() * GetValue(3, 1) * 0.01f)
             conditions[3] = true;
 
         // Mold Cells: 20% of HP or less than 40HP
         if (IsEquipped(11,false) && !conditions[11])
         {
-            if ((float)player.GetCurrentHealth() <= player.GetMaxHealth() * GetValue(11, 0) * 0.01f)
+            if (player.GetCurrentHealth() <= player.GetMaxHealth() * GetValue(11, 0) * 0.01f)
             {
                 player.IncreaseAttackDamage(GetValue(11, 1));
                 player.IncreaseDeflectDamage(GetValue(11, 1));
@@ -199,7 +199,7 @@ public class DnaUpgrades : MonoBehaviour
         // Forced Growth: More than 60% of HP
         if (IsEquipped(14,false) && !conditions[14])
         {
-            if ((float)player.GetCurrentHealth() > player.GetMaxHealth() * GetValue(14, 1) * 0.01f)
+            if (player.GetCurrentHealth() > player.GetMaxHealth() * GetValue(14, 1) * 0.01f)
             {
                 player.IncreaseAttackDamage(GetValue(14, 0));
                 player.IncreaseDeflectDamage(GetValue(14, 0));
@@ -230,13 +230,13 @@ public class DnaUpgrades : MonoBehaviour
     private void OnPlayerHeal(OnPlayerHeal eventData)
     {
         // Room - Left Ventricle (Low HP)
-        if ((float)player.GetCurrentHealth() > player.GetMaxHealth() * GetValue(3, 1) * 0.01f)
+        if (player.GetCurrentHealth() > player.GetMaxHealth() * GetValue(3, 1) * 0.01f)
             conditions[3] = false;
 
         // Mold Cells: 20% of HP or less than 40HP
         if (IsEquipped(11,true))
         {
-            if ((float) player.GetCurrentHealth() > player.GetMaxHealth() * GetValue(11, 0) * 0.01f)
+            if (player.GetCurrentHealth() > player.GetMaxHealth() * GetValue(11, 0) * 0.01f)
             {
                 player.IncreaseAttackDamage(-GetValue(11, 1));
                 player.IncreaseDeflectDamage(-GetValue(11, 1));
@@ -247,7 +247,7 @@ public class DnaUpgrades : MonoBehaviour
         // Forced Growth: More than 60% of HP
         if (IsEquipped(14,false) && !conditions[14])
         {
-            if ((float) player.GetCurrentHealth() > player.GetMaxHealth() * GetValue(14, 1) * 0.01f)
+            if (player.GetCurrentHealth() > player.GetMaxHealth() * GetValue(14, 1) * 0.01f)
             {
                 player.IncreaseAttackDamage(GetValue(14, 0));
                 player.IncreaseDeflectDamage(GetValue(14, 0));
@@ -263,7 +263,7 @@ public class DnaUpgrades : MonoBehaviour
     {
         // Left Ventricle Upgrade
         // Room - Left Ventricle (Low HP)
-        if ((float)player.GetCurrentHealth() <= player.GetMaxHealth() * GetValue(3, 1) * 0.01f)
+        if (player.GetCurrentHealth() <= player.GetMaxHealth() * GetValue(3, 1) * 0.01f)
             conditions[3] = true;
 
         // Protector Cells: Activate at boss room
@@ -279,7 +279,7 @@ public class DnaUpgrades : MonoBehaviour
         // Mold Cells
         if (IsEquipped(11,false) && !conditions[11])
         {
-            if ((float) player.GetCurrentHealth() <= player.GetMaxHealth() * GetValue(11, 0) * 0.01f)
+            if (player.GetCurrentHealth() <= player.GetMaxHealth() * GetValue(11, 0) * 0.01f)
             {
                 player.IncreaseAttackDamage(GetValue(11, 1));
                 player.IncreaseDeflectDamage(GetValue(11, 1));
@@ -289,7 +289,7 @@ public class DnaUpgrades : MonoBehaviour
         // Forced Growth
         if (IsEquipped(14,true) )
         {
-            if ((float) player.GetCurrentHealth() <= player.GetMaxHealth() * GetValue(14, 1) * 0.01f)
+            if (player.GetCurrentHealth() <= player.GetMaxHealth() * GetValue(14, 1) * 0.01f)
             {
                 player.IncreaseAttackDamage(-GetValue(14, 0));
                 player.IncreaseDeflectDamage(-GetValue(14, 0));
@@ -312,7 +312,7 @@ public class DnaUpgrades : MonoBehaviour
             if (IsEquipped(1,false))
             {
                 player.ReduceDamageTaken(-prevDamageRed);
-                prevDamageRed = GetValue(1, 0) * (int) (progressionManager.GetCells() / GetValue(1, 1));
+                prevDamageRed = GetValue(1, 0) * (progressionManager.GetCells() / GetValue(1, 1));
                 if (prevDamageRed > GetValue(1, 2)) prevDamageRed = GetValue(1, 2);
                 player.ReduceDamageTaken(prevDamageRed);
                 
@@ -326,7 +326,7 @@ public class DnaUpgrades : MonoBehaviour
             {
                 player.IncreaseAttackDamage(-prevDamageInc);
                 player.IncreaseDeflectDamage(-prevDamageInc);
-                prevDamageInc = GetValue(16, 0) * (int) (progressionManager.GetCells() / GetValue(16, 1));
+                prevDamageInc = GetValue(16, 0) * (progressionManager.GetCells() / GetValue(16, 1));
                 if (prevDamageInc > GetValue(16, 2)) prevDamageInc = GetValue(16, 2);
                 player.IncreaseAttackDamage(prevDamageInc);
                 player.IncreaseDeflectDamage(prevDamageInc);
@@ -402,7 +402,7 @@ public class DnaUpgrades : MonoBehaviour
         // Mineral Exoskeleton: chance at normal enemies increase by N every X cells up to 20% for mineral cells Y
         if (IsEquipped(22,false))
         {
-            int chance = GetValue(22, 0) * (int) (progressionManager.GetCells() / GetValue(22, 1));
+            int chance = GetValue(22, 0) * (progressionManager.GetCells() / GetValue(22, 1));
             if (chance > GetValue(22,3)) chance = GetValue(22,3);
             if (Random.Range(0, 100) < chance)
             {
@@ -479,9 +479,7 @@ public class DnaUpgrades : MonoBehaviour
     // waits the configured seconds and then resets the upgrade
     private IEnumerator ResetUpgrade24()
     {
-        WaitForSeconds wait = new WaitForSeconds(GetValue(24,1));
-
-        yield return wait;
+        yield return new WaitForSeconds(GetValue(24,1));
         
         conditions[24] = false;
         player.IncreaseActiveCharge(-GetValue(24,0));
@@ -491,9 +489,7 @@ public class DnaUpgrades : MonoBehaviour
     // waits the configured seconds and then resets the upgrade
     private IEnumerator ResetUpgrade26()
     {
-        WaitForSeconds wait = new WaitForSeconds(GetValue(26,1));
-
-        yield return wait;
+        yield return new WaitForSeconds(GetValue(26,1));
         
         conditions[26] = false;
 

@@ -44,8 +44,7 @@ public class ProficiencyManager : MonoBehaviour
                 {
                     ProficiencySO proficiency = proficiencySOs[j];
 
-                    GameObject instance = Instantiate(proficiency.prefab, RunManager.Instance.GetPlayerRoot());
-                    instance.GetComponent<Proficiency>().InitData(AppController.Instance.GetStatsManager().GetProficiencyData(proficiencySOs[j].id));
+                    Instantiate(proficiency.prefab, RunManager.Instance.GetPlayerRoot()).GetComponent<Proficiency>().InitData(AppController.Instance.GetStatsManager().GetProficiencyData(proficiencySOs[j].id));
                     Debug.Log("Proficiency id " + proficiency.id);
                 }
             }

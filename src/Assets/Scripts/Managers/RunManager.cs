@@ -540,8 +540,7 @@ namespace Dorradex.Managers
         public RewardOrb CreateReward(RewardItemType type, Vector3 position, bool displayMutation = false, World targetWorld = World.None)
         {
             // Spawn reward object
-            GameObject reward = Instantiate(rewardsLibrary.ReturnReward(type).rewardPrefab, position, Quaternion.identity);
-            RewardOrb rewardComponent = reward.GetComponent<RewardOrb>();
+            RewardOrb rewardComponent = Instantiate(rewardsLibrary.ReturnReward(type).rewardPrefab, position, Quaternion.identity).GetComponent<RewardOrb>();
 
             rewardComponent.InitializeReward(type, displayMutation, targetWorld);
 

@@ -21,8 +21,7 @@ public class OrbDeflectable : DeflectableObject
 
         for (int i = 0; i < numTargets; i++)
         {
-            GameObject laser = Instantiate(lightningLaserDS, WorldManager.Instance.GetEnemyRoot());
-            LaserBehaviour lb = laser.GetComponent<LaserBehaviour>();
+            LaserBehaviour lb = Instantiate(lightningLaserDS, WorldManager.Instance.GetEnemyRoot()).GetComponent<LaserBehaviour>();
             lb.SetTickTime(tickTime);
             lasers.Add(lb);
             lb.Disable();

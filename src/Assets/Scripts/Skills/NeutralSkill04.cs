@@ -39,8 +39,7 @@ public class NeutralSkill04 : Skill
             return;
 
         Vector3 deflectPos = player.GetParticlesRoot().position;
-        int numBullets = currNumTargets;
-        for (var i = 0; i < closeEnemies.Count && i < numBullets; i++)
+        for (var i = 0; i < closeEnemies.Count && i < currNumTargets; i++)
         {
             Vector3 direction = (closeEnemies[i].GetPosition() - player.GetPosition()).normalized;
 

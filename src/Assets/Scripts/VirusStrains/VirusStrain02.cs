@@ -18,8 +18,7 @@ public class VirusStrain02 : VirusStrain
 
     private void OnShopInitialized(OnShopInitialized eventData)
     {
-        float price = eventData.Shop.GetPrice();
-        eventData.Shop.IncrementPrice((int)(price * priceIncPerc * 0.01f));
+        eventData.Shop.IncrementPrice((int)(eventData.Shop.GetPrice() * priceIncPerc * 0.01f));
     }
 
 

@@ -9,10 +9,9 @@ public class EnemySpawn : MonoBehaviour
     
     public void CreateEnemy(EnemyBehaviour enemy)
     {
-        EnemyBehaviour clone = enemy;
-        clone.transform.position =
+        enemy.transform.position =
             WorldManager.Instance.GetFloorPoint(transform.position, radius, onlyPerimter, true);
-        clone.Init();
+        enemy.Init();
     }
 
     public bool IsKeySpawn()

@@ -30,8 +30,7 @@ public class Dreggbird : EnemyBehaviour
 
     private IEnumerator ShootLine(int dir, Vector3 position, float offset, bool deflectable)
     {
-        Vector3 targetPos = target;
-        Vector3 direction = (targetPos - transform.position).normalized;
+        Vector3 direction = (target - transform.position).normalized;
         
         //POINT THE SHOT
         direction.y = 0;

@@ -301,8 +301,7 @@ public class SkillInventory : MonoBehaviour
         {
             if (skill.tier < 3 && availableIds.Contains(skill.skillSO.id))
             {
-                int skillId = skill.skillSO.id;
-                possibleUpgradeIds.Add(skillId);
+                possibleUpgradeIds.Add(skill.skillSO.id);
             }
         }
 
@@ -572,9 +571,7 @@ public class SkillInventory : MonoBehaviour
     }
     private bool IsSkillAlreadyEquipped(int id)
     {
-        SkillObject skillObject = GetSkillById(id);
-
-        return skillObject != null;
+        return GetSkillById(id) != null;
     }
 
     public SkillSO GetSkillSO(int id)

@@ -74,7 +74,7 @@ public class Spiky : EnemyBehaviour
         base.Shoot();
 		int count = 0;
 		bool currDeflectable = true;
-		float angleIncrement = 360f / (float)numSpikes;
+		float angleIncrement = 360f / numSpikes;
 
 		for(int i = 0; i < numSpikes; i++)
 		{

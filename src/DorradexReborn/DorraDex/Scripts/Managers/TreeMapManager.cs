@@ -151,7 +151,7 @@ namespace Dorradex.Managers
             nodes = new List<TreeMapNode>();
             ProgressionManager progressionManager = AppController.Instance.GetProgressionManager();
 
-            campOrShop = (RoomType)(UnityEngine.Random.Range(0f, 1f) >= 0.5f ? (int)RoomType.Shop : (int)RoomType.Golden);
+            campOrShop = UnityEngine.Random.Range(0f, 1f) >= 0.5f ? RoomType.Shop : RoomType.Golden;
 
             currentNode = currentWorld.firstNode;
             availableNodes = currentWorld.firstNode.GetConnectedNodes();

@@ -105,7 +105,7 @@ public class HudUIController : MonoBehaviour
 
     public void UpdateCurrencies()
     {
-        var cells = (int)AppController.Instance.GetProgressionManager().GetCells();
+        var cells = AppController.Instance.GetProgressionManager().GetCells();
 
         cellsText.text = cells.ToString();
 

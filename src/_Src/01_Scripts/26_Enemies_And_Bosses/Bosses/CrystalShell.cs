@@ -140,8 +140,7 @@ public class CrystalShell : Boss
         {
             return;
         }
-        var coroutine = this.StartCoroutine(routine);
-        this.attackCoroutines.Add(coroutine);
+        this.attackCoroutines.Add(this.StartCoroutine(routine));
     }
 
     private void CheckBulletDeflectable()

@@ -154,8 +154,7 @@ public class Boss : EnemyBehaviour
 
         for (int i = 0; i < hitboxes.Count; ++i)
         {
-            Collider pos = hitboxes[i];
-            float dist = (pos.transform.position - origin).magnitude;
+            float dist = (hitboxes[i].transform.position - origin).magnitude;
             if (dist < closestDistance)
             {
                 closestDistance = dist;

@@ -61,8 +61,7 @@ public class Spark : PlayerBehaviour
         orbitRotateSpeed = playerData.variables[11];
         orbitDistance = playerData.variables[12];
 
-        GameObject orbGo = Instantiate(orbDS, entityRoot);
-        DamageSource shootingOrbDS = orbGo.GetComponent<DamageSource>();
+        DamageSource shootingOrbDS = Instantiate(orbDS, entityRoot).GetComponent<DamageSource>();
         orbId = poolManager.AddDamageSource(shootingOrbDS.gameObject, 10, false);
         foreach(DamageSource ds in poolManager.GetAllDamageSources(orbId)) mainWeapons.Add(ds);
 
@@ -118,8 +117,7 @@ public class Spark : PlayerBehaviour
     {
         if (context.performed && basicStats.canAttack && !isAttacking && attackRateTimer <= 0)
         {
-            float targetDist = (target - firePoint.position).magnitude;
-            if (targetDist > 1.5f)
+            if ((target - firePoint.position).magnitude > 1.5f)
             {
                 isAttacking = true;
                 SetCanRotate(false);

@@ -23,8 +23,7 @@ public class TentacleEssence : MonoBehaviour
 
     private void Awake()
     {
-        GameObject bullet = Instantiate(bulletDS, RunManager.Instance.GetPlayerRoot());
-        DamageSource ds = bullet.GetComponent<DamageSource>();
+        DamageSource ds = Instantiate(bulletDS, RunManager.Instance.GetPlayerRoot()).GetComponent<DamageSource>();
         ds.SetInitialSource(Source.Player);
         bulletId = RunManager.Instance.GetPoolManager().AddDamageSource(ds.gameObject, 5, true);
     }

@@ -39,9 +39,7 @@ public class NeutralSkill73 : Skill
 
     private void OnPlayerDamageReceived(OnPlayerDamageReceived eventData)
     {
-        var rand = Random.Range(0, 100);
-
-        if (rand < currChance)
+        if (Random.Range(0, 100) < currChance)
             StartCoroutine(Heal(eventData.DamageReceived));
     }
 

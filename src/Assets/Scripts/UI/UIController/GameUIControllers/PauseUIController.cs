@@ -197,7 +197,7 @@ public class PauseUIController : UIMainScreen
         ProgressionManager progManager = AppController.Instance.GetProgressionManager();
 
         int runDnaAmount = progManager.GetRunDNA();
-        int cellsAmt = (int)progManager.GetCells();
+        int cellsAmt = progManager.GetCells();
 
         cellsText.text = $"<mspace=0.65em>" + IStringExtension.MergeStrings("00000", cellsAmt.ToString(), "FFFFFF");
 

@@ -147,8 +147,7 @@ public class AlteredStateTransformerUIController : UIMainScreen
         {
             if (data.alteredState != skillObjectSelected.alteredState)
             {
-                Effect alteredState = data.alteredState;
-                possibleEffects.Add(alteredState);
+                possibleEffects.Add(data.alteredState);
             }
         }
         possibleEffects.Shuffle();
