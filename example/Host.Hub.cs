@@ -171,7 +171,7 @@ namespace DorradexExample {
 				GameObject characterRoot = Child(go, ((CharacterType)c).ToString());
 				characterRoot.SetActive(false);
 				var skins = new List<GameObject>();
-				for (int s = 0; s < 3; s++) {
+				for (int s = 0; s < PlayerSkins; s++) {
 					GameObject skin = Child(characterRoot, "Skin" + s);
 					Child(skin, "Model").AddComponent<Animator>();
 					skins.Add(skin);
@@ -432,7 +432,7 @@ namespace DorradexExample {
 		// A skill's slot: icon, frame, tier frames and the four altered-state badges.
 		public static SkillSlot SkillSlotUI (GameObject parent, string name) {
 			SkillSlot slot = Make<SkillSlot>(parent, name);
-			for (int i = 0; i < 4; i++) ((List<Image>)Get(slot, "statusImages")).Add(Child(slot.gameObject, "Status" + i).AddComponent<Image>());
+			for (int i = 0; i < AlteredStates.Length; i++) ((List<Image>)Get(slot, "statusImages")).Add(Child(slot.gameObject, "Status" + i).AddComponent<Image>());
 			for (int i = 0; i < 3; i++) ((List<Sprite>)Get(slot, "tierFrames")).Add(new Sprite());
 			Set(slot, "audioEntity", RunAudio(Child(slot.gameObject, "Audio")));
 			return slot;

@@ -206,7 +206,7 @@ public class Gunslinger : PlayerBehaviour
         else Attack();
 
         recoil = true;
-        recoilOffset = 1f;
+        recoilOffset = AnimRecoil;
         yield return new WaitForSeconds(0.15f);
         recoilOffset = 0f;
         recoil = false;

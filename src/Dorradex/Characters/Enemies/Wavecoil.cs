@@ -68,7 +68,7 @@ public class Wavecoil : EnemyBehaviour
                 if (idleTimer <= 0)
                 {
                     UpdatePath(false);
-                    idleTimer = Random.Range(1f, 2f);
+                    idleTimer = Random.Range(MinIdleTime, MaxIdleTime);
                 }
             }
         }

@@ -446,7 +446,7 @@ public class Slasher : PlayerBehaviour
 
     private void UpdateRageUI()
     {
-        float angle = 180 - (currRage / 100) * 180;
+        float angle = 180 - (currRage / MaxRage) * 180;
         rageMarker.transform.localEulerAngles = new Vector3(0, 0, -angle);
     }
     #endregion
@@ -522,12 +522,12 @@ public class Slasher : PlayerBehaviour
 
     private float GetSwordDamage()
     {
-        return GetBaseAttackDamage() * swordDamagePerc * 0.01f * currRage / 100f;
+        return GetBaseAttackDamage() * swordDamagePerc * 0.01f * currRage / MaxRage;
     }
 
     private float GetRadialDamage()
     {
-        return GetBaseDeflectDamage() * radialDamagePerc * 0.01f * currRage / 100f;
+        return GetBaseDeflectDamage() * radialDamagePerc * 0.01f * currRage / MaxRage;
     }
 
     private float GetStabDamage()

@@ -82,7 +82,7 @@ public class VirusStrainsManager : MonoBehaviour
             }
         }
 
-        int startUniqueRange = numVirusPerWorld - 2 > 0 ? numVirusPerWorld - 2 : 0;
+        int startUniqueRange = numVirusPerWorld - RandomStrains > 0 ? numVirusPerWorld - RandomStrains : 0;
         //pick the shared random virus, add them to each world
         for (int i = 0; i < startUniqueRange; i++)
         {

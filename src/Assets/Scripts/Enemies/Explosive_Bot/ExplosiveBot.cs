@@ -59,7 +59,7 @@ public class ExplosiveBot : EnemyBehaviour
 			else if((idleTimer -= Time.deltaTime) <= 0)
 			{
 				UpdatePath(false);
-				idleTimer = Random.Range(1f,2f);
+				idleTimer = Random.Range(MinIdleTime, MaxIdleTime);
 			}
 		}
 	}

@@ -28,7 +28,7 @@ public class RoboBot : Boss
     {
         base.Start();
         bots = new List<EnemyBehaviour>();
-        for (int i = 0; i < 10; i++)
+        for (int i = 0; i < maxBots; i++)
         {
             EnemyBehaviour bot = Instantiate(botPrefab, entityRoot).GetComponent<EnemyBehaviour>();
             bot.gameObject.SetActive(false);

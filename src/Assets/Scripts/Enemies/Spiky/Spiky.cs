@@ -45,7 +45,7 @@ public class Spiky : EnemyBehaviour
             else if((idleTimer -= Time.deltaTime) <= 0)
             {
                 UpdatePath(false);
-                idleTimer = Random.Range(1f,2f);
+                idleTimer = Random.Range(MinIdleTime, MaxIdleTime);
             }
         }
     }

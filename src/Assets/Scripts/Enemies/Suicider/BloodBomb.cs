@@ -67,7 +67,7 @@ public class BloodBomb : EnemyBehaviour
             {
                 UpdatePath(false);
                 audioEntity.Play("walk");
-                idleTimer = Random.Range(1f,2f);
+                idleTimer = Random.Range(MinIdleTime, MaxIdleTime);
             }
         }
     }

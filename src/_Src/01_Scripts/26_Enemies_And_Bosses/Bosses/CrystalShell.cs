@@ -514,7 +514,7 @@ public class CrystalShell : Boss
             bullet.SetLifeTime(ExposedTime);
             bullet.SetActiveTime(ExposedTime);
 
-            Vector3 position = this.target + Quaternion.AngleAxis(randomAngle + angle * i, Vector3.up) * firePoint.forward * 7f;
+            Vector3 position = this.target + Quaternion.AngleAxis(randomAngle + angle * i, Vector3.up) * firePoint.forward * RingRadius;
             position.y = 1f;
             bullet.SetPosition(position);
 
@@ -685,7 +685,7 @@ public class CrystalShell : Boss
         this.enemiesKilledToShow = GetEyesToSpawnBasedOnHp(GetCurrentHealth() / GetMaxHealth());
         for (int i = 0; i < this.enemiesKilledToShow; i++)
         {
-            this.eyes[i].transform.position = WorldManager.Instance.GetFloorPoint(this.transform.position, 12f, false, true);
+            this.eyes[i].transform.position = WorldManager.Instance.GetFloorPoint(this.transform.position, RadiusToSpawn, false, true);
             this.eyes[i].Init();
             WorldManager.Instance.GetWaveManager().AddEnemy(this.eyes[i]);
         }

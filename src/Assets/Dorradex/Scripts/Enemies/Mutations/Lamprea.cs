@@ -59,7 +59,7 @@ public class Lamprea : EnemyBehaviour {
 				UpdatePath(true);
 			} else if ((idleTimer -= Time.deltaTime) <= 0) {
 				UpdatePath();
-				idleTimer = Random.Range(1f, 2f);
+				idleTimer = Random.Range(MinIdleTime, MaxIdleTime);
 			}
 		}
 	}

@@ -71,7 +71,7 @@ public class Jellyfish : EnemyBehaviour {
 				UpdatePath(true, false);
 			} else if ((idleTimer -= Time.deltaTime) <= 0) {
 				UpdatePath();
-				idleTimer = Random.Range(1f, 2f);
+				idleTimer = Random.Range(MinIdleTime, MaxIdleTime);
 			}
 		}
 	}

@@ -82,7 +82,7 @@ public class Boss : EnemyBehaviour
         
         if (ds.GetSource() == Source.Player)
         {
-            awareTimer = 15;
+            awareTimer = TimeAware;
             if (gameObject.activeSelf && !targetSpotted && !followingTarget) ResetPath();
 
             enemyHitPS.transform.position = hitbox.ClosestPointOnBounds(ds.GetPosition());

@@ -79,12 +79,12 @@ public class Flipbug : EnemyBehaviour
         if (targetSpotted || followingTarget)
         {
             UpdatePath(true, true);
-            if (!isShowingWeakPoint && targetSpotted) idleTimer = Random.Range(1f, 2f);
+            if (!isShowingWeakPoint && targetSpotted) idleTimer = Random.Range(MinIdleTime, MaxIdleTime);
         }
         else
         {
             UpdatePath(false, true);
-            idleTimer = Random.Range(1f, 2f);
+            idleTimer = Random.Range(MinIdleTime, MaxIdleTime);
         }
     }
 
@@ -104,8 +104,8 @@ public class Flipbug : EnemyBehaviour
         {
             DamageSource dmgSource = poolManager.GetDamageSource(damageSourceId);
             dmgSource.gameObject.SetActive(true);
-            dmgSource.SetActiveTime(5);
-            dmgSource.SetLifeTime(5);
+            dmgSource.SetActiveTime(lifeTime);
+            dmgSource.SetLifeTime(lifeTime);
 
             ProjectileBehaviour projectile = (ProjectileBehaviour)dmgSource;
             projectile.transform.SetParent(autoRotateRoot.GetMeshRoot().transform);

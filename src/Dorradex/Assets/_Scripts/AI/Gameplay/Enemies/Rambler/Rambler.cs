@@ -88,7 +88,7 @@ public class Rambler : EnemyBehaviour
             if ((idleTimer -= Time.deltaTime) <= 0)
             {
                 UpdatePath(false, true);
-                idleTimer = Random.Range(1f, 2f);
+                idleTimer = Random.Range(MinIdleTime, MaxIdleTime);
             }
         }
     }

@@ -87,7 +87,7 @@ public class RamblerJr : EnemyBehaviour
             if ((idleTimer -= Time.deltaTime) <= 0)
             {
                 UpdatePath(false, false);
-                idleTimer = Random.Range(1f, 2f);
+                idleTimer = Random.Range(MinIdleTime, MaxIdleTime);
             }
         }
     }
