@@ -19,7 +19,6 @@ public class DialogController : UIMainScreen
     private DialogSO currentDialog;
     private DialogBlock currentBlock;
     private int currentBlockId;
-    private bool interactableAfterDialog;
     private List<Answer> chosenAnswers = new List<Answer>();
 
     [Header("DIALOG ELEMENTS")]
@@ -52,7 +51,6 @@ public class DialogController : UIMainScreen
         displayingDialog = true;
         currentBlockId = 0;
         conversationCompleted = false;
-        interactableAfterDialog = dialog.interactableAfter;
 
         pressKeyText.gameObject.SetActive(false);
 
