@@ -327,10 +327,19 @@ public class ScreenTests {
 		Host.Frames(1.5f);
 		DialogController dialog = run.GetUIManager().GetDialogUI();
 		Assert.True(dialog.IsActive());
-		dialog.GetComponentsInChildren<UnityEngine.UI.Button>().First(b => b.name == "Answer0").OnPointerClick(null); // "eggEater_move"
+		Host.Click(dialog, "Answer0"); // "eggEater_move"
 		Host.Frames(4f);
-		Assert.False(dialog.IsActive());
 		Assert.False(eggEater.gameObject.activeSelf);
+		// the fisherman goes home and thanks the player, and his talk there gives the reward
+		W2Quest01RoomController room = (W2Quest01RoomController)WorldManager.Instance.GetActiveRoom();
+		Assert.Equal(25, ((DialogSO)Host.Get(dialog, "currentDialog")).id);
+		PressAnyKey();
+		Assert.False(dialog.IsActive());
+		Interact(((GameObject)Host.Get(room, "fishermanInHome")).GetComponent<InteractiveDialog>());
+		Host.Frames(1.5f);
+		PressAnyKey();
+		Host.Frames(3f);
+		Assert.True(((GameObject)Host.Get(room, "fishermanReward")).activeSelf);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 

@@ -85,6 +85,7 @@ public class W2Quest01RoomController : RoomController {
     #region EVENT CALLBACKS
     void OnRoomLoaded(OnRoomLoaded eventData) {
         if (eventData.Room == this) {
+            hadFisherman = fishermanOutHome.activeSelf;
         }
     }
 
