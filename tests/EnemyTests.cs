@@ -485,7 +485,7 @@ public class EnemyTests {
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// World2's boss: the toxic tentacles die, their shooting tentacles drowned for its bullet wave, killed and respawned
+	// World2's boss: the toxic tentacles die, their shooting tentacles drowned for its bullet wave, hidden for its island dodge, killed and respawned
 	// on the way, and the battle finishes.
 	[Fact]
 	public void ToxicTentaclesBattleFinishes () {
@@ -499,6 +499,10 @@ public class EnemyTests {
 			return current < attacks.Count ? attacks[current].ToString() : "";
 		};
 		for (int i = 0; i < 120 && attack() != "b2BulletWave"; i++) Frames(player, 0.5f);
+		for (int i = 0; i < 120 && attack() != "b2IslandDodge"; i++) Frames(player, 0.5f); // its shooting tentacles alive
+		Frames(player, 0.5f);
+		var spawns = (List<Transform>)Host.Get(tentacles, "availableSpawns");
+		Assert.Equal(spawns.Distinct().Count(), spawns.Count); // no spawn freed twice as they hide for the dodge
 		for (int i = 0; i < 120 && tentacles.GetCurrentHealth() > 0; i++) {
 			Frames(player, 0.5f);
 			if (i % 4 == 0) foreach (EnemyBehaviour e in WorldManager.Instance.GetWaveManager().GetActiveEnemies().ToList()) if (e != tentacles && e.CanReceiveDamage()) e.ForceReceiveDamage(10000);

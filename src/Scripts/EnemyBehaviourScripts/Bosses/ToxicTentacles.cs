@@ -367,8 +367,8 @@ public class ToxicTentacles : Boss
                 tentaclesHiden.Add(tentacle);
             }
         }
-        ResetSpawns();
         HideAllTentacles();
+        ResetSpawns();
         spawnTentacles = false;
     }
 
