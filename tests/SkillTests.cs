@@ -239,6 +239,22 @@ public class SkillTests : IDisposable {
 		NoExceptions();
 	}
 
+	// Rules: the equipped essence is offered one tier up, up to tier 3; past it, another essence takes its place at tier 3.
+	[Fact]
+	public void AnEssenceIsUpgradedUpToTierThreeAndNoFurther () {
+		StartRun(save: s => s.essences[1] = 1);
+		PickOrb(RewardItemType.Nucleolus, World.Blood);
+		Choose(Choices.First(c => Offered(c).skillSO.id == 0));
+		for (int tier = 2; tier <= 3; tier++) {
+			PickOrb(RewardItemType.Nucleolus, World.Blood);
+			Choose(Choices.Single(c => Offered(c).skillSO.id == 0 && Offered(c).tier == tier));
+		}
+		PickOrb(RewardItemType.Nucleolus, World.Blood);
+		SkillObject offered = Offered(Assert.Single(Choices));
+		Assert.Equal((1, 3), (offered.skillSO.id, offered.tier));
+		NoExceptions();
+	}
+
 	[Fact]
 	public void ASpecimenSkillChangesItsCharactersWeapon () {
 		StartRun();

@@ -454,8 +454,8 @@ public class SkillInventory : MonoBehaviour
             if(skillObjects.Count != 0 )
             {
                 possibleChoice.placementOption = SkillPlacementOption.Replace;
-                tier = skillObjects[0].tier + 1;
-                if (i == 0)
+                tier = Mathf.Clamp(skillObjects[0].tier + 1, 1, 3);
+                if (i == 0 && skillObjects[0].tier < 3)
                 {
                     id = skillObjects[0].skillSO.id;
                     possibleChoice.placementOption = SkillPlacementOption.Upgrade;
