@@ -354,8 +354,6 @@ namespace DorradexExample {
 			Set(camera, "minValue", 1f);
 			Set(camera, "maxValue", 20f);
 			Slider slider = (Slider)Get(camera, "slider");
-			slider.maxValue = 20f;
-			slider.minValue = 1f;
 			UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(slider.onValueChanged, camera.ChangeValue);
 			OnClick(ButtonOf(menu, "videoButton"), menu.ChangeToVideo);
 			OnClick(ButtonOf(menu, "audioButton"), menu.ChangeToAudio);

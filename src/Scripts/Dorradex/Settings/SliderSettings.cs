@@ -29,8 +29,8 @@ public class SliderSettings : MonoBehaviour
 
     private void Awake()
     {
-        slider.value = PlayerPrefs.GetInt("setting_" + id, (int)initialValue);
         slider.maxValue = maxValue;
+        slider.value = PlayerPrefs.GetInt("setting_" + id, (int)initialValue);
         slider.minValue = minValue;
     }
 
