@@ -10,7 +10,6 @@ public class VirusStrain16 : VirusStrain
         breakChance = (int)virusData.variables[0];
 
         eventManager.Subscribe<OnPlayerParry>(OnPlayerParry);
-        WorldManager.Instance.GetWaveManager().SetEnemiesFromAllWorlds(true);
     }
 
     private void OnPlayerParry(OnPlayerParry eventData)
