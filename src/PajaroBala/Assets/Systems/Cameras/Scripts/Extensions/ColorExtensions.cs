@@ -2,7 +2,7 @@ using UnityEngine;
 
 public static class ColorExtensions
 {
-    public static void SetColorWithoutAlpha(this Color color, Color newColor)
+    public static void SetColorWithoutAlpha(this ref Color color, Color newColor)
     {
         Color temp = newColor;
         temp.a = color.a;
