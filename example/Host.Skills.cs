@@ -171,7 +171,7 @@ namespace DorradexExample {
 		}
 
 		static AudioEntity SkillAudio (GameObject go) {
-			AudioEntity audio = go.GetComponent<AudioEntity>() ?? go.AddComponent<AudioEntity>();
+			AudioEntity audio = go.TryGetComponent(out AudioEntity entity) ? entity : go.AddComponent<AudioEntity>();
 			Set(audio, "audioPackage", EntitySounds());
 			return audio;
 		}
