@@ -485,8 +485,8 @@ public class EnemyTests {
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// World2's boss: the toxic tentacles die, their shooting tentacles drowned for its bullet wave, hidden for its island dodge, killed and respawned
-	// on the way, and the battle finishes.
+	// World2's boss: the toxic tentacles die, their shooting tentacles drowned for its bullet wave, hidden for its island
+	// dodge, killed and respawned on the way, and the battle finishes.
 	[Fact]
 	public void ToxicTentaclesBattleFinishes () {
 		PlayerBehaviour player = EnterWorld(Scene.World2);
